@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight
+{
+    public interface ITrackChanges
+    {
+        bool SuspendTrackChanges { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IMediaService : IMobileComponentService
+    {
+        void PlaySound(string soundFile);
+
+        void OpenMusicApp();
+
+        void OpenVideoApp();
+
+        void OpenYouTube(string videoId);
+    }
+}

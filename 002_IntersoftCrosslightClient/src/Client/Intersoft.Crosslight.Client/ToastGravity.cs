@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum ToastGravity
+    {
+        Top,
+        Center,
+        Bottom
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public class StartParameter
+    {
+        public StartParameter()
+        {
+        }
+    }
+}

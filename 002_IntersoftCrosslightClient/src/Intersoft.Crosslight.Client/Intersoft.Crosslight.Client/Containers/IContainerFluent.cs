@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight.Containers
+{
+    public interface IContainerFluent
+    {
+        IContainerFluent UsesDefaultLifetimeManagerOf(ILifetimeManager lifetimeManager);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum ClearButtonVisibility
+    {
+        Never,
+        WhileEditing,
+        UnlessEditing,
+        Always
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum ControlHorizontalAlignment
+    {
+        Auto,
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum ControlVerticalAlignment
+    {
+        Auto,
+        Top,
+        Middle,
+        Bottom
+    }
+}

@@ -1,0 +1,8 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum CustomEditorSource
+    {
+        ViewResource,
+        ViewBuilder
+    }
+}

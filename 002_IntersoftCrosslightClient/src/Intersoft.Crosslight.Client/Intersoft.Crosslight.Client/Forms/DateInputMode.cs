@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum DateInputMode
+    {
+        Date,
+        DateAndTime,
+        Time
+    }
+}

@@ -1,0 +1,29 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum EditorType
+    {
+        AutoDetect,
+        Button,
+        Checkbox,
+        Radio,
+        Label,
+        TextField,
+        TextView,
+        PasswordField,
+        NumericTextField,
+        NumericStepper,
+        Slider,
+        Segmented,
+        Switch,
+        Date,
+        DateTime,
+        Time,
+        Image,
+        Selection,
+        Picker,
+        Hyperlink,
+        Navigation,
+        Custom,
+        ListView
+    }
+}

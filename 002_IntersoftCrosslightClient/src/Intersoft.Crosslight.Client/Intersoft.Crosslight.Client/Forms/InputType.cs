@@ -1,0 +1,15 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum InputType
+    {
+        Auto,
+        Url,
+        EmailAddress,
+        DecimalPad,
+        NamePhonePad,
+        NumberPad,
+        NumbersAndPunctuation,
+        PhonePad,
+        Twitter
+    }
+}

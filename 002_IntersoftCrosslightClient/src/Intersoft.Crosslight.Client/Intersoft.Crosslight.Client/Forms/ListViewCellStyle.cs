@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum ListViewCellStyle
+    {
+        Default,
+        RightDetail,
+        LeftDetail,
+        Subtitle
+    }
+}

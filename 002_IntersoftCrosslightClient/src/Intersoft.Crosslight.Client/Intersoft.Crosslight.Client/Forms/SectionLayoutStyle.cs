@@ -1,0 +1,11 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum SectionLayoutStyle
+    {
+        Default,
+        RightDetail,
+        LeftDetail,
+        RowDetail,
+        ImageWithFields
+    }
+}

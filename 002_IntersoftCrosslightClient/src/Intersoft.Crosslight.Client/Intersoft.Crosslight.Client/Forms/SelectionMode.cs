@@ -1,0 +1,8 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum SelectionMode
+    {
+        Single,
+        Multiple
+    }
+}

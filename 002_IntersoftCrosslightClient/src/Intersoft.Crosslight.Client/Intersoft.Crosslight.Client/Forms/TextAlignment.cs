@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight.Forms
+{
+    public enum TextAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Specialized;
+
+namespace Intersoft.Crosslight
+{
+    public interface IMultipleSelectionObserver
+    {
+        void OnSelectedItemsChanged(INotifyCollectionChanged selectedItems);
+    }
+}

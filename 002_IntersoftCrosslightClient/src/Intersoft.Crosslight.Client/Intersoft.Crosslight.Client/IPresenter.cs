@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public interface IPresenter
+    {
+        void SetOwner(object owner);
+
+        void Show(string message);
+    }
+}

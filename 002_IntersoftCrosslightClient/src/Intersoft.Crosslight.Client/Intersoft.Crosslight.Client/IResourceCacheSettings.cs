@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public interface IResourceCacheSettings
+    {
+        int MaxDiskCacheSize { get; }
+
+        int MaxMemoryCacheSize { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight
+{
+    public interface ISupportViewModel
+    {
+        IViewModel ViewModel { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight
+{
+    public interface IViewModelInitializer
+    {
+        void SetViewModel(IViewModel viewModel);
+    }
+}

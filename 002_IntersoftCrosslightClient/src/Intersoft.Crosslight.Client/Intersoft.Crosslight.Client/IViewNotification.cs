@@ -1,0 +1,9 @@
+using System;
+
+namespace Intersoft.Crosslight
+{
+    public interface IViewNotification
+    {
+        event EventHandler<DismissViewEventArgs> ViewDismissed;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Intersoft.Crosslight
+{
+    public enum InstantMessagingService
+    {
+        Aim,
+        Msn,
+        Yahoo,
+        Icq,
+        Jabber,
+        Other
+    }
+}

@@ -1,0 +1,12 @@
+namespace Intersoft.Crosslight
+{
+    public enum LocalFolderKind
+    {
+        Data,
+        Documents,
+        Downloads,
+        Cache,
+        Temporary,
+        Custom
+    }
+}

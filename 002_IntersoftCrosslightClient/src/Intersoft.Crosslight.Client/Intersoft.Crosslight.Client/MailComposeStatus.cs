@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight
+{
+    public enum MailComposeStatus
+    {
+        Cancelled,
+        Saved,
+        Sent,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum MediaLibraryType
+    {
+        Auto,
+        SystemPhotoAlbum,
+        PhotoLibrary
+    }
+}

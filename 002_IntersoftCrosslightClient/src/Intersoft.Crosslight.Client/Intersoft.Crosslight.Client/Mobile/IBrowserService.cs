@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IBrowserService : IMobileComponentService
+    {
+        void Navigate(string url);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IMediaLibraryService : IMobileComponentService
+    {
+        void ShowPicker(MediaLibrarySettings settings, Action<MediaPickerResult> resultCallback);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IMessagingService : IMobileComponentService
+    {
+        void SendMessage(string phoneNumber);
+    }
+}

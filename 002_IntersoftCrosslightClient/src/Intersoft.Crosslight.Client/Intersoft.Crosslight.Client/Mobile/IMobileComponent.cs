@@ -1,0 +1,11 @@
+using System;
+
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IMobileComponent : IDisposable
+    {
+        bool IsSupported();
+
+        void Initialize();
+    }
+}

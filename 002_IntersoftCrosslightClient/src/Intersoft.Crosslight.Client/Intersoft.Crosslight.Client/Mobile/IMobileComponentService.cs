@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight.Mobile
+{
+    public interface IMobileComponentService : IService, IMobileComponent
+    {
+        void SetOwner(object owner);
+    }
+}

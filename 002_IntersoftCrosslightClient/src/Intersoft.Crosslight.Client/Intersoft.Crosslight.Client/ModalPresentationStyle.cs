@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight
+{
+    public enum ModalPresentationStyle
+    {
+        Default,
+        FormSheet,
+        PageSheet,
+        FullScreen
+    }
+}

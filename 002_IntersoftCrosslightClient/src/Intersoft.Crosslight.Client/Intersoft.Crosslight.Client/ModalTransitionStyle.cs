@@ -1,0 +1,11 @@
+namespace Intersoft.Crosslight
+{
+    public enum ModalTransitionStyle
+    {
+        Default,
+        Slide,
+        Flip,
+        Fade,
+        Curl
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum NavigationResultAction
+    {
+        Close,
+        Cancel,
+        Done
+    }
+}

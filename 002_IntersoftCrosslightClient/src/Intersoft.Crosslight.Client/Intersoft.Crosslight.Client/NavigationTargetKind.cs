@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum NavigationTargetKind
+    {
+        Auto,
+        Self,
+        Detail
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight
+{
+    public enum NetworkConnectionStatus
+    {
+        NoConnection,
+        WiFi,
+        WWAN,
+        WiFiAndWWAN
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight
+{
+    public enum OSKind
+    {
+        iOS,
+        Android,
+        WinPhone,
+        WinRT
+    }
+}

@@ -1,0 +1,8 @@
+namespace Intersoft.Crosslight
+{
+    public enum PopupCloseAction
+    {
+        Dismissed,
+        UserInitiate
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum ReachabilityStatus
+    {
+        NotReachable,
+        ViaWiFi,
+        ViaWWAN
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum ResourceCacheMode
+    {
+        Disk,
+        Memory,
+        DiskAndMemory
+    }
+}

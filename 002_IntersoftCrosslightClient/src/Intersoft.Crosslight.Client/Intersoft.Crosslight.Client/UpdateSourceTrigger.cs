@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight
+{
+    public enum UpdateSourceTrigger
+    {
+        Default,
+        PropertyChanged,
+        LostFocus,
+        Explicit
+    }
+}

@@ -1,0 +1,30 @@
+namespace Intersoft.Crosslight.Mobile
+{
+        public class ReachabilityResult
+        {
+                public ReachabilityResult(bool isReachable, bool isReachableViaWiFi, bool isReachableViaWWAN)
+                {
+                        IsReachable = isReachable;
+                        IsReachableViaWiFi = isReachableViaWiFi;
+                        IsReachableViaWWAN = isReachableViaWWAN;
+                }
+
+                public bool IsReachableViaWWAN
+                {
+                        get;
+                        private set;
+                }
+
+                public bool IsReachableViaWiFi
+                {
+                        get;
+                        private set;
+                }
+
+                public bool IsReachable
+                {
+                        get;
+                        private set;
+                }
+        }
+}

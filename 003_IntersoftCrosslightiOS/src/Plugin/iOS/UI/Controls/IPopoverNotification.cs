@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight.iOS
+{
+    public interface IPopoverNotification
+    {
+        void PopoverDismissed();
+    }
+}

@@ -1,0 +1,10 @@
+using UIKit;
+
+namespace Intersoft.Crosslight.iOS
+{
+    public interface ISelectionDetailViewController
+    {
+        UILabel PromptTextLabel { get; }
+        UILabel StatusTextLabel { get; }
+    }
+}

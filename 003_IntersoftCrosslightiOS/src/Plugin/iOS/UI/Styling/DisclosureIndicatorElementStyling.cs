@@ -1,0 +1,11 @@
+using UIKit;
+
+namespace Intersoft.Crosslight.iOS
+{
+    public enum DisclosureIndicatorVisibility
+    {
+        Auto,
+        Always,
+        Never
+    }
+}

@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.iOS
+{
+    public enum DoneButtonVisibility
+    {
+        Auto,
+        Never,
+        Always,
+        WhenEdit
+    }
+}

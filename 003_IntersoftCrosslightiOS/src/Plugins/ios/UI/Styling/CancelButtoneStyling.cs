@@ -1,0 +1,10 @@
+namespace Intersoft.Crosslight.iOS
+{
+    public enum CancelButtonVisibility
+    {
+        Auto,
+        Never,
+        Always,
+        WhenEdit
+    }
+}
