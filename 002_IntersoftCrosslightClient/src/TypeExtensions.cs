@@ -25,6 +25,14 @@ namespace Intersoft.Crosslight
 		}
 
 		/// <summary>
+		/// Gets the first attribute of type T in the array, or null.
+		/// </summary>
+		public static T GetAttribute<T>(this Attribute[] attributes) where T : Attribute
+		{
+			return attributes.OfType<T>().FirstOrDefault();
+		}
+
+		/// <summary>
 		/// Gets all matching attributes in the list of attributes for a member.
 		/// </summary>
 		/// <typeparam name="T"></typeparam>

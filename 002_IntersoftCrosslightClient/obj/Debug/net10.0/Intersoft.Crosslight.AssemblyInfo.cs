@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Intersoft.Crosslight")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+c5f7d26a8268801a9d9864d0847d47e17fa18f2e")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+5105309feb5e4dda368d62f487bcf3f6ee600f76")]
 [assembly: System.Reflection.AssemblyProductAttribute("Intersoft.Crosslight")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Intersoft.Crosslight")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

@@ -5,9 +5,9 @@ using System.Linq.Expressions;
 
 namespace Intersoft.Crosslight
 {
-	internal class ObjectExtensions
+	public static partial class ObjectExtensions
 	{
-		private Func<object, object> GetIndexerAccessor(Type t, PropertyInfo p, string name)
+		private static Func<object, object> GetIndexerAccessor(Type t, PropertyInfo p, string name)
 		{
 			var oParam = Expression.Parameter(typeof(object));
 			Expression[] indParams = { Expression.Constant(name) };
@@ -24,7 +24,7 @@ namespace Intersoft.Crosslight
 			return getter.Compile();
 		}
 
-		private Func<object, object> GetPropAccessor(Type t, string name)
+		private static Func<object, object> GetPropAccessor(Type t, string name)
 		{
 			var oParam = Expression.Parameter(typeof(object));
 			ParameterExpression[] indParams = { oParam };
@@ -69,10 +69,10 @@ namespace Intersoft.Crosslight
 			}
 		}
 
-		Dictionary<Key, Func<object, object>> propCache = new Dictionary<Key, Func<object, object>>();
+		static Dictionary<Key, Func<object, object>> propCache = new Dictionary<Key, Func<object, object>>();
 		#endregion
 
-		public object GetValue(object o, string name)
+		internal static object GetValue(object o, string name)
 		{
 			if (o == null)
 				return null;

@@ -41,7 +41,7 @@ namespace Intersoft.Crosslight.Mobile
 			{
 				return propertyType != null ?
 					propertyType :
-					this.propertyType;
+					propertyInfo != null ? propertyInfo.PropertyType : null;
 			}
 		}
 	}

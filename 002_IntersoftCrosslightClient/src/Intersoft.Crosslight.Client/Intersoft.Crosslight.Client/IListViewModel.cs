@@ -15,7 +15,7 @@ namespace Intersoft.Crosslight
         ICollection SourceItems { get; set; }
     }
 
-    public interface IListViewModel<T> : IViewModel, INotifyPropertyChanged where T : class
+    public interface IListViewModel<T> : IListViewModel, IViewModel, INotifyPropertyChanged where T : class
     {
         IEnumerable<T> Items { get; set; }
 

@@ -4,7 +4,7 @@ namespace Intersoft.Crosslight.Mobile
 	{
 		public MediaPickerResult( bool isCancelled )
 		{
-			this.IsCancelled = true;
+			this.IsCancelled = isCancelled;
 		}
 
 		public MediaPickerResult( byte[] imageData )

@@ -3,6 +3,7 @@ namespace Intersoft.Crosslight.Forms
     public enum LayoutAlignment
     {
         Auto,
+        Default = Auto,
         Left,
         Right
     }

@@ -3,6 +3,7 @@ namespace Intersoft.Crosslight.Forms
     public enum SectionLayoutStyle
     {
         Default,
+        None = Default,
         RightDetail,
         LeftDetail,
         RowDetail,

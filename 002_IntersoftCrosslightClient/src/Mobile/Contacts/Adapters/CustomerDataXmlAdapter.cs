@@ -96,12 +96,7 @@ namespace Intersoft.Crosslight.Mobile
 		
 		public virtual bool ContainsAll(string[] keys)
 		{
-			return xmlData.Elements(childName)
-				.All(e => 
-					{
-						var nameAttribute = e.Attribute("Name");
-						return nameAttribute == null ? false : keys.Contains(nameAttribute.Value);
-					});
+			return keys.All(Contains);
 		}
 		
 		protected virtual XElement GetChild(string key)

@@ -257,6 +257,8 @@ namespace Intersoft.Crosslight.ViewModels
                 EventAggregator.Default.Unsubscribe<DataChangedEvent<T>, T>(_OnDataChanged);
                 EventAggregator.Default.Unsubscribe<DataRemovedEvent<T>, IEnumerable<T>>(_OnDataRemoved);
             }
+
+            base.Dispose(isDisposing);
         }
 
         /// <summary>

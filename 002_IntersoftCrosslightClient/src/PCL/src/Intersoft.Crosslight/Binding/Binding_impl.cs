@@ -1,3 +1,4 @@
+using ac = Intersoft.Crosslight.Mobile.ObjectInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

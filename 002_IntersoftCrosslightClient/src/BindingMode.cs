@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum BindingMode
+    {
+        OneWay,
+        TwoWay,
+        OneTime
+    }
+}

@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public enum BindingState
+    {
+        Unitialized,
+        Attached,
+        Detached
+    }
+}

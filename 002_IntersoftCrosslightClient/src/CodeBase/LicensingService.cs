@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight
+{
+    class LicensingService : ILicensingService
+    {
+        public bool? Value2 { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Intersoft.Crosslight
+{
+    public enum CacheExpirationPolicy
+    {
+        Default,
+        Never
+    }
+}

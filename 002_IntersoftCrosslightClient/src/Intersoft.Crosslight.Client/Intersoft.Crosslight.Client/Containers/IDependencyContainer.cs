@@ -1,0 +1,6 @@
+namespace Intersoft.Crosslight.Containers
+{
+    public interface IDependencyContainer : IDependencyRegistrar, IDependencyResolver
+    {
+    }
+}

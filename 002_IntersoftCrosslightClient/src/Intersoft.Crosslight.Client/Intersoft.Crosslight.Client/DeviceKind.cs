@@ -1,0 +1,12 @@
+namespace Intersoft.Crosslight
+{
+    public enum DeviceKind
+    {
+        Phone,
+        Smartphone = Phone,
+        Mobile = Phone,
+        Tablet,
+        PadDevice = Tablet,
+        Watch
+    }
+}

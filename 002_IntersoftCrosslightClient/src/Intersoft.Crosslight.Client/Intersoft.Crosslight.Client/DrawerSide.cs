@@ -1,0 +1,8 @@
+namespace Intersoft.Crosslight
+{
+    public enum DrawerSide
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,13 @@
+namespace Intersoft.Crosslight
+{
+    public interface IApplicationInitializer
+    {
+        void InitializeServices(IApplicationHost appHost);
+
+        void InitializeComponents(IApplicationHost appHost);
+
+        void InitializeApplication(IApplicationHost appHost);
+
+        IApplicationService GetApplicationService(IApplicationContext context);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Intersoft.Crosslight
+{
+    public interface IBindingProvider
+    {
+        IEnumerable<BindingDefinition> GetBindings();
+    }
+}

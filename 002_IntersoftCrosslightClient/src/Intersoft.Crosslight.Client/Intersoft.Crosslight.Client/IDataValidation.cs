@@ -1,0 +1,9 @@
+namespace Intersoft.Crosslight
+{
+    public interface IDataValidation
+    {
+        bool HasErrors { get; }
+
+        void Validate();
+    }
+}

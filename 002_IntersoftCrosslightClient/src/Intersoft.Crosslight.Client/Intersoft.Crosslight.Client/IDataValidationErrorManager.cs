@@ -1,0 +1,7 @@
+namespace Intersoft.Crosslight
+{
+    public interface IDataValidationErrorManager
+    {
+        void ClearErrors();
+    }
+}

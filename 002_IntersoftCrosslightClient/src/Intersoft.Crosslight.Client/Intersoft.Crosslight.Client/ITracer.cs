@@ -1,0 +1,6 @@
+namespace Intersoft.Crosslight
+{
+    public interface ITracer
+    {
+    }
+}
