@@ -164,6 +164,7 @@ namespace Intersoft.Crosslight.Forms {
                 if (section == null) {
                     section = new SectionDefinition();
                     section.Form = form;
+                    section.Attributes = new System.Attribute[0];
                 }
 
                 PropertyDefinition property = GenerateProperty(section, member);

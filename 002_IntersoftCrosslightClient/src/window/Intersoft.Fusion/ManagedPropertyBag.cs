@@ -5,11 +5,13 @@ namespace Intersoft.Crosslight
     internal partial class ManagedPropertyBag
     {
         /// <summary>
-        /// Values of primitive types, strings, enums and other value types are stored directly.
+        /// Strings, values and arrays of values (such as index paths) are stored directly.
         /// </summary>
         internal static bool IsPrimitive(object value)
         {
-            return value is string || value.GetType().IsValueType;
+            var type = value.GetType();
+
+            return value is string || type.IsValueType || (type.IsArray && type.GetElementType().IsValueType);
         }
     }
 }
