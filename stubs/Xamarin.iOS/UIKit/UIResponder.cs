@@ -1,0 +1,36 @@
+// Stand-in for Apple's UIKit responder chain base (UIResponder).
+using System;
+using Foundation;
+
+namespace UIKit
+{
+    [Register("UIResponder")]
+    public class UIResponder : NSObject
+    {
+        private static UIResponder firstResponder;
+
+        public UIResponder() { }
+        public UIResponder(NSObjectFlag t) : base(t) { }
+        public UIResponder(IntPtr handle) : base(handle) { }
+        public UIResponder(NSCoder coder) : base(coder) { }
+
+        public virtual bool IsFirstResponder { get { return firstResponder == this; } }
+        public virtual bool CanBecomeFirstResponder { get { return false; } }
+        public virtual UIResponder NextResponder { get { return null; } }
+
+        public virtual bool BecomeFirstResponder()
+        {
+            if (firstResponder != null && firstResponder != this)
+                firstResponder.ResignFirstResponder();
+            firstResponder = this;
+            return true;
+        }
+
+        public virtual bool ResignFirstResponder()
+        {
+            if (firstResponder == this)
+                firstResponder = null;
+            return true;
+        }
+    }
+}
