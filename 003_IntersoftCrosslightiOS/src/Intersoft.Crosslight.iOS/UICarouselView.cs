@@ -27,7 +27,7 @@ namespace Intersoft.Crosslight.iOS
         UIPageControl pageControl;
         NSObject orientationObserver;
         Timer timer;
-        CarouselGestureRecognizer tapGestureRecognizer;
+        UICarouselGestureRecognizer tapGestureRecognizer;
 
         UIViewTemplate cellTemplate;
         BasicImageLoaderSettings loaderSettings;
@@ -305,7 +305,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (EnableSlideShow)
             {
-                tapGestureRecognizer = new CarouselGestureRecognizer(this);
+                tapGestureRecognizer = new UICarouselGestureRecognizer(this);
 
                 collectionView.AddGestureRecognizer(tapGestureRecognizer);
             }

@@ -35,6 +35,11 @@ namespace Foundation
     {
     }
 
+    [AttributeUsage(AttributeTargets.Property)]
+    public class OutletAttribute : Attribute
+    {
+    }
+
     public class NSObject : IDisposable
     {
         private static int nextHandle;
@@ -46,6 +51,7 @@ namespace Foundation
         public NSObject(NSCoder coder) : this() { }
 
         public IntPtr Handle { get; private set; }
+        public virtual string Description { get { return ToString(); } }
 
         /// <summary>
         /// Key-value coding: a value set for the key, else the public property of that name.
@@ -60,6 +66,9 @@ namespace Foundation
             return property != null ? FromObject(property.GetValue(this)) : null;
         }
 
+        public virtual NSObject ValueForUndefinedKey(NSString key) { return null; }
+        public virtual void EncodeTo(NSCoder coder) { }
+
         public virtual void SetValueForKey(NSObject value, NSString key)
         {
             values[key] = value;
@@ -70,13 +79,16 @@ namespace Foundation
         public static void InvokeInBackground(Action action) { ThreadPool.QueueUserWorkItem(_ => action()); }
 
         /// <summary>
-        /// Wraps a .NET value: NSObjects as they are, strings as NSString, other values as NSObjectValue.
+        /// Wraps a .NET value: NSObjects as they are, strings as NSString, numbers, booleans and enums as NSNumber,
+        /// other values as NSObjectValue.
         /// </summary>
         public static NSObject FromObject(object obj)
         {
             if (obj == null) return null;
             if (obj is NSObject) return (NSObject)obj;
             if (obj is string) return new NSString((string)obj);
+            if (obj is Enum || (obj is IConvertible && Type.GetTypeCode(obj.GetType()) >= TypeCode.Boolean && Type.GetTypeCode(obj.GetType()) <= TypeCode.Decimal && !(obj is char)))
+                return new NSNumber((IConvertible)obj);
             return new NSObjectValue(obj);
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Apple's Foundation value types (NSString, NSIndexPath, NSDate, NSData, NSUrl, NSDictionary,
-// NSError, NSBundle, NSCoder, NSSet, NSNumber).
+// NSError, NSBundle, NSCoder, NSSet, NSNumber, NSIndexSet).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,7 @@ namespace Foundation
         private readonly string value;
 
         public NSString(string value) { this.value = value ?? string.Empty; }
+        public NSString(IntPtr handle) : base(handle) { value = string.Empty; }
 
         public nint Length { get { return value.Length; } }
 
@@ -26,11 +27,11 @@ namespace Foundation
 
     public class NSIndexPath : NSObject
     {
-        private NSIndexPath(nint row, nint section) { Row = row; Section = section; }
+        private NSIndexPath(nint row, nint section) { Row = (int)row; Section = (int)section; }
 
-        public nint Row { get; private set; }
-        public nint Section { get; private set; }
-        public nint Item { get { return Row; } }
+        public int Row { get; private set; }
+        public int Section { get; private set; }
+        public int Item { get { return Row; } }
         public nint Length { get { return 2; } }
 
         public static NSIndexPath FromRowSection(nint row, nint section) { return new NSIndexPath(row, section); }
@@ -64,11 +65,17 @@ namespace Foundation
     {
         private readonly byte[] bytes;
 
-        private NSData(byte[] bytes) { this.bytes = bytes; }
+        private NSData(byte[] source)
+        {
+            bytes = GC.AllocateArray<byte>(source.Length, pinned: true);
+            source.CopyTo(bytes, 0);
+        }
 
         public nuint Length { get { return (nuint)bytes.Length; } }
+        public IntPtr Bytes { get { return System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0); } }
+        public override string Description { get { return "<" + string.Concat(bytes.Select((b, i) => (i > 0 && i % 4 == 0 ? " " : "") + b.ToString("x2"))) + ">"; } }
 
-        public static NSData FromArray(byte[] buffer) { return new NSData((byte[])buffer.Clone()); }
+        public static NSData FromArray(byte[] buffer) { return new NSData(buffer); }
         public static NSData FromString(string s) { return new NSData(System.Text.Encoding.UTF8.GetBytes(s)); }
         public static NSData FromFile(string path) { return System.IO.File.Exists(path) ? new NSData(System.IO.File.ReadAllBytes(path)) : null; }
 
@@ -104,6 +111,7 @@ namespace Foundation
 
         public bool ContainsKey(NSObject key) { return items.ContainsKey(key); }
         public NSObject ObjectForKey(NSObject key) { return this[key]; }
+        public override NSObject ValueForKey(NSString key) { return this[key]; }
 
         public static NSDictionary FromObjectsAndKeys(NSObject[] objects, NSObject[] keys)
         {
@@ -142,8 +150,15 @@ namespace Foundation
         public T[] ToArray<T>() where T : NSObject { return objects.OfType<T>().ToArray(); }
     }
 
+    /// <summary>
+    /// Keeps the objects encoded under their keys.
+    /// </summary>
     public class NSCoder : NSObject
     {
+        private readonly Dictionary<string, NSObject> encoded = new Dictionary<string, NSObject>();
+
+        public virtual void Encode(NSObject obj, string key) { encoded[key] = obj; }
+        public virtual NSObject DecodeObject(string key) { NSObject value; return encoded.TryGetValue(key, out value) ? value : null; }
     }
 
     public class NSBundle : NSObject

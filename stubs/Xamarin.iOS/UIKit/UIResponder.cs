@@ -9,6 +9,9 @@ namespace UIKit
     {
         private static UIResponder firstResponder;
 
+        // True while the first responder resigns because another one takes its place (the keyboard stays up).
+        internal static bool Switching { get; private set; }
+
         public UIResponder() { }
         public UIResponder(NSObjectFlag t) : base(t) { }
         public UIResponder(IntPtr handle) : base(handle) { }
@@ -18,10 +21,16 @@ namespace UIKit
         public virtual bool CanBecomeFirstResponder { get { return false; } }
         public virtual UIResponder NextResponder { get { return null; } }
 
+        public virtual void ReloadInputViews() { }
+
         public virtual bool BecomeFirstResponder()
         {
+            if (!CanBecomeFirstResponder) return false;
             if (firstResponder != null && firstResponder != this)
-                firstResponder.ResignFirstResponder();
+            {
+                Switching = true;
+                try { firstResponder.ResignFirstResponder(); } finally { Switching = false; }
+            }
             firstResponder = this;
             return true;
         }

@@ -1,4 +1,5 @@
-// Stand-in for Apple's UIKit window (UIWindow): the key window holds the root view controller's view.
+// Stand-in for Apple's UIKit window (UIWindow): the key window holds the root view controller's view, and a
+// visible window makes its root controller appear.
 using System;
 using CoreGraphics;
 using Foundation;
@@ -10,29 +11,62 @@ namespace UIKit
     {
         private UIViewController rootViewController;
 
-        public UIWindow() { }
-        public UIWindow(CGRect frame) : base(frame) { }
-        public UIWindow(IntPtr handle) : base(handle) { }
+        public UIWindow() { Hidden = true; }
+        public UIWindow(CGRect frame) : base(frame) { Hidden = true; }
+        public UIWindow(IntPtr handle) : base(handle) { Hidden = true; }
+        public UIWindow(NSCoder coder) : base(coder) { Hidden = true; }
 
         public virtual UIViewController RootViewController
         {
             get { return rootViewController; }
             set
             {
-                if (rootViewController != null)
-                    rootViewController.View.RemoveFromSuperview();
+                var old = rootViewController;
+                if (old == value) return;
+                if (old != null)
+                {
+                    if (!Hidden) old.BeginAppearanceTransition(false, false);
+                    old.View.RemoveFromSuperview();
+                    if (!Hidden) old.EndAppearanceTransition();
+                }
                 rootViewController = value;
                 if (value != null)
-                    AddSubview(value.View);
+                    Show(value);
             }
         }
 
-        public bool IsKeyWindow { get; private set; }
+        public virtual bool IsKeyWindow { get; private set; }
 
         public virtual void MakeKeyAndVisible()
         {
-            IsKeyWindow = true;
+            MakeKeyWindow();
+            var wasHidden = Hidden;
             Hidden = false;
+            if (wasHidden && rootViewController != null)
+                Show(rootViewController);
+        }
+
+        private void MakeKeyWindow()
+        {
+            var app = UIApplication.SharedApplication;
+            foreach (var window in app.Windows)
+                window.IsKeyWindow = false;
+            app.AddWindow(this);
+            IsKeyWindow = true;
+        }
+
+        private void Show(UIViewController controller)
+        {
+            var view = controller.View;
+            view.Frame = Bounds;
+            if (Hidden)
+            {
+                AddSubview(view);
+                return;
+            }
+            controller.BeginAppearanceTransition(true, false);
+            AddSubview(view);
+            controller.EndAppearanceTransition();
         }
     }
 }

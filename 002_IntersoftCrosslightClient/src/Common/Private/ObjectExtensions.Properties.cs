@@ -108,6 +108,51 @@ namespace Intersoft.Crosslight
                 BindingManager.SetValue(owner, path.Substring(index + 1), value);
         }
 
+        /// <summary>
+        /// Gets the value at the binding's path, converted and formatted by the binding for the specified type.
+        /// </summary>
+        public static object GetPropertyPathValue(this object obj, Type type, BindingDescription description)
+        {
+            return description.GetValue(GetPropertyPathValue(obj, description.Path), type);
+        }
+
+        public static T GetPropertyPathValue<T>(this object obj, BindingDescription description)
+        {
+            var value = GetPropertyPathValue(obj, typeof(T), description);
+
+            return value is T ? (T)value : default(T);
+        }
+
+        /// <summary>
+        /// Sets the value at the binding's path, converted back by the binding's converter.
+        /// </summary>
+        public static void SetPropertyPathValue(this object obj, BindingDescription description, object value)
+        {
+            var index = description.Path.LastIndexOf('.');
+            var owner = index < 0 ? obj : GetPropertyPathValue(obj, description.Path.Substring(0, index));
+            var property = owner == null ? null : owner.GetProperty(description.Path.Substring(index + 1));
+
+            SetPropertyPathValue(obj, description.Path, property != null ? description.GetConvertedValue(value, property.PropertyType) : value);
+        }
+
+        public static void SetPropertyPathValue<T>(this object obj, BindingDescription description, T value)
+        {
+            SetPropertyPathValue(obj, description, (object)value);
+        }
+
+        /// <summary>
+        /// Gets an attached value stored under the specified name.
+        /// </summary>
+        public static object GetPropertyValue(this object obj, string name)
+        {
+            return ManagedPropertyBag.GetValue(obj, name);
+        }
+
+        public static void SetPropertyValue(this object obj, string name, object value)
+        {
+            ManagedPropertyBag.SetValue(obj, name, value);
+        }
+
         private static IBindingAdapter GetAdapter(object obj)
         {
             return BindingManager.GetBindingAdapter(obj.GetType()) ?? BindingManager.GetDefaultBindingAdapter();

@@ -12,6 +12,13 @@ namespace Intersoft.Crosslight.Mobile
             Type = NotificationType.Local;
         }
 
+        public LocalNotification(string message, string title)
+            : this()
+        {
+            Message = message;
+            Title = title;
+        }
+
         public DateTime ScheduledDate { get; set; }
 
         public bool AutoRepeat { get; set; }

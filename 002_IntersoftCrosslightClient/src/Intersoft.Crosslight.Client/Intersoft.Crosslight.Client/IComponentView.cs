@@ -17,7 +17,7 @@ namespace Intersoft.Crosslight
     /// <summary>
     /// A view that holds the views of a form or of a form section.
     /// </summary>
-    public interface IContainerView
+    public interface IContainerView : IView
     {
     }
 

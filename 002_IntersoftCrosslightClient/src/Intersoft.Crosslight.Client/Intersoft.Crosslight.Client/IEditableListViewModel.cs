@@ -1,7 +1,11 @@
 namespace Intersoft.Crosslight
 {
-    public interface IEditableListViewModel<T> : IListViewModel<T> where T : class
+    public interface IEditableListViewModel : IViewModel
     {
         bool IsEditing { get; set; }
+    }
+
+    public interface IEditableListViewModel<T> : IEditableListViewModel, IListViewModel<T> where T : class
+    {
     }
 }

@@ -7,6 +7,10 @@ namespace Intersoft.Crosslight
         Downloads,
         Cache,
         Temporary,
-        Custom
+        Custom,
+        PrivateData = Data,
+        PublicData = Documents,
+        Temp = Temporary,
+        External
     }
 }

@@ -6,6 +6,10 @@ namespace Intersoft.Crosslight
         Slide,
         Flip,
         Fade,
-        Curl
+        Curl,
+        DefaultPage,
+        FlipHorizontal = Flip,
+        CrossDissolve = Fade,
+        SlideAlong = Slide
     }
 }

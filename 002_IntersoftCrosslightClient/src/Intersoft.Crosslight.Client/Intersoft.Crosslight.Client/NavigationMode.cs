@@ -3,6 +3,8 @@ namespace Intersoft.Crosslight
     public enum NavigationMode
     {
         Push,
-        Modal
+        Modal,
+        Forward = Push,
+        New
     }
 }

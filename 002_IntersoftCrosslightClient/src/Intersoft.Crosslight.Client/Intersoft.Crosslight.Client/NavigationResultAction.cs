@@ -4,6 +4,9 @@ namespace Intersoft.Crosslight
     {
         Close,
         Cancel,
-        Done
+        Done,
+        OK = Done,
+        Back,
+        Completed
     }
 }

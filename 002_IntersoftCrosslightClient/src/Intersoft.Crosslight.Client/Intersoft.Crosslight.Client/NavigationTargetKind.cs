@@ -4,6 +4,8 @@ namespace Intersoft.Crosslight
     {
         Auto,
         Self,
-        Detail
+        Detail,
+        Dialog,
+        Forward
     }
 }

@@ -4,6 +4,8 @@ namespace Intersoft.Crosslight
     {
         SignificantOther,
         Child,
-        Other
+        Other,
+        JobPartnerAssistant,
+        Custom
     }
 }

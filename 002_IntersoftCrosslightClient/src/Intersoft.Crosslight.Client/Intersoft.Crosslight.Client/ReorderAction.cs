@@ -4,6 +4,9 @@ namespace Intersoft.Crosslight
     {
         QueryState,
         CustomizeTarget,
-        ProcessReorder
+        ProcessReorder,
+        Move = QueryState,
+        Swap = CustomizeTarget,
+        Reorder = ProcessReorder
     }
 }

@@ -15,6 +15,9 @@ namespace Intersoft.Crosslight
         Message = 1 << 9,
         Print = 1 << 10,
         SaveToCamera = 1 << 11,
-        All = 1 << 13
+        All = 1 << 13,
+        None = 0,
+        ExcludeAll = 1 << 14,
+        SaveToCameraRoll = SaveToCamera
     }
 }

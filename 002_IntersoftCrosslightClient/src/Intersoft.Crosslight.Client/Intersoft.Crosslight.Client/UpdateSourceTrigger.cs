@@ -5,6 +5,7 @@ namespace Intersoft.Crosslight
         Default,
         PropertyChanged,
         LostFocus,
-        Explicit
+        Explicit,
+        OnValidation
     }
 }

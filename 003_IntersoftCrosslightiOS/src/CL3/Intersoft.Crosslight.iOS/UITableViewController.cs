@@ -1061,7 +1061,7 @@ namespace Intersoft.Crosslight.iOS
 				IApplicationService app = this.GetService<IApplicationService>();
 				if (app != null)
 				{
-					if (this.viewModel != null && !applicationDelegate.IsRootNavigationExecuted)
+					if (this.viewModel != null && !applicationDelegate.PerformedNavigation)
 					{
 						if (app.GetContext().RootViewModelType == this.viewModel.GetType())
 							applicationDelegate.PerformRootNavigation(this);
@@ -1198,7 +1198,7 @@ namespace Intersoft.Crosslight.iOS
 				var listViewModel = ViewModel as IListViewModel;
 				if (listViewModel != null)
 				{
-					if (listViewModel.Items.Count == 0)
+					if (!listViewModel.Items.Cast<object>().Any())
 					{
 						if (!string.IsNullOrEmpty(EmptyCellText))
 							this.ShowWatermarkView(EmptyCellText);

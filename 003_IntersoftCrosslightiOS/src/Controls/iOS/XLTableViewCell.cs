@@ -15,7 +15,7 @@ namespace Intersoft.Crosslight.iOS
     {
         #region Private Fields
 
-        private VisualEffectView _visualEffectViewContent;
+        private UIAnimatedVisualEffectView _visualEffectViewContent;
         private UITableViewController _viewController;
         private UIView _contentView;
 
@@ -96,7 +96,7 @@ namespace Intersoft.Crosslight.iOS
                 {
                     if (this._visualEffectViewContent == null)
                     {
-                        this._visualEffectViewContent = new VisualEffectView(TableViewController.Appearance.ContentEffect);
+                        this._visualEffectViewContent = new UIAnimatedVisualEffectView(TableViewController.Appearance.ContentEffect);
                         this._visualEffectViewContent.Frame = new CGRect(Frame.Left, 0, Frame.Width, Frame.Height);
 
                         base.AddSubview(this._visualEffectViewContent);

@@ -85,12 +85,12 @@ namespace Intersoft.Crosslight.iOS
             var items = EvaluateValueBinding<IEnumerable>();
 
             var viewModelType = typeof(FormListViewModel<>).MakeGenericType(items.GetType().GetGenericArguments());
-            var controllerType = typeof(ListViewController<>).MakeGenericType(new Type[] { viewModelType });
+            var controllerType = typeof(UIResizingTableViewController<>).MakeGenericType(new Type[] { viewModelType });
 
-            var controller = Activator.CreateInstance(controllerType) as ListViewController;
+            var controller = Activator.CreateInstance(controllerType) as ITableViewHost;
 
             var itemTemplate = new ItemBindingDescription();
-            var tableViewModel = new TableViewAdapter();
+            var tableViewModel = new TableViewModel();
 
             _listViewAttribute = Property.GetAttribute<ListViewAttribute>();
             _selectedItemBindingAttribute = Property.GetAttribute<SelectedItemBindingAttribute>();
@@ -111,18 +111,18 @@ namespace Intersoft.Crosslight.iOS
             switch (_listViewAttribute.InteractionMode)
             {
                 case ListViewInteractionMode.None:
-                    tableViewModel.TableViewMode = TableViewInteraction.None;
+                    tableViewModel.Interaction = TableViewInteraction.None;
                     break;
                 case ListViewInteractionMode.Navigation:
-                    tableViewModel.TableViewMode = TableViewInteraction.Navigation;
+                    tableViewModel.Interaction = TableViewInteraction.Navigation;
                     break;
                 case ListViewInteractionMode.Selection:
-                    tableViewModel.TableViewMode = TableViewInteraction.ChoiceInput;
+                    tableViewModel.Interaction = TableViewInteraction.ChoiceInput;
                     break;
             }
 
-            tableViewModel.CellStyle = (TableViewCellStyle)Enum.Parse(typeof(TableViewCellStyle), _listViewAttribute.Style.ToString());
-            tableViewModel.SelectionMode = SelectionInputAttribute.SelectionMode == Forms.SelectionMode.Single ? ChoiceInputMode.SingleSelect : ChoiceInputMode.MultiSelect;
+            tableViewModel.Style = (TableViewCellStyle)Enum.Parse(typeof(TableViewCellStyle), _listViewAttribute.Style.ToString());
+            tableViewModel.ChoiceInput = SelectionInputAttribute.SelectionMode == Forms.SelectionMode.Single ? ChoiceInputMode.Single : ChoiceInputMode.Multiple;
 
             controller.TableViewModel = tableViewModel;
             controller.Appearance.HideSeparatorOnEmptyCell = true;
@@ -158,7 +158,7 @@ namespace Intersoft.Crosslight.iOS
             _tableView.Frame = new CGRect(0, 0, Bounds.Width, _tableView.ContentSize.Height);
             _tableView.AutoresizingMask = UIViewAutoresizing.FlexibleWidth;
 
-            ViewController.AddChildViewController(controller);
+            ((UIViewController)ViewController).AddChildViewController((UIViewController)controller);
 
             return _tableView;
         }

@@ -14,7 +14,7 @@ namespace Intersoft.Crosslight.iOS
         /// </summary>
         /// <param name="indexPath">The <see cref="IndexPath"/> to be converted.</param>
         /// <returns>An instance of NSIndexPath that has been converted from specified <see cref="IndexPath"/>.</returns>
-        public static NSIndexPath FromIndexPath(IndexPath indexPath)
+        public static NSIndexPath FromIndexPath(this IndexPath indexPath)
         {
             return NSIndexPath.FromRowSection(indexPath.Row, indexPath.Section);
         }
@@ -24,7 +24,7 @@ namespace Intersoft.Crosslight.iOS
         /// </summary>
         /// <param name="indexPath">The <see cref="NSIndexPath"/> to be converted.</param>
         /// <returns>An instance of <see cref="IndexPath"/> that has been converted from specified <see cref="NSIndexPath"/>.</returns>
-        public static IndexPath FromNSIndexPath(NSIndexPath indexPath)
+        public static IndexPath FromNSIndexPath(this NSIndexPath indexPath)
         {
             return IndexPath.FromRowSection(indexPath.Row, indexPath.Section);
         }

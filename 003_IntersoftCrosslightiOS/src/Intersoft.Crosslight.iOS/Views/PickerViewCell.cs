@@ -82,7 +82,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (this.itemPicker.Picker != null)
             {
-                this.itemPicker.Initialize();
+                ((IPicker)this.itemPicker).Initialize();
                 this.itemPicker.InitializeSource();
             }
 

@@ -55,7 +55,7 @@ namespace Intersoft.Crosslight.iOS
                                           {
                                               Name = person.Organization,
                                               ContactTitle = person.JobTitle,
-                                              Type = Mobile.OrganizationType.WorkOrganization,
+                                              Type = OrganizationType.Work,
                                               Label = GetLabel(ABLabel.Work)
                                           });
             }

@@ -149,7 +149,7 @@ namespace Intersoft.Crosslight.iOS
 				if (this.settings == null)
 				{
 					this.settings = new DrawerSettings();
-					this.settings.IsDefault = true;
+					this.settings.InternalOption = true;
 				}
 				
 				return this.settings;
@@ -324,7 +324,7 @@ namespace Intersoft.Crosslight.iOS
 			{
 				this.settings = new DrawerSettings();
 			}
-			else if (!DrawerSettings.IsDefault)
+			else if (!DrawerSettings.InternalOption)
 			{
 				this.settings = DrawerSettings;
 			}
@@ -575,7 +575,7 @@ namespace Intersoft.Crosslight.iOS
 			
 			if (settings.EnablePanGesture)
 			{
-				View.AddGestureRecognizer(new NSPan(View, this.OnDragMenu));
+				View.AddGestureRecognizer(new DrawerPanGestureRecognizer(View, this.OnDragMenu));
 			}
 			
 			SynchronizeListButtons();
@@ -1222,7 +1222,7 @@ namespace Intersoft.Crosslight.iOS
 			
 			CGPoint translate = panGesture.TranslationInView(this.View);
 			
-			System.nfloat translatedX = translate.X;
+			nfloat translatedX = translate.X;
 			
 			
 			if (panGesture.State == UIGestureRecognizerState.Began)
@@ -1292,7 +1292,7 @@ namespace Intersoft.Crosslight.iOS
 			else if (panGesture.State == UIGestureRecognizerState.Ended)
 			{
 				var velocity = panGesture.VelocityInView(this.View);
-				System.nfloat newOrigin = translatedX + this.dragX;
+				nfloat newOrigin = translatedX + this.dragX;
 				bool moveLeft = Math.Abs((float)velocity.X) > settings.FlickVelocity && velocity.X > 0;
 				bool moveRight = Math.Abs((float)velocity.X) > settings.FlickVelocity && velocity.X < 0;
 				bool opened = false;
@@ -1588,7 +1588,7 @@ namespace Intersoft.Crosslight.iOS
 		
 		UIViewController CreateViewController(IViewModel viewModel)
 		{
-			var viewContextType = ApplicationManager.FindViewContextType(new NavigationTarget(viewModel.GetType()), null, false);			
+			var viewContextType = ApplicationManager.FindViewContextType(new NavigationTarget(viewModel.GetType()), (Type)null, false);			
 			return this.CreateViewController(viewContextType, viewModel);
 		}
 		

@@ -259,7 +259,7 @@ namespace Intersoft.Crosslight.iOS
 					};
 				}
 				if (InactiveView is UIMessageInputView) {
-					(InactiveView as UIMessageInputView).ResetTextView = () => {
+					(InactiveView as UIMessageInputView).SendHandler = () => {
 						(ActiveView as UIMessageInputView).TextView.Text = string.Empty;
 					};
 				}

@@ -4,6 +4,7 @@ namespace Intersoft.Crosslight.Forms
     {
         System,
         Yes,
-        No
+        No,
+        None
     }
 }

@@ -3,6 +3,7 @@ namespace Intersoft.Crosslight.Forms
     public enum BindingSourceType
     {
         Model,
-        ViewModel
+        ViewModel,
+        Self
     }
 }

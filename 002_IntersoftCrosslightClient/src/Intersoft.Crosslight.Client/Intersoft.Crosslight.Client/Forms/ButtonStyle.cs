@@ -3,6 +3,8 @@ namespace Intersoft.Crosslight.Forms
     public enum ButtonStyle
     {
         Simple,
-        Image
+        Image,
+        Default = Simple,
+        Button
     }
 }

@@ -3,6 +3,8 @@ namespace Intersoft.Crosslight.Forms
     public enum CustomEditorSource
     {
         ViewResource,
-        ViewBuilder
+        ViewBuilder,
+        Default,
+        StaticLibrary = ViewResource
     }
 }

@@ -24,6 +24,17 @@ namespace Intersoft.Crosslight.Forms
         Hyperlink,
         Navigation,
         Custom,
-        ListView
+        ListView,
+        AlphaNumeric = TextField,
+        Password = PasswordField,
+        Numeric = NumericTextField,
+        Entry = TextView,
+        Static = Label,
+        Toggle = Checkbox,
+        Switcher = Radio,
+        View = Navigation,
+        Web = Hyperlink,
+        Combo = Selection,
+        Location
     }
 }

@@ -10,6 +10,7 @@ namespace Intersoft.Crosslight.Forms
         NumberPad,
         NumbersAndPunctuation,
         PhonePad,
-        Twitter
+        Twitter,
+        Default = Auto
     }
 }

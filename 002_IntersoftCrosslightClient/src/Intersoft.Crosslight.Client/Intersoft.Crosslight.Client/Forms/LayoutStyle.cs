@@ -7,6 +7,13 @@ namespace Intersoft.Crosslight.Forms
         LeftDetail,
         RowDetail,
         DetailOnly,
-        Composite
+        Composite,
+        Standard,
+        Stacked,
+        Nested,
+        Multiline,
+        Caption,
+        Line,
+        Inline
     }
 }

@@ -4,6 +4,7 @@ namespace Intersoft.Crosslight.Forms
     {
         None,
         SelectionInput,
-        Navigation
+        Navigation,
+        Selection = SelectionInput
     }
 }

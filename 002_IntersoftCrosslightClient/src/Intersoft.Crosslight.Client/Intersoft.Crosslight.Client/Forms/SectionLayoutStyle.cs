@@ -7,6 +7,8 @@ namespace Intersoft.Crosslight.Forms
         RightDetail,
         LeftDetail,
         RowDetail,
-        ImageWithFields
+        ImageWithFields,
+        Boxed,
+        Fieldset
     }
 }

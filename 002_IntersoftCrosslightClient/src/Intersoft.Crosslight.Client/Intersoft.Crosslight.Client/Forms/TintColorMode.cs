@@ -4,6 +4,8 @@ namespace Intersoft.Crosslight.Forms
     {
         Disabled,
         TextColor,
-        BackgroundColor
+        BackgroundColor,
+        Text = TextColor,
+        Background = BackgroundColor
     }
 }

@@ -135,7 +135,7 @@ namespace Intersoft.Crosslight.iOS
 								var indexPath = IndexPathHelper.FromIndexPath(accessor.GetItemIndex(item));
 								var currentCell = collectionView.CellForItem(indexPath);
                                 if (currentCell != null)
-                                    currentCell.SetCheckmarkAccessory(true, animated: true);
+                                    currentCell.SetCheckmarkAccessory(true, isAnimated: true);
 							}
                         }
                     }
@@ -154,7 +154,7 @@ namespace Intersoft.Crosslight.iOS
 								var indexPath = accessor.GetItemIndex(item);
 								var currentCell = collectionView.CellForItem(IndexPathHelper.FromIndexPath(indexPath));
 								if (currentCell != null)
-								    currentCell.SetCheckmarkAccessory(false, animated: true);
+								    currentCell.SetCheckmarkAccessory(false, isAnimated: true);
 							}
                         }
                     }

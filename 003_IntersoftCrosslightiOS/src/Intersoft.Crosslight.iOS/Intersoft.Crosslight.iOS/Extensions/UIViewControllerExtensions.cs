@@ -145,7 +145,7 @@ namespace Intersoft.Crosslight.iOS
                 if (viewModel is INavigable)
                 {
                     if (rootViewModelType == viewModel.GetType())
-                        return ((UIApplicationDelegate)UIApplication.SharedApplication.Delegate).WindowUpdating;
+                        return ((UIApplicationDelegate)UIApplication.SharedApplication.Delegate).IgnoreWillPresent;
                 }
             }
 
@@ -194,10 +194,10 @@ namespace Intersoft.Crosslight.iOS
         /// <param name="configureSettingsCallback">The callback to be invoked during the configuring of the presenter.</param>
         public static void RegisterPresenter<TPresenter>(this UIViewController viewController, Action<IContentPresenterSettings> configureSettingsCallback = null) where TPresenter : class, IContentPresenter
         {
-            if (viewController.TransitioningDelegate is PendingPresenterTransitioningDelegate && configureSettingsCallback == null)
-                configureSettingsCallback = (viewController.TransitioningDelegate as PendingPresenterTransitioningDelegate).ConfigureSettingsCallback;
+            if (viewController.TransitioningDelegate is ContentPresentationControllerDelegate && configureSettingsCallback == null)
+                configureSettingsCallback = (viewController.TransitioningDelegate as ContentPresentationControllerDelegate).BeforePresented;
 
-            viewController.TransitioningDelegate = new UIViewControllerTransitioningDelegate(typeof(TPresenter)) { ConfigureSettingsCallback = configureSettingsCallback };
+            viewController.TransitioningDelegate = new OverlayContentPresentationControllerDelegate(typeof(TPresenter)) { BeforePresented = configureSettingsCallback };
         }
 
         /// <summary>
@@ -206,13 +206,13 @@ namespace Intersoft.Crosslight.iOS
         /// <param name="configureSettingsCallback">The callback to be invoked during the configuring of the presenter.</param>
         public static void ConfigurePresenter(this UIViewController viewController, Action<IContentPresenterSettings> configureSettingsCallback)
         {
-            if (viewController.TransitioningDelegate is UIViewControllerTransitioningDelegate)
-                (viewController.TransitioningDelegate as UIViewControllerTransitioningDelegate).ConfigureSettingsCallback = configureSettingsCallback;
+            if (viewController.TransitioningDelegate is OverlayContentPresentationControllerDelegate)
+                (viewController.TransitioningDelegate as OverlayContentPresentationControllerDelegate).BeforePresented = configureSettingsCallback;
             else if (viewController.TransitioningDelegate == null)
             {
-                viewController.TransitioningDelegate = new PendingPresenterTransitioningDelegate
+                viewController.TransitioningDelegate = new ContentPresentationControllerDelegate
                 {
-                    ConfigureSettingsCallback = configureSettingsCallback
+                    BeforePresented = configureSettingsCallback
                 };
             }
         }
@@ -223,7 +223,7 @@ namespace Intersoft.Crosslight.iOS
         /// <param name="transition">The transition animation to be used during the navigation.</param>
         public static void SetTransition(this UINavigationController controller, IViewTransition transition)
         {
-            controller.Delegate = new UINavigationControllerDelegate(transition);
+            controller.Delegate = new NavigationContentPresentationControllerDelegate(transition);
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace Intersoft.Crosslight.iOS
             if (configureCallback != null)
                 configureCallback(transition);
 
-            controller.Delegate = new UINavigationControllerDelegate(transition);
+            controller.Delegate = new NavigationContentPresentationControllerDelegate(transition);
         }
 
         #endregion
@@ -376,12 +376,12 @@ namespace Intersoft.Crosslight.iOS
 
         internal static void InitializeTransition(this UIViewController viewController, NavigationParameter parameter)
         {
-            if (viewController.TransitioningDelegate is UIViewControllerTransitioningDelegate)
+            if (viewController.TransitioningDelegate is OverlayContentPresentationControllerDelegate)
             {
-                (viewController.TransitioningDelegate as UIViewControllerTransitioningDelegate).Presenter.Initialize(parameter);
+                (viewController.TransitioningDelegate as OverlayContentPresentationControllerDelegate).ContentPresenter.Initialize(parameter);
 
-                if ((viewController.TransitioningDelegate as UIViewControllerTransitioningDelegate).ConfigureSettingsCallback != null)
-                    (viewController.TransitioningDelegate as UIViewControllerTransitioningDelegate).ConfigureSettingsCallback((viewController.TransitioningDelegate as UIViewControllerTransitioningDelegate).Presenter.Settings);
+                if ((viewController.TransitioningDelegate as OverlayContentPresentationControllerDelegate).BeforePresented != null)
+                    (viewController.TransitioningDelegate as OverlayContentPresentationControllerDelegate).BeforePresented((viewController.TransitioningDelegate as OverlayContentPresentationControllerDelegate).ContentPresenter.Settings);
 
                 viewController.ModalPresentationStyle = UIModalPresentationStyle.Custom;
             }

@@ -15,7 +15,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
             return true;
         }
 
-        public void ShowShareOptions(string text, object[] additionalData, Mobile.ShareActivityType activityType)
+        public void ShowShareOptions(string text, object[] additionalData, ShareActivityType activityType)
         {
             List<NSObject> items = new List<NSObject>();
             NSString[] excludedTypes = null;
@@ -42,7 +42,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
             UIActivityViewController activityController = new UIActivityViewController(items.ToArray(), null);
 
-            if (activityType == Mobile.ShareActivityType.ExcludeAll)
+            if (activityType == ShareActivityType.ExcludeAll)
             {
                 excludedTypes = new NSString[] 
                 {
@@ -54,20 +54,20 @@ namespace Intersoft.Crosslight.iOS.MobileServices
                     UIActivityType.SaveToCameraRoll
                 };
             }
-            else if (activityType != Mobile.ShareActivityType.None)
+            else if (activityType != ShareActivityType.None)
             {
-                Dictionary<Mobile.ShareActivityType, NSString> dictionary = new Dictionary<Mobile.ShareActivityType, NSString>();
+                Dictionary<ShareActivityType, NSString> dictionary = new Dictionary<ShareActivityType, NSString>();
                 List<NSString> tempList = new List<NSString>();
 
-                dictionary.Add(Mobile.ShareActivityType.AssignToContact, UIActivityType.AssignToContact);
-                dictionary.Add(Mobile.ShareActivityType.CopyToPasteboard, UIActivityType.CopyToPasteboard);
-                dictionary.Add(Mobile.ShareActivityType.Mail, UIActivityType.Mail);
-                dictionary.Add(Mobile.ShareActivityType.Message, UIActivityType.Message);
-                dictionary.Add(Mobile.ShareActivityType.PostToFacebook, UIActivityType.PostToFacebook);
-                dictionary.Add(Mobile.ShareActivityType.PostToTwitter, UIActivityType.PostToTwitter);
-                dictionary.Add(Mobile.ShareActivityType.PostToWeibo, UIActivityType.PostToWeibo);
-                dictionary.Add(Mobile.ShareActivityType.Print, UIActivityType.Print);
-                dictionary.Add(Mobile.ShareActivityType.SaveToCameraRoll, UIActivityType.SaveToCameraRoll);
+                dictionary.Add(ShareActivityType.AssignToContact, UIActivityType.AssignToContact);
+                dictionary.Add(ShareActivityType.CopyToPasteboard, UIActivityType.CopyToPasteboard);
+                dictionary.Add(ShareActivityType.Mail, UIActivityType.Mail);
+                dictionary.Add(ShareActivityType.Message, UIActivityType.Message);
+                dictionary.Add(ShareActivityType.PostToFacebook, UIActivityType.PostToFacebook);
+                dictionary.Add(ShareActivityType.PostToTwitter, UIActivityType.PostToTwitter);
+                dictionary.Add(ShareActivityType.PostToWeibo, UIActivityType.PostToWeibo);
+                dictionary.Add(ShareActivityType.Print, UIActivityType.Print);
+                dictionary.Add(ShareActivityType.SaveToCameraRoll, UIActivityType.SaveToCameraRoll);
 
                 foreach (var item in dictionary)
                 {
@@ -88,9 +88,9 @@ namespace Intersoft.Crosslight.iOS.MobileServices
                 activityController.ExcludedActivityTypes = excludedTypes;
             }
 
-            object initiator = this.CommandManager.LastCommandInitiator ?? this.Owner;
+            object initiator = CommandManager.LastCommandInitiator ?? this.Owner;
 
-            if (this.ApplicationContext.Device.Kind == Mobile.DeviceKind.Phone)
+            if (this.ApplicationContext.Device.Kind == DeviceKind.Phone)
             {
                 UIViewController controller = this.DispatchViewController(initiator);
                 controller.PresentViewController(activityController, true, null);

@@ -174,7 +174,7 @@ namespace Intersoft.Crosslight.iOS.Services
 
             if (targetController == null)
             {
-                var targetType = ApplicationManager.FindViewContextType(target, null);
+                var targetType = ApplicationManager.FindViewContextType(target, (Type)null);
 
                 // create an instance of the target type
                 if (targetType != null)

@@ -1055,7 +1055,7 @@ namespace Intersoft.Crosslight.iOS
 
         public override bool CanMoveRow(UITableView tableView, NSIndexPath indexPath)
         {
-            bool enabledReorgan = (TableViewController.EditingOptions & EditingOptions.AllowUserReordering) == EditingOptions.AllowUserReordering;
+            bool enabledReorgan = (TableViewController.EditingOptions & EditingOptions.AllowReorder) == EditingOptions.AllowReorder;
 
             if (enabledReorgan)
             {
@@ -1329,7 +1329,7 @@ namespace Intersoft.Crosslight.iOS
         {
             if (TableViewController.CellTemplateSelector != null)
             {
-                return TableViewController.CellTemplateSelector.SelectTemplate(indexPath, item);
+                return TableViewController.CellTemplateSelector.SelectorCallback(indexPath, item);
             }
 
             return TableViewController.CellIdentifier;
@@ -1440,9 +1440,9 @@ namespace Intersoft.Crosslight.iOS
                         if (parentViewControllerAsSplitViewController != null)
                         {
                             var splitViewControllerDelegate = parentViewControllerAsSplitViewController.Delegate as SplitViewControllerDelegate;
-                            if (splitViewControllerDelegate != null && splitViewControllerDelegate.ParentPopOver != null)
+                            if (splitViewControllerDelegate != null && splitViewControllerDelegate.PopoverController != null)
                             {
-                                splitViewControllerDelegate.ParentPopOver.Dismiss(true);
+                                splitViewControllerDelegate.PopoverController.Dismiss(true);
                             }
                         }
                     }

@@ -44,7 +44,7 @@ namespace Intersoft.Crosslight.iOS
                     observer.OnSelectedItemsChanged(value as INotifyCollectionChanged);
                 else
                 {
-                    observer = new MultipleSelectionObserver<UICollectionView, NSIndexPath>(obj, value as INotifyCollectionChanged);
+                    observer = new ObservableOrderedSelectionObserver(obj, value as INotifyCollectionChanged);
 
                     obj.SetPropertyValue(MultipleSelectionObserverProperty, observer);
                 }

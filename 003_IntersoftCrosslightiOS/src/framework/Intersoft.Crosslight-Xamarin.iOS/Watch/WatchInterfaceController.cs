@@ -86,7 +86,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 		internal bool CanReturn
 		{
-			get { return _viewModel != null && NavigationService.AllowReturn; }
+			get { return _viewModel != null && NavigationService.IsNavigating; }
 		}
 
 		public event EventHandler<DismissViewEventArgs> ViewDismissed
@@ -189,13 +189,13 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 		public override void Awake(NSObject context)
 		{
-			var navigationParameter = context as WatchNavigationParametrer;
+			var navigationParameter = context as WKNavigationContext;
 			if (navigationParameter != null)
 			{
 				var parameter = navigationParameter;
 				_viewModel = parameter.ViewModel as IViewModel;
 
-				if (parameter.NavigationData.Parameter.NavigationMode == NavigationMode.Modal)
+				if (parameter.Target.Parameter.NavigationMode == NavigationMode.Modal)
 					IsPresentedModally = true;
 			}
 
@@ -260,7 +260,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 			if (!disposing)
 			{
-				NavigationResult result = NavigationService.NavigationResult;
+				NavigationResult result = NavigationService.LastResult;
 				if (IsPresentedModally && result == null)
 					result = new NavigationResult(NavigationResultAction.Back);
 

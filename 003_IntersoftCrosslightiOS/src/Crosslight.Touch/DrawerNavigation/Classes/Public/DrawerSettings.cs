@@ -11,6 +11,7 @@ namespace Intersoft.Crosslight.iOS
 		private bool shadowEnabled;
 		private bool autoDetectChildStatusBarStyle;
 		private bool internalOption;
+		private bool hideStatusBar;
 		private bool enableFadingAnimation;
 		private float drawerWidth;
 		private float shadowOpacity;
@@ -116,6 +117,12 @@ namespace Intersoft.Crosslight.iOS
 		{
 			get { return internalOption; }
 			set { internalOption = value; }
+		}
+
+		public bool HideStatusBar
+		{
+			get { return hideStatusBar; }
+			set { hideStatusBar = value; }
 		}
 
 		public bool EnableFadingAnimation

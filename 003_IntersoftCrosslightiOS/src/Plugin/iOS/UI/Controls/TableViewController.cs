@@ -61,7 +61,7 @@ namespace Intersoft.Crosslight.iOS
 
     internal interface ITableViewHost
     {
-        TableViewDataModel TableViewModel { get; set; }
+        TableViewModel TableViewModel { get; set; }
         TableViewCellStyle CellStyle { get; }
         TableViewInteraction InteractionMode { get; }
         ChoiceInputMode ChoiceInputMode { get; }

@@ -49,6 +49,7 @@ namespace Intersoft.Crosslight.iOS
     {
         FormSheet,
         FullScreen,
-        Edge
+        Edge,
+        Center = FormSheet
     }
 }

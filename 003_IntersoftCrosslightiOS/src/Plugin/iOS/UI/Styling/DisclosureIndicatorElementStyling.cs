@@ -6,6 +6,7 @@ namespace Intersoft.Crosslight.iOS
     {
         Auto,
         Always,
-        Never
+        Never,
+        Default = Auto
     }
 }

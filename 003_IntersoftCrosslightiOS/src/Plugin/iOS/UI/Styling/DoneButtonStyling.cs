@@ -5,6 +5,7 @@ namespace Intersoft.Crosslight.iOS
         Auto,
         Never,
         Always,
-        WhenEdit
+        WhenEdit,
+        Default = Auto
     }
 }

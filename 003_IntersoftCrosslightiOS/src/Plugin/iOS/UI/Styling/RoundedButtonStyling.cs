@@ -12,6 +12,7 @@ namespace Intersoft.Crosslight.iOS
     public enum RoundedButtonStyle
     {
         Fill,
-        Translucent
+        Translucent,
+        Default = Fill
     }
 }

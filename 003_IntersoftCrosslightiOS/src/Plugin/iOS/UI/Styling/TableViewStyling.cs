@@ -25,7 +25,8 @@ namespace Intersoft.Crosslight.iOS
         Standard,
         ChoiceInput,
         Navigation,
-        None
+        None,
+        Single = ChoiceInput
     }
 
     public enum ChoiceInputMode

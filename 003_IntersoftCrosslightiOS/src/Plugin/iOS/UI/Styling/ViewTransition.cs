@@ -21,7 +21,8 @@ namespace Intersoft.Crosslight.iOS
     public enum TransitionKind
     {
         Modal,
-        Push
+        Push,
+        Popover
     }
 
     public enum ViewTransitionMode

@@ -12,6 +12,7 @@ namespace Intersoft.Crosslight.iOS
     {
         TranslucentBlack,
         TranslucentBlur,
-        AnimateColor
+        AnimateColor,
+        Simple
     }
 }

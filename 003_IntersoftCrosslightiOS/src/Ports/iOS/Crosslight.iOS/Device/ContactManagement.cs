@@ -285,3 +285,17 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
     }
 }
+
+namespace Intersoft.Crosslight.iOS.MobileServices
+{
+    internal static class TaskExtensions
+    {
+        /// <summary>
+        /// Waits for the task and returns its result.
+        /// </summary>
+        internal static T WaitForResult<T>(this System.Threading.Tasks.Task<T> task)
+        {
+            return task.GetAwaiter().GetResult();
+        }
+    }
+}

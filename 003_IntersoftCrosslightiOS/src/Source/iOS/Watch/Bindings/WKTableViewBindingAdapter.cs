@@ -14,18 +14,18 @@ namespace Intersoft.Crosslight.iOS.Watch
 
         public WKTableViewBindingAdapter()
         {
-            AddSupportedProperty(BindableProperties.IsComponentInitializedProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.EditItemCommandProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.AddItemCommandProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.DeleteItemCommandProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.RefreshCommandProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.ItemsSourceProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.DisplayMemberPathProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.DetailMemberPathProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.DetailNavigationTargetProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.ImageMemberPathProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.ItemTemplateBindingProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
-            AddSupportedProperty(BindableProperties.SelectedCommandProperty, preprocessedMember: false, readOnly: false, dataUpdateTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.IsComponentInitializedProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.EditItemCommandProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.AddItemCommandProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.DeleteItemCommandProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.RefreshCommandProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.ItemsSourceProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.DisplayMemberPathProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.DetailMemberPathProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.DetailNavigationTargetProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.ImageMemberPathProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.ItemTemplateBindingProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
+            AddSupportedProperty(BindableProperties.SelectedCommandProperty, isNative: false, supportTwoWayBinding: true, defaultUpdateSourceTrigger: UpdateSourceTrigger.OnValidation);
             AddSupportedProperty(BindableProperties.SelectedItemProperty);
             AddSupportedProperty(BindableProperties.SelectedItemsProperty);
         }

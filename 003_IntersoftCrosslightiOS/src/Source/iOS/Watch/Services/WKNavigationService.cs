@@ -72,7 +72,7 @@ namespace Intersoft.Crosslight.iOS.Watch.Services
             if (!initialized)
                 return false;
             
-            targetViewContext = ApplicationManager.FindViewContextType(target, null, false);
+            targetViewContext = ApplicationManager.FindViewContextType(target, (Type)null, false);
             
             if (targetViewContext != null)
             {

@@ -17,7 +17,7 @@ namespace Intersoft.Crosslight.iOS
             AddSupportedProperty(BindableProperties.CommandProperty);
             AddSupportedProperty(BindableProperties.CommandParameterProperty);
 
-            AddSupportedProperty(BindableProperties.IsSelectedProperty, isReadOnly: true);
+            AddSupportedProperty(BindableProperties.IsSelectedProperty);
         }
 
         void ICommandBindingAdapter.OnCommandCanExecuteChanged(ICommand command)

@@ -15,7 +15,7 @@ namespace Intersoft.Crosslight.iOS
     /// <remarks>
     /// The implementation of this class resizes the table view according to the number of items in the source when the collection changes.
     /// </remarks>
-    internal class UIResizingTableViewController<T> : UITableViewController<T>, IHasTableViewModel where T : class, IListViewModel
+    internal class UIResizingTableViewController<T> : UITableViewController<T>, ITableViewHost where T : class, IListViewModel
     {
         #region Ctor
 
@@ -90,7 +90,7 @@ namespace Intersoft.Crosslight.iOS
             internal set { TableViewModel.Appearance = value; }
         }
 
-        IViewModel IHasTableViewModel.ViewModel
+        IViewModel ITableViewHost.ViewModel
         {
             get { return (IViewModel)ViewModel; }
         }

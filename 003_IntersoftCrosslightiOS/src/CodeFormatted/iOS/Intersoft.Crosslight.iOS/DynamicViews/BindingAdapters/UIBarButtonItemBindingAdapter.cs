@@ -11,7 +11,7 @@ namespace Intersoft.Crosslight.iOS
     {
         public UIBarButtonItemBindingAdapter()
         {
-            this.AddSupportedProperty(BindableProperties.TextProperty, updateViewOnSet: true);
+            this.AddSupportedProperty(BindableProperties.TextProperty, isNative: true);
             this.AddSupportedProperty(BindableProperties.CommandProperty);
             this.AddSupportedProperty(BindableProperties.CommandParameterProperty);
         }

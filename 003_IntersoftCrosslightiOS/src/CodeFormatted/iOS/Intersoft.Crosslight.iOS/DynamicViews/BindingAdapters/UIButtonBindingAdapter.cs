@@ -15,8 +15,8 @@ namespace Intersoft.Crosslight.iOS
             this.AddSupportedProperty(BindableProperties.TextProperty);
             this.AddSupportedProperty(BindableProperties.CommandProperty);
             this.AddSupportedProperty(BindableProperties.CommandParameterProperty);
-            this.AddSupportedProperty(BindableProperties.IsCheckedProperty, updateSourceOnSet: true);
-            this.AddSupportedProperty(BindableProperties.IsSelectedProperty, updateSourceOnSet: true);
+            this.AddSupportedProperty(BindableProperties.IsCheckedProperty, supportTwoWayBinding: true);
+            this.AddSupportedProperty(BindableProperties.IsSelectedProperty, supportTwoWayBinding: true);
         }
 
         void ICommandBindingAdapter.OnCommandCanExecuteChanged(System.Windows.Input.ICommand command)

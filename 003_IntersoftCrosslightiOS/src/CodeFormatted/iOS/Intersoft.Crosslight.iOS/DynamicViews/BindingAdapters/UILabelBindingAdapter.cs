@@ -13,7 +13,7 @@ namespace Intersoft.Crosslight.iOS
     {
         public UILabelBindingAdapter()
         {
-            this.AddSupportedProperty(BindableProperties.TextProperty, updateViewOnSet: true);
+            this.AddSupportedProperty(BindableProperties.TextProperty, isNative: true);
         }
 
         public override void SetValue(UILabel obj, BindableProperty property, object value)

@@ -12,7 +12,7 @@ namespace Intersoft.Crosslight.iOS
     {
         public UISwitchBindingAdapter()
         {
-            this.AddSupportedProperty(BindableProperties.ValueProperty, updateSourceOnSet: true);
+            this.AddSupportedProperty(BindableProperties.ValueProperty, supportTwoWayBinding: true);
         }
 
         public override void Attach(UISwitch obj, BindingContext context)

@@ -58,7 +58,7 @@ namespace Intersoft.Crosslight.iOS
             var masterControllerType = ApplicationManager.FindViewContextType(
                 new NavigationTarget(typeof(TMasterViewModel)), typeof(IMasterDetailViewController), true);
             var detailControllerType = ApplicationManager.FindViewContextType(
-                new NavigationTarget(typeof(TDetailViewModel)), null, false);
+                new NavigationTarget(typeof(TDetailViewModel)), (Type)null, false);
 
             #region METHOD IMPLEMENTATION
 

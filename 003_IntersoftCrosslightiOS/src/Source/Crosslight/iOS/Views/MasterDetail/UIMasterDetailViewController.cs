@@ -441,9 +441,9 @@ namespace Intersoft.Crosslight.iOS
                     MasterDetailDelegate master = Delegate as MasterDetailDelegate;
                     if (master != null)
                         if (master.Shown)
-                            detailViewController.WillShowMasterViewController(master.MasterViewController);
+                            detailViewController.WillShowMasterViewController(master.DisplayModeButtonItem);
                         else
-                            detailViewController.WillHideMasterViewController(master.MasterViewController, master.DisplayModeButtonItem);
+                            detailViewController.WillHideMasterViewController(master.DisplayModeButtonItem, master.PopoverController);
                 }
 
                 // Do controller clean-up...

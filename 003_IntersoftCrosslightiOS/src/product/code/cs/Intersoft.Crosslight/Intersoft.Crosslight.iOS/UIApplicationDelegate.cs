@@ -11,6 +11,7 @@ using UIKit;
 
 using Intersoft.Crosslight.iOS.Views;
 
+using Intersoft.Crosslight.Mobile;
 using Intersoft.Crosslight.Security;
 
 namespace Intersoft.Crosslight.iOS
@@ -62,6 +63,11 @@ namespace Intersoft.Crosslight.iOS
 			get { return _perfomedNavigation; }
 			set { _perfomedNavigation = value; }
 		}
+
+		/// <summary>
+		/// Gets or sets whether the window's root view controller is being replaced.
+		/// </summary>
+		internal bool IgnoreWillPresent { get; set; }
 
 		internal bool AllowInternalNavigation
 		{
@@ -122,7 +128,7 @@ namespace Intersoft.Crosslight.iOS
 
 			if (context.RootViewModelType != null)
 			{
-				Type viewType = ApplicationManager.FindViewContextType(new NavigationTarget(service.GetContext().RootViewModelType), null, false);
+				Type viewType = ApplicationManager.FindViewContextType(new NavigationTarget(service.GetContext().RootViewModelType), (Type)null, false);
 
 				if (viewType != null)
 				{
@@ -424,7 +430,7 @@ namespace Intersoft.Crosslight.iOS
 			{
 				view.Transform = CGAffineTransform.MakeRotation((float)(rotation / 180.0f * Math.PI));
 
-				view.Center = (view as UIToastView.UIStaticView).RootView.GetCenterPointRotated(view, rotation);
+				view.Center = (view as UIToastView.UIStaticView).Owner.GetCenterPointRotated(view, rotation);
 			});
 		}
 

@@ -39,7 +39,7 @@ namespace Intersoft.Crosslight.iOS
         public override void TouchesBegan(NSSet touches, UIEvent evt) 
         {
             base.TouchesBegan(touches, evt);
-            CarouselView.IsTouchesBegan = true; 
+            CarouselView.CanFlipNext = true; 
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Intersoft.Crosslight.iOS
         public override void TouchesEnded(NSSet touches, UIEvent evt) 
         {
             base.TouchesEnded(touches, evt);
-            CarouselView.IsTouchesBegan = false; 
+            CarouselView.CanFlipNext = false; 
         }
         #endregion
     }

@@ -1,0 +1,54 @@
+using UIKit;
+using Intersoft.Crosslight.iOS.Views;
+using Intersoft.Crosslight;
+
+namespace Intersoft.Crosslight.iOS
+{
+	/// <summary>
+	/// Shows an activity toast on the owner's view, or on the key window.
+	/// </summary>
+	public class ActivityPresenter : IActivityPresenter
+	{
+		private static object owner;
+		private UIActivityToastView toast;
+
+		public void SetOwner (object owner)
+		{
+			ActivityPresenter.owner = owner;
+		}
+
+		public void Show (string message)
+		{
+			Show (message, ActivityStyle.Default);
+		}
+
+		public void Show (string message, ActivityStyle style)
+		{
+			object view = owner;
+
+			if (owner is IViewModel)
+			{
+				var context = BindingManager.GetViewContext ((IViewModel)owner);
+				if (context != null)
+					view = ((UIViewController)context).View;
+			}
+			else if (owner is UIViewController)
+			{
+				view = ((UIViewController)owner).View;
+			}
+
+			toast = new UIActivityToastView (message, style);
+			toast.Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
+
+			owner = null;
+		}
+
+		public void Hide ()
+		{
+			if (toast != null)
+				toast.Hide ();
+
+			toast = null;
+		}
+	}
+}
