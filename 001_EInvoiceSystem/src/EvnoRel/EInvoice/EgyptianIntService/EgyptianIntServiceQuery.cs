@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
-using System.Windows.Forms;
 
 namespace EgyptianIntegService
 {
@@ -663,11 +662,8 @@ namespace EgyptianIntegService
             {
                 string Query = "";
 
-                Query = "SELECT * FROM mnrBillIntegration   WHERE Status = 1 ORDER BY Number ";
+                Query = "SELECT * FROM mnrBillIntegration   WHERE Status = 1 AND SystemFlag = 3 ORDER BY Number ";
                 _logger.LogInformation("update status : " + Query);
-                int Status = 1;
-                GetDocumentResponse DocumentStatus = null;
-                GetReceiptResponse GetReceiptResponseStatus = null;
                 DataTable dt = new DataTable();
                 using (var cmd = new SqlCommand(Query, connection))
                 {
@@ -675,6 +671,9 @@ namespace EgyptianIntegService
                     {
                         while (Data.Read())
                         {
+                            int Status = 1;
+                            GetDocumentResponse DocumentStatus = null;
+                            GetReceiptResponse GetReceiptResponseStatus = null;
                             string uuid = Data["BillApiResponse"]?.ToString() ?? "";
                             int Number = int.Parse(Data["Number"]?.ToString() ?? "");
                             Guid BillID =  Guid.Parse(Data["BillID"]?.ToString() ?? Guid.Empty.ToString());

@@ -1,0 +1,7 @@
+namespace ClassLibrary
+{
+    public class JsonSettingInfo
+    {
+        public FormInfo FormInfo { get; set; } = new FormInfo();
+    }
+}

@@ -1,0 +1,125 @@
+using ClassLibrary;
+using EgyptianIntegService;
+using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json;
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using TaxServicesStandIn;
+using Xunit;
+
+namespace EInvoice.Tests
+{
+    public class NotifierServiceTests
+    {
+        /// <summary>Starts the worker on the folder and stops it once its first sync run has stamped the history file.</summary>
+        static async Task RunWorker(StandIns standIns)
+        {
+            var worker = new Worker(NullLogger<Worker>.Instance) { CurrentPath = standIns.Folder };
+            await worker.StartAsync(CancellationToken.None);
+            for (int i = 0; i < 300 && !File.Exists(standIns.Folder + "EgyptHistory.json"); i++) await Task.Delay(100);
+            await worker.StopAsync(CancellationToken.None);
+        }
+
+        [Fact]
+        public async Task SyncRunSignsAndSendsTheBillsAndRecordsWhatEtaAccepted()
+        {
+            await using var standIns = await new StandIns().Start();
+            await RunWorker(standIns);
+
+            var invoice = Assert.Single(standIns.Eta.Documents);
+            var receipt = Assert.Single(standIns.Eta.Receipts);
+            Assert.Equal("Valid", invoice.Value.Status);
+            Assert.Equal("", receipt.Value.Json["header"]["previousUUID"].ToString());
+            var rows = standIns.Query("SELECT BillID, Notes, Status, StatusResponse, BillApiResponse FROM mnrBillIntegration WHERE SystemFlag = 3 ORDER BY Notes");
+            Assert.Equal(2, rows.Count);
+            Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01"), "1", 4, "Valid", invoice.Key),
+                ((Guid)rows[0]["BillID"], rows[0]["Notes"], rows[0]["Status"], rows[0]["StatusResponse"], rows[0]["BillApiResponse"]));
+            Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b02"), "2", 4, "Valid", receipt.Key),
+                ((Guid)rows[1]["BillID"], rows[1]["Notes"], rows[1]["Status"], rows[1]["StatusResponse"], rows[1]["BillApiResponse"]));
+            Assert.Equal(receipt.Key, File.ReadAllText(standIns.Folder + "PreviousUUID.txt"));
+            var history = JsonConvert.DeserializeObject<SynchTimeInfo>(File.ReadAllText(standIns.Folder + "EgyptHistory.json"));
+            Assert.InRange(history.SuccessExportLastRunTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
+        }
+
+        [Fact]
+        public async Task NothingIsSentOutsideTheExportWindow()
+        {
+            await using var standIns = await new StandIns().Start();
+            string start = DateTime.Now.AddHours(1).ToString("s"), end = DateTime.Now.AddHours(2).ToString("s");
+            standIns.Settings(text => text.Replace("2024-01-01T00:00:00", start).Replace("2024-01-01T23:59:59", end));
+            var userInfo = JsonConvert.DeserializeObject<UserInfoDTO>(File.ReadAllText(standIns.Folder + "UserInfo.json"));
+
+            Assert.False(await EgyptianIntServiceSync.EgyptianServiceIntSync(userInfo, standIns.Folder + "EgyptHistory.json", standIns.Folder, NullLogger.Instance));
+
+            Assert.Empty(standIns.Eta.Documents);
+            Assert.Empty(standIns.Eta.Receipts);
+            Assert.False(File.Exists(standIns.Folder + "EgyptHistory.json"));
+        }
+
+        [Fact]
+        public async Task ARefusedEtaLoginStopsTheRunBeforeAnythingIsSent()
+        {
+            await using var standIns = await new StandIns().Start();
+            standIns.Settings(text => text.Replace("eta-client-secret", "wrong-secret"));
+            await RunWorker(standIns);
+
+            Assert.Empty(standIns.Eta.Documents);
+            Assert.Empty(standIns.Eta.Receipts);
+            Assert.Empty(standIns.Query("SELECT * FROM mnrBillIntegration"));
+        }
+
+        [Fact]
+        public async Task StatusRefreshTakesEachSentEgyptianRowsStatusFromEta()
+        {
+            await using var standIns = await new StandIns().Start();
+            standIns.Eta.Documents["U1"] = new EtaDocument { Json = new JsonObject(), Status = "Invalid", Errors = { "totalAmount does not add up" } };
+            standIns.Eta.Receipts["U2"] = new EtaDocument { Json = new JsonObject(), Status = "Submitted" };
+            standIns.Execute(@"INSERT INTO mnrBillIntegration (ID, Number, BillID, Date, SystemFlag, Status, BillApiResponse, StatusResponse, Notes, Response) VALUES
+                ('a0000000-0000-4000-8000-000000000001', 1, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01', '2024-06-02', 3, 1, 'U1', 'Unknown', '1', ''),
+                ('a0000000-0000-4000-8000-000000000002', 2, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b02', '2024-06-02', 3, 1, 'U2', 'Unknown', '2', ''),
+                ('a0000000-0000-4000-8000-000000000003', 3, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b03', '2024-06-02', 3, 1, 'U3', 'Unknown', '1', ''),
+                ('a0000000-0000-4000-8000-000000000004', 4, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b04', '2024-06-02', 4, 1, 'R1', 'sent', NULL, NULL)");
+            await RunWorker(standIns);
+
+            var rows = standIns.Query("SELECT BillApiResponse, SystemFlag, Status, StatusResponse, Response FROM mnrBillIntegration ORDER BY BillApiResponse");
+            Assert.Equal(new[] { "R1", "U1", "U2", "U3" }, rows.Select(r => r["BillApiResponse"]));
+            Assert.Equal((4, 1), (rows[0]["SystemFlag"], rows[0]["Status"]));
+            Assert.Equal((2, "Invalid"), (rows[1]["Status"], rows[1]["StatusResponse"]));
+            Assert.Contains("totalAmount does not add up", (string)rows[1]["Response"]);
+            Assert.Equal((3, "Submitted"), (rows[2]["Status"], rows[2]["StatusResponse"]));
+            Assert.Equal((1, "Unknown"), (rows[3]["Status"], rows[3]["StatusResponse"]));
+        }
+
+        [Fact]
+        public async Task GatewayGivesTheCompanysActiveIntegrationSubscriptions()
+        {
+            await using var standIns = await new StandIns().Start();
+            standIns.Config.Gateway.Subscriptions["Elbevia Trading"] = JsonNode.Parse(@"[
+                { ""ApplicationsId"": ""f1d142e8-e9b7-41e7-43a9-08d693e759b3"", ""IsActive"": true, ""OId"": [ 1003, 17 ], ""minorVersion"": 1 },
+                { ""ApplicationsId"": ""f1d142e8-e9b7-41e7-43a9-08d693e759b3"", ""IsActive"": false, ""OId"": [ 1004 ], ""minorVersion"": 1 },
+                { ""ApplicationsId"": ""00000000-0000-4000-8000-000000000001"", ""IsActive"": true, ""OId"": [ 1004 ], ""minorVersion"": 2 } ]").AsArray();
+            var userInfo = JsonConvert.DeserializeObject<UserInfoDTO>(File.ReadAllText(standIns.Folder + "UserInfo.json"));
+            var api = new Api();
+
+            string token = await api.ApiAuth(NullLogger.Instance, userInfo);
+            var subscribe = await api.GetSubscriptionsByName(NullLogger.Instance, userInfo.SettingInfoList[0], token);
+
+            Assert.Equal(new[] { 1003 }, subscribe.OId);
+        }
+
+        [Theory]
+        [InlineData("10:00", "08:00", "17:00", true)]
+        [InlineData("18:00", "08:00", "17:00", false)]
+        [InlineData("23:30", "22:00", "06:00", true)]
+        [InlineData("12:00", "22:00", "06:00", false)]
+        public void ExportWindowIsTheTimeOfDayBetweenStartAndEnd(string now, string start, string end, bool inside)
+        {
+            DateTime At(string time) => DateTime.Parse("2020-02-02 " + time);
+            Assert.Equal(inside, Utility.CompareDateTime(At(now).AddDays(1000), At(start), At(end)));
+        }
+    }
+}
