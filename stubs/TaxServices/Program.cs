@@ -4,9 +4,11 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace TaxServicesStandIn
@@ -18,7 +20,9 @@ namespace TaxServicesStandIn
             string file = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "services.json");
             var config = JsonSerializer.Deserialize<ServicesConfig>(File.ReadAllText(file));
             var app = Build(args.Length > 0 ? int.Parse(args[0]) : 5080, new EtaService(config.Eta), new GatewayService(config.Gateway), new SyrianTaxService(config.Syria));
-            app.Run();
+            app.Start();
+            Console.WriteLine("Tax services on " + app.Urls.First());
+            app.WaitForShutdown();
         }
 
         /// <summary>The services on one port of 127.0.0.1 (0: a free one; after StartAsync, Urls names it).</summary>

@@ -52,6 +52,18 @@ BEGIN
     ORDER BY b.Number, bi.Number;
 END
 GO
+-- Bills not yet accepted by the Syrian tax system (SystemFlag 4).
+CREATE PROCEDURE mnrPrcSyrianGetBills @DateStartSync datetime
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT b.ID AS BillID, b.QrCode, b.Number AS BillNumber, b.TotalItem, b.Date AS TimeIn, b.CurrencyIsoCode AS ISOCode
+    FROM mnrBill b
+    WHERE b.Date >= @DateStartSync
+        AND NOT EXISTS (SELECT 1 FROM mnrBillIntegration i WHERE i.BillID = b.ID AND i.SystemFlag = 4 AND i.Status = 1)
+    ORDER BY b.Number;
+END
+GO
 INSERT INTO mnrFileinfo (ID, Type, Value) VALUES
     (1, 'COMPANY_NAME', 'Elbevia Trading'), (2, 'COMPANY_TAXNUM', '100200300'), (3, 'COMPANY_COUNTRY', 'Cairo'),
     (4, 'COMPANY_CITY', 'Nasr City'), (5, 'COMPANY_STREET', 'Abbas El Akkad'), (6, 'COMPANY_BUILDING', '12'),

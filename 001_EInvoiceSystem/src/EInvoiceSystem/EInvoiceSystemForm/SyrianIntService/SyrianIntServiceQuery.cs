@@ -127,7 +127,7 @@ namespace SyrianIntService
                     command.Parameters.AddWithValue("@BillID", bill.Bill.ID);
                     command.Parameters.AddWithValue("@Date", DateTime.Now);
                     command.Parameters.AddWithValue("@SystemFlag", 4);
-                    command.Parameters.AddWithValue("@BillApiResponse", bill.DataBill.data.randomNumber);
+                    command.Parameters.AddWithValue("@BillApiResponse", (object)bill.DataBill.data?.randomNumber ?? DBNull.Value);
                     command.Parameters.AddWithValue("@Status", 0);
                     string respons = "غير مرسلة";
                     command.Parameters.AddWithValue("@StatusResponse",  respons);
