@@ -1,7 +1,7 @@
 // Stand-in for Egypt's Tax Authority (ETA) e-invoicing: the identity server (client-credentials tokens for the
 // configured clients only) and the API that takes invoice and receipt submissions, checks each document's CMS
-// signature or each receipt's uuid against ETA's canonical serialization, stores them with uuids, and reports
-// their status from what it stored.
+// signature or each receipt's uuid against ETA's canonical serialization and its place in the device's receipt
+// chain, stores them with uuids, and reports their status from what it stored.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using System;
@@ -37,6 +37,8 @@ namespace TaxServicesStandIn
         readonly ConcurrentDictionary<string, bool> tokens = new ConcurrentDictionary<string, bool>();
         public readonly ConcurrentDictionary<string, EtaDocument> Documents = new ConcurrentDictionary<string, EtaDocument>();
         public readonly ConcurrentDictionary<string, EtaDocument> Receipts = new ConcurrentDictionary<string, EtaDocument>();
+        /// <summary>The uuid of each POS device's last accepted receipt: the next one must name it as its previousUUID.</summary>
+        readonly ConcurrentDictionary<string, string> lastReceipts = new ConcurrentDictionary<string, string>();
 
         public EtaService(EtaConfig config)
         {
@@ -111,11 +113,16 @@ namespace TaxServicesStandIn
                 blank["header"]["uuid"] = "";
                 string expected = Hex(SHA256.HashData(Encoding.UTF8.GetBytes(Canonical(blank))));
                 string number = receipt["header"]?["receiptNumber"]?.ToString();
-                if (!uuid.Equals(expected, StringComparison.OrdinalIgnoreCase) || Receipts.ContainsKey(uuid))
+                string device = receipt["seller"]?["deviceSerialNumber"]?.ToString() ?? "";
+                lastReceipts.TryGetValue(device, out var last);
+                string error = !uuid.Equals(expected, StringComparison.OrdinalIgnoreCase) || Receipts.ContainsKey(uuid) ? "uuid does not match the receipt"
+                    : (receipt["header"]?["previousUUID"]?.ToString() ?? "") != (last ?? "") ? "previousUUID is not the uuid of the device's last receipt" : null;
+                if (error != null)
                 {
-                    rejected.Add(new JsonObject { ["receiptNumber"] = number, ["uuid"] = uuid, ["error"] = new JsonObject { ["message"] = "uuid does not match the receipt" } });
+                    rejected.Add(new JsonObject { ["receiptNumber"] = number, ["uuid"] = uuid, ["error"] = new JsonObject { ["message"] = error } });
                     continue;
                 }
+                lastReceipts[device] = uuid;
                 Receipts[uuid] = new EtaDocument { Json = receipt.DeepClone().AsObject(), Status = "Valid" };
                 accepted.Add(new JsonObject { ["uuid"] = uuid, ["longId"] = Hex(RandomNumberGenerator.GetBytes(16)), ["receiptNumber"] = number });
             }

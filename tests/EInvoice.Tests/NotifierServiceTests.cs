@@ -31,16 +31,14 @@ namespace EInvoice.Tests
             await RunWorker(standIns);
 
             var invoice = Assert.Single(standIns.Eta.Documents);
-            var receipt = Assert.Single(standIns.Eta.Receipts);
             Assert.Equal("Valid", invoice.Value.Status);
-            Assert.Equal("", receipt.Value.Json["header"]["previousUUID"].ToString());
-            var rows = standIns.Query("SELECT BillID, Notes, Status, StatusResponse, BillApiResponse FROM mnrBillIntegration WHERE SystemFlag = 3 ORDER BY Notes");
-            Assert.Equal(2, rows.Count);
-            Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01"), "1", 4, "Valid", invoice.Key),
-                ((Guid)rows[0]["BillID"], rows[0]["Notes"], rows[0]["Status"], rows[0]["StatusResponse"], rows[0]["BillApiResponse"]));
-            Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b02"), "2", 4, "Valid", receipt.Key),
-                ((Guid)rows[1]["BillID"], rows[1]["Notes"], rows[1]["Status"], rows[1]["StatusResponse"], rows[1]["BillApiResponse"]));
-            Assert.Equal(receipt.Key, File.ReadAllText(standIns.Folder + "PreviousUUID.txt"));
+            var receipts = standIns.Eta.Receipts.OrderBy(r => r.Value.Json["header"]["receiptNumber"].ToString()).Select(r => r.Key).ToList();
+            Assert.Equal(2, receipts.Count);
+            Assert.Equal(new[] { "", receipts[0] }, receipts.Select(uuid => standIns.Eta.Receipts[uuid].Json["header"]["previousUUID"].ToString()));
+            Assert.Equal(receipts[1], File.ReadAllText(standIns.Folder + "PreviousUUID.txt"));
+            var rows = standIns.Database.Query("SELECT Notes, Status, StatusResponse, BillApiResponse FROM mnrBillIntegration WHERE SystemFlag = 3 ORDER BY BillID");
+            Assert.Equal(new[] { ("1", 4, "Valid", invoice.Key), ("2", 4, "Valid", receipts[0]), ("2", 4, "Valid", receipts[1]) },
+                rows.Select(r => ((string)r["Notes"], (int)r["Status"], (string)r["StatusResponse"], (string)r["BillApiResponse"])));
             var history = JsonConvert.DeserializeObject<SynchTimeInfo>(File.ReadAllText(standIns.Folder + "EgyptHistory.json"));
             Assert.InRange(history.SuccessExportLastRunTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
         }
@@ -69,7 +67,7 @@ namespace EInvoice.Tests
 
             Assert.Empty(standIns.Eta.Documents);
             Assert.Empty(standIns.Eta.Receipts);
-            Assert.Empty(standIns.Query("SELECT * FROM mnrBillIntegration"));
+            Assert.Empty(standIns.Database.Query("SELECT * FROM mnrBillIntegration"));
         }
 
         [Fact]
@@ -78,14 +76,14 @@ namespace EInvoice.Tests
             await using var standIns = await new StandIns().Start();
             standIns.Eta.Documents["U1"] = new EtaDocument { Json = new JsonObject(), Status = "Invalid", Errors = { "totalAmount does not add up" } };
             standIns.Eta.Receipts["U2"] = new EtaDocument { Json = new JsonObject(), Status = "Submitted" };
-            standIns.Execute(@"INSERT INTO mnrBillIntegration (ID, Number, BillID, Date, SystemFlag, Status, BillApiResponse, StatusResponse, Notes, Response) VALUES
+            standIns.Database.Execute(@"INSERT INTO mnrBillIntegration (ID, Number, BillID, Date, SystemFlag, Status, BillApiResponse, StatusResponse, Notes, Response) VALUES
                 ('a0000000-0000-4000-8000-000000000001', 1, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01', '2024-06-02', 3, 1, 'U1', 'Unknown', '1', ''),
                 ('a0000000-0000-4000-8000-000000000002', 2, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b02', '2024-06-02', 3, 1, 'U2', 'Unknown', '2', ''),
                 ('a0000000-0000-4000-8000-000000000003', 3, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b03', '2024-06-02', 3, 1, 'U3', 'Unknown', '1', ''),
                 ('a0000000-0000-4000-8000-000000000004', 4, 'b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b04', '2024-06-02', 4, 1, 'R1', 'sent', NULL, NULL)");
             await RunWorker(standIns);
 
-            var rows = standIns.Query("SELECT BillApiResponse, SystemFlag, Status, StatusResponse, Response FROM mnrBillIntegration ORDER BY BillApiResponse");
+            var rows = standIns.Database.Query("SELECT BillApiResponse, SystemFlag, Status, StatusResponse, Response FROM mnrBillIntegration ORDER BY BillApiResponse");
             Assert.Equal(new[] { "R1", "U1", "U2", "U3" }, rows.Select(r => r["BillApiResponse"]));
             Assert.Equal((4, 1), (rows[0]["SystemFlag"], rows[0]["Status"]));
             Assert.Equal((2, "Invalid"), (rows[1]["Status"], rows[1]["StatusResponse"]));

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Builder;
 using SqlServerStandIn;
 using System;
-using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -23,6 +22,7 @@ namespace EInvoice.Tests
         public SyrianTaxService Syria;
         public TdsServer Sql;
         public string Url;
+        public TestDatabase Database;
         WebApplication web;
 
         public async Task<StandIns> Start()
@@ -33,9 +33,10 @@ namespace EInvoice.Tests
             Eta = new EtaService(Config.Eta);
             Syria = new SyrianTaxService(Config.Syria);
             web = TaxServicesStandIn.Program.Build(0, Eta, new GatewayService(Config.Gateway), Syria);
+            Database = new TestDatabase(Sql.Port);
             await web.StartAsync();
             Url = web.Urls.First();
-            Execute("UPDATE mnrFileinfo SET Value = '" + Url + "' WHERE Type = 'EINVOICE_URL'");
+            Database.Execute("UPDATE mnrFileinfo SET Value = '" + Url + "' WHERE Type = 'EINVOICE_URL'");
             Settings(text => text);
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Signer.pfx"), Folder + "Signer.pfx");
             return this;
@@ -47,36 +48,6 @@ namespace EInvoice.Tests
             string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "UserInfo.json"))
                 .Replace("http://127.0.0.1:5080", Url).Replace("127.0.0.1,14330", "127.0.0.1," + Sql.Port);
             File.WriteAllText(Folder + "UserInfo.json", change(text));
-        }
-
-        public string ConnectionString => "Data Source=127.0.0.1," + Sql.Port + ";Initial Catalog=EInvoice;User ID=sa;Password=Elbevia#2024;MultipleActiveResultSets=True";
-
-        public void Execute(string sql)
-        {
-            using (var connection = new SqlConnection(ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
-        }
-
-        public List<Dictionary<string, object>> Query(string sql)
-        {
-            var rows = new List<Dictionary<string, object>>();
-            using (var connection = new SqlConnection(ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add(Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, reader.GetValue));
-                    }
-                }
-            }
-            return rows;
         }
 
         public async ValueTask DisposeAsync()

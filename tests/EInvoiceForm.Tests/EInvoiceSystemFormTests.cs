@@ -33,19 +33,18 @@ namespace EInvoiceForm.Tests
             using (var standIns = new StandInProcesses())
             using (var form = new MainForm(standIns.Folder))
             {
-                standIns.Execute("UPDATE mnrBill SET TotalItem = 0 WHERE Number = 1002");
+                standIns.Database.Execute("UPDATE mnrBill SET TotalItem = 0 WHERE Number = 1003");
                 form.Show();
 
                 Assert.StartsWith("Sync finished", Sync(form));
 
-                var rows = standIns.Query("SELECT BillID, Status, StatusResponse, BillApiResponse FROM mnrBillIntegration WHERE SystemFlag = 4 ORDER BY Status");
-                Assert.Equal(2, rows.Count);
-                Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b02"), 0, "غير مرسلة"), ((Guid)rows[0]["BillID"], rows[0]["Status"], rows[0]["StatusResponse"]));
-                Assert.Equal((Guid.Parse("b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01"), 1, "مرسلة"), ((Guid)rows[1]["BillID"], rows[1]["Status"], rows[1]["StatusResponse"]));
-                Assert.Matches("^[0-9]{6}$", (string)rows[1]["BillApiResponse"]);
-                string number = (string)standIns.Query("SELECT EFaturaNumber FROM mnrBill WHERE Number = 1001")[0]["EFaturaNumber"];
-                Assert.StartsWith("#100200300_Elbevia Trading_001#1001_", number);
-                Assert.EndsWith("_AlElbevia#b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01#", number);
+                var rows = standIns.Database.Query("SELECT b.Number, i.Status, i.StatusResponse, i.BillApiResponse, b.EFaturaNumber FROM mnrBillIntegration i JOIN mnrBill b ON b.ID = i.BillID WHERE i.SystemFlag = 4 ORDER BY b.Number");
+                Assert.Equal(new[] { (1001, 1, "مرسلة"), (1002, 1, "مرسلة"), (1003, 0, "غير مرسلة") }, rows.Select(r => ((int)r["Number"], (int)r["Status"], (string)r["StatusResponse"])));
+                Assert.Matches("^[0-9]{6}$", (string)rows[0]["BillApiResponse"]);
+                Assert.StartsWith("#100200300_Elbevia Trading_001#1001_", (string)rows[0]["EFaturaNumber"]);
+                Assert.EndsWith("_AlElbevia#b1a1e0d0-5c4b-4a39-8e27-1f0e9d8c7b01#", (string)rows[0]["EFaturaNumber"]);
+                Assert.EndsWith("_AlElbevia#c0de0000-0000-4000-8000-000000000002#", (string)rows[1]["EFaturaNumber"]);
+                Assert.Equal("", rows[2]["EFaturaNumber"]);
             }
         }
 
@@ -62,7 +61,7 @@ namespace EInvoiceForm.Tests
 
                     Assert.StartsWith("Nothing sent", Sync(form));
 
-                    Assert.Empty(standIns.Query("SELECT * FROM mnrBillIntegration"));
+                    Assert.Empty(standIns.Database.Query("SELECT * FROM mnrBillIntegration"));
                 }
             }
         }

@@ -1,3 +1,4 @@
+using EInvoice.Tests;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -21,14 +22,16 @@ namespace EInvoiceForm.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "einvoice-form-" + Guid.NewGuid().ToString("N")) + "/";
         readonly List<Process> processes = new List<Process>();
         readonly int sqlPort;
+        public readonly TestDatabase Database;
 
         public StandInProcesses()
         {
             Directory.CreateDirectory(Folder);
             string sql = Start("SqlServer", "0 " + Folder + "data sa Elbevia#2024 EInvoice=" + Root + "001_EInvoiceSystem/src/NotifierService/EInvoice.sql", "SQL Server stand-in on ");
             sqlPort = int.Parse(sql.Substring(sql.LastIndexOf(',') + 1));
+            Database = new TestDatabase(sqlPort);
             string url = Start("TaxServices", "0", "Tax services on ").Substring("Tax services on ".Length);
-            Execute("UPDATE mnrFileinfo SET Value = '" + url + "' WHERE Type = 'EINVOICE_URL'");
+            Database.Execute("UPDATE mnrFileinfo SET Value = '" + url + "' WHERE Type = 'EINVOICE_URL'");
             Settings(text => text);
         }
 
@@ -52,36 +55,6 @@ namespace EInvoiceForm.Tests
         {
             string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyrianSetting.json")).Replace("127.0.0.1,14330", "127.0.0.1," + sqlPort);
             File.WriteAllText(Folder + "SyrianSetting.json", change(text));
-        }
-
-        string ConnectionString => "Data Source=127.0.0.1," + sqlPort + ";Initial Catalog=EInvoice;User ID=sa;Password=Elbevia#2024;MultipleActiveResultSets=True";
-
-        public void Execute(string sql)
-        {
-            using (var connection = new SqlConnection(ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
-        }
-
-        public List<Dictionary<string, object>> Query(string sql)
-        {
-            var rows = new List<Dictionary<string, object>>();
-            using (var connection = new SqlConnection(ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add(Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, reader.GetValue));
-                    }
-                }
-            }
-            return rows;
         }
 
         public void Dispose()

@@ -181,6 +181,7 @@ namespace EgyptianIntegService
             string EgyptinvoiceApibaseUrl = UserInfoobj.EgyptSetting.apiBaseUrl + "/api/v1/receiptsubmissions";
             try
             {
+                ReceiptDocumentDataobj.receipts[0].header.previousUUID = EgyptianInt.GetPerviousUUid(_logger, PreviousUUIDFilePath);
                 string JsonUnsigneddocument = JsonConvert.SerializeObject(ReceiptDocumentDataobj.receipts[0], Formatting.Indented,
                     new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
 
