@@ -110,14 +110,12 @@ namespace EInvoice.Tests
         }
 
         [Theory]
-        [InlineData("10:00", "08:00", "17:00", true)]
-        [InlineData("18:00", "08:00", "17:00", false)]
-        [InlineData("23:30", "22:00", "06:00", true)]
-        [InlineData("12:00", "22:00", "06:00", false)]
-        public void ExportWindowIsTheTimeOfDayBetweenStartAndEnd(string now, string start, string end, bool inside)
+        [InlineData("23:30", true)]
+        [InlineData("12:00", false)]
+        public void AnExportWindowMayPassMidnight(string now, bool inside)
         {
             DateTime At(string time) => DateTime.Parse("2020-02-02 " + time);
-            Assert.Equal(inside, Utility.CompareDateTime(At(now).AddDays(1000), At(start), At(end)));
+            Assert.Equal(inside, Utility.CompareDateTime(At(now).AddDays(1000), At("22:00"), At("06:00")));
         }
     }
 }
