@@ -8,39 +8,9 @@ using Intersoft.Crosslight;
 using Intersoft.Crosslight.ViewModels;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Intersoft.Crosslight.iOS.Tests
 {
-    public sealed class TestAppInitializer : IApplicationInitializer
-    {
-        public void InitializeServices(IApplicationHost appHost) { }
-        public void InitializeComponents(IApplicationHost appHost) { }
-        public void InitializeApplication(IApplicationHost appHost) { }
-        public IApplicationService GetApplicationService(IApplicationContext context) { return new RecordingAppService(context); }
-    }
-
-    public class RecordingAppService : ApplicationServiceBase
-    {
-        public RecordingAppService(IApplicationContext context) : base(context) { }
-
-        public List<string> Calls { get; } = new List<string>();
-
-        protected override void OnStart(StartParameter parameter) { Calls.Add("Start"); SetRootViewModel<StartViewModel>(); }
-        protected override void OnActivate() { Calls.Add("Activate"); }
-        protected override void OnPause() { Calls.Add("Pause"); }
-        protected override void OnResume() { Calls.Add("Resume"); }
-        protected override void OnTerminate() { Calls.Add("Terminate"); }
-        protected override void OnSync(SyncContext context) { Calls.Add("Sync"); }
-        protected override void OnNotificationReceived(Notification notification) { Calls.Add("Notification " + notification.Message); }
-    }
-
-    public class StartViewModel : ViewModelBase { }
-
-    public class StartViewController : UIViewController<StartViewModel> { }
-
-    public class TestAppDelegate : UIApplicationDelegate { }
-
     public class AppStartTests
     {
         [Fact]
@@ -64,16 +34,9 @@ namespace Intersoft.Crosslight.iOS.Tests
         [Fact]
         public void LifecycleCallsReachTheApplicationService()
         {
-            var application = UIApplication.SharedApplication;
-            var appDelegate = new TestAppDelegate();
-            application.Delegate = appDelegate;
-
             var notification = new UILocalNotification { AlertBody = "at launch" };
-            var options = NSDictionary.FromObjectAndKey(notification, UIApplication.LaunchOptionsLocalNotificationKey);
-
-            appDelegate.WillFinishLaunching(application, options);
-            appDelegate.FinishedLaunching(application, options);
-
+            var appDelegate = TestHost.Launch(NSDictionary.FromObjectAndKey(notification, UIApplication.LaunchOptionsLocalNotificationKey));
+            var application = UIApplication.SharedApplication;
             var service = (RecordingAppService)ServiceProvider.GetService<IApplicationService>();
             var rootViewModel = service.GetContext().RootViewModel;
             Assert.IsType<StartViewModel>(rootViewModel);
