@@ -19,6 +19,11 @@ namespace AVFoundation
         public NSUrl Url { get; private set; }
         public bool Playing { get; private set; }
 
+        /// <summary>
+        /// The sound files played, oldest first.
+        /// </summary>
+        public static System.Collections.Generic.List<NSUrl> PlayedUrls { get; } = new System.Collections.Generic.List<NSUrl>();
+
         public event EventHandler<AVStatusEventArgs> FinishedPlaying;
 
         public static AVAudioPlayer FromUrl(NSUrl url) { return url != null && System.IO.File.Exists(url.Path) ? new AVAudioPlayer(url) : null; }
@@ -26,6 +31,7 @@ namespace AVFoundation
         public bool Play()
         {
             Playing = true;
+            PlayedUrls.Add(Url);
             MainThread.BeginInvoke(() =>
             {
                 Playing = false;

@@ -91,7 +91,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
                     foreach (var placemark in placemarks)
                     {
                         string street = placemark.SubThoroughfare + " " + placemark.Thoroughfare;
-                        Mobile.PlacemarkAddress address = new Mobile.PlacemarkAddress(street, placemark.AdministrativeArea, placemark.PostalCode, placemark.SubAdministrativeArea, placemark.Country);
+                        Mobile.PlacemarkAddress address = new Mobile.PlacemarkAddress(street, placemark.AdministrativeArea, placemark.PostalCode, placemark.Locality, placemark.Country);
                         Mobile.Placemark placemarkResult = new Mobile.Placemark(location, address, placemark.Name);
                         placemarkResult.AdministrativeArea = placemark.AdministrativeArea;
                         placemarkResult.CountryCode = placemark.IsoCountryCode;

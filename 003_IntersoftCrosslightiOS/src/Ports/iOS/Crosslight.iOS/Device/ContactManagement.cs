@@ -122,6 +122,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
                 addressDict.Add(new NSString(ABPersonAddressKey.State), NSStringNotNil(address.Region));
                 addressDict.Add(new NSString(ABPersonAddressKey.Zip), NSStringNotNil(address.PostalCode));
                 addressDict.Add(new NSString(ABPersonAddressKey.Street), NSStringNotNil(address.StreetAddress));
+                addressDict.Add(new NSString(ABPersonAddressKey.Country), NSStringNotNil(address.Country));
                 addresses.Add(addressDict, NSStringNotNil(address.Label));
             }
             person.SetAddresses(addresses);
@@ -144,6 +145,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
             if (contact.Organizations.Count() > 0)
                 person.Organization = contact.Organizations.FirstOrDefault().Name;
+            person.JobTitle = contact.Organizations.Select(o => o.ContactTitle).FirstOrDefault();
 
             ABMutableStringMultiValue phones = new ABMutableStringMultiValue();
             foreach (var phone in contact.Phones)
@@ -154,7 +156,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
             ABMutableStringMultiValue relations = new ABMutableStringMultiValue();
             foreach (var relation in contact.Relationships)
-                relations.Add(relation.Name, NSStringNotNil(relation.Type.ToString()));
+                relations.Add(relation.Name, GetRelationLabel(relation.Type));
             person.SetRelatedNames(relations);
 
             person.Suffix = contact.Suffix;
@@ -269,6 +271,14 @@ namespace Intersoft.Crosslight.iOS.MobileServices
             }
 
             return tasksource.Task;
+        }
+
+        // The address book's label of a relationship type, as loading (ServicesExtensions.ToContact) reads it back.
+        private NSString GetRelationLabel(RelationshipType type)
+        {
+            return type == RelationshipType.Child ? ABPersonRelatedNamesLabel.Child :
+                   type == RelationshipType.SignificantOther ? ABPersonRelatedNamesLabel.Spouse :
+                   type == RelationshipType.JobPartnerAssistant ? ABPersonRelatedNamesLabel.Friend : NSStringNotNil(type.ToString());
         }
 
         private NSString NSStringNotNil(string aString)

@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AddressBook;
+using AddressBookUI;
+using AVFoundation;
+using CoreGraphics;
+using CoreLocation;
+using Foundation;
+using MapKit;
+using MessageUI;
+using Social;
+using UIKit;
+using Intersoft.Crosslight.Mobile;
+using Intersoft.Crosslight.Services;
+using Xunit;
+
+namespace Intersoft.Crosslight.iOS.Tests
+{
+    // The device services as an app reaches them: IMobileService after the test app is launched; the stand-in
+    // devices and Apple's apps answer from the state each test sets.
+    public class MobileServicesTests
+    {
+        private static IMobileService Launch()
+        {
+            TestHost.Launch();
+            return ServiceProvider.GetService<IMobileService>();
+        }
+
+        private static UIViewController Root { get { return UIApplication.SharedApplication.KeyWindow.RootViewController; } }
+
+        private static CLPlacemark KnownPlace(string name, double latitude, double longitude, string street, string city, string state, string zip, string country)
+        {
+            var address = NSDictionary.FromObjectsAndKeys(
+                new NSObject[] { new NSString(street), new NSString(city), new NSString(state), new NSString(zip), new NSString(country) },
+                new NSObject[] { ABPersonAddressKey.Street, ABPersonAddressKey.City, ABPersonAddressKey.State, ABPersonAddressKey.Zip, ABPersonAddressKey.Country });
+            return new CLPlacemark(new CLLocation(latitude, longitude), address) { Name = name, SubAdministrativeArea = "Central " + city };
+        }
+
+        [Fact]
+        public void LocationGivesTheCurrentPositionAndGeocodesAddressAndPosition()
+        {
+            var mobile = Launch();
+            CLLocationManager.Status = CLAuthorizationStatus.AuthorizedWhenInUse;
+            CLLocationManager.CurrentLocation = new CLLocation(-6.2, 106.8);
+            CLGeocoder.KnownPlacemarks.Clear();
+            CLGeocoder.KnownPlacemarks.Add(KnownPlace("Office", -6.2001, 106.8001, "Jl. Sudirman 1", "Jakarta", "DKI", "10220", "Indonesia"));
+
+            LocationResult current = null;
+            PlacemarkResult found = null;
+            IList<PlacemarkResult> near = null;
+            mobile.Location.GetCurrentLocation(-1, r => current = r);
+            mobile.Location.GetPlacemark(new PlacemarkAddress("Jl. Sudirman 1", "DKI", "10220", "Jakarta", "Indonesia"), r => found = r);
+            MainThread.Drain();
+            mobile.Location.GetPlacemarks(current.Location, r => near = r);
+            MainThread.Drain();
+
+            Assert.True(mobile.Location.IsSupported());
+            Assert.Equal(-6.2, current.Location.Coordinate.Latitude);
+            Assert.Equal(106.8, current.Location.Coordinate.Longitude);
+            Assert.Equal("Office", found.Placemark.Name);
+            Assert.Equal("10220", found.Placemark.Address.Zip);
+            Assert.Equal(-6.2001, found.Placemark.Location.Coordinate.Latitude);
+            var placemark = near.Single().Placemark;
+            Assert.Equal(new[] { "Jakarta", "DKI", "10220", "Indonesia" }, new[] { placemark.Address.City, placemark.Address.State, placemark.Address.Zip, placemark.Address.Country });
+            Assert.Equal("Central Jakarta", placemark.SubAdministrativeArea);
+        }
+
+        [Fact]
+        public void LocationReportsWhatTheDeviceAndGeocoderCannotAnswer()
+        {
+            var mobile = Launch();
+            CLGeocoder.KnownPlacemarks.Clear();
+            CLLocationManager.Status = CLAuthorizationStatus.Denied;
+            LocationResult current = null;
+            PlacemarkResult found = null;
+            IList<PlacemarkResult> near = null;
+
+            mobile.Location.GetCurrentLocation(10, r => current = r);
+            mobile.Location.GetPlacemark(new PlacemarkAddress("Nowhere 1", "00000", "Atlantis", "Sea"), r => found = r);
+            mobile.Location.GetPlacemarks(new Location { Coordinate = new LocationCoordinate(10, 10) }, r => near = r);
+            MainThread.Drain();
+
+            Assert.False(mobile.Location.IsSupported());
+            Assert.NotNull(current.Error);
+            Assert.NotNull(found.Error);
+            Assert.NotNull(near.Single().Error);
+            Assert.True(mobile.Location.IsLocationInRange(new LocationCoordinate(0, 0), new LocationCoordinate(0, 0.001), 200));
+            Assert.False(mobile.Location.IsLocationInRange(new LocationCoordinate(0, 0), new LocationCoordinate(0, 0.01), 200));
+        }
+
+        [Fact]
+        public void MapsAppShowsAPlacemarkTheCurrentLocationAndDirections()
+        {
+            var mobile = Launch();
+            MKMapItem.OpenedInMaps.Clear();
+            CLLocationManager.CurrentLocation = new CLLocation(-6.2, 106.8);
+            var office = new Placemark(new Location { Coordinate = new LocationCoordinate(-6.2, 106.8) }, new PlacemarkAddress("Jl. Sudirman 1", "10220", "Jakarta", "Indonesia"), "Office");
+            var airport = new Placemark(new Location { Coordinate = new LocationCoordinate(-6.12, 106.65) }, new PlacemarkAddress("Soekarno-Hatta", "19120", "Tangerang", "Indonesia"), "Airport");
+
+            mobile.Map.Navigate(office, 10);
+            mobile.Map.NavigateToCurrentLocation();
+            mobile.Map.ShowDirections(office, airport, MapDirectionMode.Walking);
+
+            var shown = MKMapItem.OpenedInMaps[0];
+            var item = shown.Item1.Single();
+            Assert.Equal("Office", item.Name);
+            Assert.Equal("10220", item.Placemark.PostalCode);
+            Assert.Equal(-6.2, shown.Item2.MapCenter.Value.Latitude);
+            Assert.True(shown.Item2.MapSpan.Value.LatitudeDelta > 0 && shown.Item2.MapSpan.Value.LongitudeDelta > 0);
+            Assert.True(MKMapItem.OpenedInMaps[1].Item1.Single().IsCurrentLocation);
+            var directions = MKMapItem.OpenedInMaps[2];
+            Assert.Equal(new[] { "Office", "Airport" }, directions.Item1.Select(i => i.Name));
+            Assert.Equal(MKDirectionsMode.Walking, directions.Item2.DirectionsMode);
+        }
+
+        [Fact]
+        public void MailComposerSendsTheMessageWithItsAttachmentsAndReportsTheResult()
+        {
+            var mobile = Launch();
+            MFMailComposeViewController.CanSendMail = true;
+            MFMailComposeViewController.UserResult = MFMailComposeResult.Sent;
+            MFMailComposeViewController.SentMails.Clear();
+            var message = new MailMessage("ann@example.com", "Invoice", "<b>Paid</b>", true);
+            message.AddCcRecipient("bob@example.com");
+            message.AddAttachment(new MailAttachment("invoice.pdf", "application/pdf", new byte[] { 1, 2, 3 }));
+            ComposeMailResult result = null;
+
+            mobile.Mail.ComposeMail(message, r => result = r);
+            MainThread.Drain();
+
+            Assert.Equal(MailComposeStatus.Sent, result.Status);
+            var sent = MFMailComposeViewController.SentMails.Single();
+            Assert.Equal(new[] { "ann@example.com" }, sent.ToRecipients);
+            Assert.Equal(new[] { "bob@example.com" }, sent.CcRecipients);
+            Assert.Equal("Invoice", sent.Subject);
+            Assert.True(sent.IsHtml);
+            Assert.Equal(new byte[] { 1, 2, 3 }, sent.Attachments.Single().ToArray());
+            Assert.Null(Root.PresentedViewController);
+
+            MFMailComposeViewController.CanSendMail = false;
+            mobile.Mail.ComposeMail("ann@example.com", "Again", "Body", r => result = r);
+            MainThread.Drain();
+            Assert.NotNull(result.Error);
+        }
+
+        [Fact]
+        public void MessagesPhoneSafariAndTheMediaAppsOpenByUrlAndASoundPlaysOnceAtATime()
+        {
+            var mobile = Launch();
+            UIApplication.OpenedUrls.Clear();
+            UIApplication.InstalledUrlSchemes.AddRange(new[] { "sms", "tel", "music", "videos" });
+            var sound = Path.Combine(Path.GetTempPath(), "crosslight-ding.caf");
+            File.WriteAllBytes(sound, new byte[] { 0 });
+            AVAudioPlayer.PlayedUrls.Clear();
+
+            mobile.Messaging.SendMessage("5550101");
+            mobile.Telephony.Call("5550102");
+            mobile.Browser.Navigate("http://www.example.com/");
+            mobile.Media.OpenMusicApp();
+            mobile.Media.OpenVideoApp();
+            mobile.Media.OpenYouTube("abc");
+            mobile.Media.OpenYouTube("http://www.youtube.com/watch?v=xyz");
+            mobile.Media.PlaySound(sound);
+            mobile.Media.PlaySound(sound);
+            MainThread.Drain();
+            mobile.Media.PlaySound(sound);
+
+            Assert.True(mobile.Messaging.IsSupported() && mobile.Telephony.IsSupported());
+            Assert.Equal(new[] { "sms:5550101", "tel:5550102", "http://www.example.com/", "music:", "videos:", "http://www.youtube.com/watch?v=abc", "http://www.youtube.com/watch?v=xyz" },
+                UIApplication.OpenedUrls.Select(u => u.AbsoluteString));
+            Assert.Equal(2, AVAudioPlayer.PlayedUrls.Count);
+            Assert.Equal(sound, AVAudioPlayer.PlayedUrls[0].Path);
+        }
+
+        [Fact]
+        public void CameraAndPhotoLibraryHandBackThePickedPhotoOrMovieOrTheCancellation()
+        {
+            var mobile = Launch();
+            UIImagePickerController.AvailableSourceTypes.Add(UIImagePickerControllerSourceType.Camera);
+            UIImagePickerController.AvailableSourceTypes.Add(UIImagePickerControllerSourceType.PhotoLibrary);
+            var results = new List<MediaPickerResult>();
+
+            UIImagePickerController.NextPick = new UIImagePickerMediaPickedEventArgs { OriginalImage = new UIImage(new CGSize(640, 480)) };
+            mobile.Camera.Capture(new CameraCaptureSettings { ThumbnailWidth = 64, ThumbnailHeight = 48 }, results.Add);
+            MainThread.Drain();
+            UIImagePickerController.NextPick = new UIImagePickerMediaPickedEventArgs { MediaUrl = NSUrl.FromFilename("/var/mobile/clip.mov") };
+            mobile.MediaLibrary.ShowPicker(new MediaLibrarySettings { MediaType = CameraMediaType.Movie }, results.Add);
+            MainThread.Drain();
+            mobile.MediaLibrary.ShowPicker(new MediaLibrarySettings(), results.Add);
+            MainThread.Drain();
+
+            Assert.True(mobile.Camera.IsSupported());
+            Assert.Equal(CameraMediaType.Photo, results[0].ResultType);
+            Assert.Equal(new CGSize(640, 480), UIImage.LoadFromData(NSData.FromArray(results[0].ImageData)).Size);
+            Assert.Equal(new CGSize(64, 48), UIImage.LoadFromData(NSData.FromArray(results[0].ThumbnailImageData)).Size);
+            Assert.Equal(CameraMediaType.Movie, results[1].ResultType);
+            Assert.Equal("file:///var/mobile/clip.mov", results[1].MediaUrl);
+            Assert.True(results[2].IsCancelled);
+            Assert.Null(Root.PresentedViewController);
+        }
+
+        private static byte[] Png(int width, int height)
+        {
+            return new UIImage(new CGSize(width, height)).AsPNG().ToArray();
+        }
+
+        [Fact]
+        public void ContactIsSavedLoadedWithAllItsPartsAndPicked()
+        {
+            var mobile = Launch();
+            ABAddressBook.AuthorizationStatus = ABAuthorizationStatus.NotDetermined;
+            ABAddressBook.UserGrantsAccess = true;
+            var contact = new Contact { Prefix = "Dr.", FirstName = "Ann", MiddleName = "B", LastName = "Lee", Nickname = "Annie", Photo = Png(2, 2) };
+            contact.Emails.Add(new Email { Address = "ann@example.com", Label = "work" });
+            contact.Phones.Add(new Phone { Number = "5550101", Label = "mobile" });
+            contact.Addresses.Add(new Address { Label = "home", StreetAddress = "Jl. Sudirman 1", City = "Jakarta", Region = "DKI", PostalCode = "10220", Country = "Indonesia" });
+            contact.Organizations.Add(new Organization { Name = "Intersoft", ContactTitle = "Engineer" });
+            contact.Websites.Add(new Website { Address = "http://www.example.com" });
+            contact.Relationships.Add(new Relationship { Name = "Cody", Type = RelationshipType.Child });
+            contact.Notes.Add(new Note { Contents = "Met at the fair" });
+
+            Assert.True(mobile.Contact.SaveContact(contact));
+            var loaded = mobile.Contact.LoadContacts().Single(c => c.Id == contact.Id);
+
+            Assert.Equal("Dr. Ann B Lee", loaded.DisplayName);
+            Assert.Equal("Annie", loaded.Nickname);
+            Assert.Equal(EmailType.Business, loaded.Emails.Single().Type);
+            Assert.Equal(PhoneType.Mobile, loaded.Phones.Single().Type);
+            var address = loaded.Addresses.Single();
+            Assert.Equal(new[] { "Jl. Sudirman 1", "Jakarta", "DKI", "10220", "Indonesia" }, new[] { address.StreetAddress, address.City, address.Region, address.PostalCode, address.Country });
+            Assert.Equal(AddressType.Home, address.Type);
+            Assert.Equal(new[] { "Intersoft", "Engineer" }, new[] { loaded.Organizations.Single().Name, loaded.Organizations.Single().ContactTitle });
+            Assert.Equal("http://www.example.com", loaded.Websites.Single().Address);
+            Assert.Equal(RelationshipType.Child, loaded.Relationships.Single().Type);
+            Assert.StartsWith("Met at the fair", loaded.Notes.Single().Contents);
+            Assert.Equal(contact.Photo, loaded.Photo);
+
+            ContactPickerResult picked = null;
+            ABPeoplePickerNavigationController.PersonIdToPick = int.Parse(contact.Id);
+            mobile.Contact.PickContact(r => picked = r);
+            MainThread.Drain();
+            Assert.Equal("Lee", picked.Contact.LastName);
+            Assert.Null(Root.PresentedViewController);
+
+            Assert.True(mobile.Contact.DeleteContact(contact));
+            Assert.DoesNotContain(mobile.Contact.LoadContacts(), c => c.Id == contact.Id);
+        }
+
+        [Fact]
+        public void ContactsStayClosedWhenAccessIsDenied()
+        {
+            var mobile = Launch();
+            ABAddressBook.AuthorizationStatus = ABAuthorizationStatus.NotDetermined;
+            ABAddressBook.UserGrantsAccess = false;
+
+            Assert.False(mobile.Contact.SaveContact(new Contact { FirstName = "Eve" }));
+            Assert.Empty(mobile.Contact.LoadContacts());
+            Assert.Equal(ABAuthorizationStatus.Denied, ABAddressBook.AuthorizationStatus);
+        }
+    }
+}
