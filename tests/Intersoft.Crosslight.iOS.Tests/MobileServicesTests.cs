@@ -259,5 +259,130 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Empty(mobile.Contact.LoadContacts());
             Assert.Equal(ABAuthorizationStatus.Denied, ABAddressBook.AuthorizationStatus);
         }
+    
+
+        private class NotifiedAppService : RecordingAppService
+        {
+            public NotifiedAppService(IApplicationContext context) : base(context) { }
+
+            public List<Notification> Received { get; } = new List<Notification>();
+
+            protected override void OnNotificationReceived(Notification notification) { Received.Add(notification); }
+        }
+
+        [Fact]
+        public void LocalNotificationsAreScheduledCancelledAndReachTheAppServiceWithTheirIdentifier()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Jakarta");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var mobile = Launch();
+                var application = UIApplication.SharedApplication;
+                var appService = new NotifiedAppService(ServiceProvider.GetService<IApplicationService>().GetContext());
+                ServiceProvider.AddService<IApplicationService>(appService);
+                mobile.Notification.CancelAllLocalNotifications();
+
+                var meeting = new LocalNotification("Standup", "Join") { ScheduledDate = DateTime.Now.AddHours(1), SoundName = "chime.caf", AutoRepeat = true, RepeatInterval = DateTimeInterval.Day };
+                mobile.Notification.ScheduleLocalNotification(meeting);
+                mobile.Notification.ScheduleLocalNotification(new LocalNotification("Lunch", "Eat") { ScheduledDate = DateTime.Now.AddHours(2) });
+                var scheduled = application.ScheduledLocalNotifications.First();
+                Assert.Equal(new[] { "Standup", "Join", "chime.caf" }, new[] { scheduled.AlertBody, scheduled.AlertAction, scheduled.SoundName });
+                Assert.Equal(NSCalendarUnit.Day, scheduled.RepeatInterval);
+                Assert.InRange(((DateTime)scheduled.FireDate - DateTime.UtcNow).TotalMinutes, 59, 61);
+
+                mobile.Notification.CancelLocalNotification(meeting.Identifier);
+                Assert.Equal("Lunch", application.ScheduledLocalNotifications.Single().AlertBody);
+                mobile.Notification.CancelAllLocalNotifications();
+                Assert.Empty(application.ScheduledLocalNotifications);
+
+                var now = new LocalNotification("Doors open", "Go") { ScheduledDate = DateTime.Now };
+                mobile.Notification.ScheduleLocalNotification(now);
+                MainThread.Drain();
+                var received = appService.Received.Single();
+                Assert.Equal(now.Identifier, received.Identifier);
+                Assert.Equal(new[] { "Doors open", "Go", UILocalNotification.DefaultSoundName }, new[] { received.Message, received.Title, received.SoundName });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
+        public void ShareSheetAndFacebookAndTwitterPostsArePresentedWithTheirContent()
+        {
+            var mobile = Launch();
+            var photo = Png(4, 3);
+
+            mobile.Social.ShowShareOptions("Look", new object[] { photo }, ShareActivityType.PostToFacebook | ShareActivityType.Mail);
+            var sheet = (UIActivityViewController)Root.PresentedViewController;
+            Assert.Equal(2, sheet.ActivityItems.Length);
+            Assert.Equal(photo, ((NSData)sheet.ActivityItems[1]).ToArray());
+            Assert.DoesNotContain(UIActivityType.Mail, sheet.ExcludedActivityTypes);
+            Assert.DoesNotContain(UIActivityType.PostToFacebook, sheet.ExcludedActivityTypes);
+            Assert.Equal(7, sheet.ExcludedActivityTypes.Length);
+            sheet.DismissViewController(false, null);
+
+            mobile.Social.ShowShareOptions("Look", null, ShareActivityType.ExcludeAll);
+            Assert.Equal(6, ((UIActivityViewController)Root.PresentedViewController).ExcludedActivityTypes.Length);
+            Root.DismissViewController(false, null);
+
+            mobile.Social.PostToFacebook("Hello", photo, new[] { Png(1, 1) });
+            var facebook = (SLComposeViewController)Root.PresentedViewController;
+            Root.DismissViewController(false, null);
+            mobile.Social.PostToTwitter("Tweet", null, null);
+            var twitter = (SLComposeViewController)Root.PresentedViewController;
+
+            Assert.Equal(SLServiceKind.Facebook, facebook.ServiceKind);
+            Assert.Equal("Hello", facebook.InitialText);
+            Assert.Equal(new CGSize(4, 3), facebook.Images[0].Size);
+            Assert.Equal(2, facebook.Images.Length);
+            Assert.Equal(SLServiceKind.Twitter, twitter.ServiceKind);
+            Assert.Empty(twitter.Images);
+        }
+
+        [Fact]
+        public void BackgroundSyncSetsAndClearsTheFetchInterval()
+        {
+            Launch();
+            var sync = ServiceProvider.GetService<ISyncService>();
+            var application = UIApplication.SharedApplication;
+
+            sync.EnableSync(null, 3600);
+            Assert.Equal(3600, application.MinimumBackgroundFetchInterval);
+            sync.EnableSync(null);
+            Assert.Equal(UIApplication.BackgroundFetchIntervalMinimum, application.MinimumBackgroundFetchInterval);
+            sync.DisableSync(null);
+            Assert.Equal(UIApplication.BackgroundFetchIntervalNever, application.MinimumBackgroundFetchInterval);
+        }
+
+        [Fact]
+        public void HashSignaturesOfEachAlgorithm()
+        {
+            Launch();
+            var hash = ServiceProvider.GetService<IHashCryptographicService>();
+            var key = System.Text.Encoding.UTF8.GetBytes("key");
+            const string input = "The quick brown fox jumps over the lazy dog";
+
+            Assert.True(hash.IsAlgorithmSupported(HashAlgorithmKind.SHA256));
+            Assert.Equal("3nybhbi3iqa8ino29wqQcBydtNk=", hash.CreateSignature(HashAlgorithmKind.HMACSHA1, input, key));
+            Assert.Equal("97yD9DBThCSxMpjmqm+xQ+9NWaFJRhdZl0edvC0aPNg=", hash.CreateSignature(HashAlgorithmKind.HMACSHA256, input, key));
+            Assert.Equal("L9ThxnotKPzthJ7hu3bnORuT6xI=", hash.CreateSignature(HashAlgorithmKind.SHA1, input, key));
+            Assert.Equal("16j7swfXgJRpypq8sAguT41WUeRtPNt2LQLQvzfJ5ZI=", hash.CreateSignature(HashAlgorithmKind.SHA256, input, null));
+            Assert.Throws<NotSupportedException>(() => hash.CreateSignature((HashAlgorithmKind)99, input, key));
+        }
+
+        [Fact]
+        public void EveryDeviceServiceIsReachedThroughTheMobileService()
+        {
+            var mobile = Launch();
+
+            Assert.Contains(mobile.Reachability, mobile.GetAllServices());
+            Assert.Equal(14, mobile.GetAllServices().Count());
+            Assert.NotNull(ServiceProvider.GetService<IAccountStoreService>());
+        }
     }
 }

@@ -68,7 +68,9 @@ namespace UIKit
     [Register("UIActivityViewController")]
     public class UIActivityViewController : UIViewController
     {
-        public UIActivityViewController(NSObject[] activityItems, UIActivity[] applicationActivities) { }
+        public UIActivityViewController(NSObject[] activityItems, UIActivity[] applicationActivities) { ActivityItems = activityItems; }
+
+        public NSObject[] ActivityItems { get; private set; }
 
         public virtual NSString[] ExcludedActivityTypes { get; set; }
     }

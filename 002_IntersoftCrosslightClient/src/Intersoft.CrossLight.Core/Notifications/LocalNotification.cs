@@ -19,6 +19,12 @@ namespace Intersoft.Crosslight.Mobile
             Title = title;
         }
 
+        public LocalNotification(Guid identifier)
+            : base(identifier)
+        {
+            Type = NotificationType.Local;
+        }
+
         public DateTime ScheduledDate { get; set; }
 
         public bool AutoRepeat { get; set; }

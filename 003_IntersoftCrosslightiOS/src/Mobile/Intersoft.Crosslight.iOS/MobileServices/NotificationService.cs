@@ -38,6 +38,10 @@ namespace Intersoft.Crosslight.iOS.MobileServices
             {
                 localNotification.SoundName = UILocalNotification.DefaultSoundName;
             }
+            else
+            {
+                localNotification.SoundName = notification.SoundName;
+            }
 
             localNotification.ApplicationIconBadgeNumber = notification.BadgeNumber;
             localNotification.HasAction = notification.HasAction;

@@ -29,7 +29,7 @@ namespace Intersoft.Crosslight.iOS
         /// <returns>The NSDate.</returns>
         public static NSDate ToNSDate(this DateTime date)
         {
-            return NSDate.FromTimeIntervalSinceReferenceDate((date - (new DateTime(2001, 1, 1, 0, 0, 0))).TotalSeconds);
+            return NSDate.FromTimeIntervalSinceReferenceDate(((date.Kind == DateTimeKind.Local ? date.ToUniversalTime() : date) - (new DateTime(2001, 1, 1, 0, 0, 0))).TotalSeconds);
         }
     }
 }

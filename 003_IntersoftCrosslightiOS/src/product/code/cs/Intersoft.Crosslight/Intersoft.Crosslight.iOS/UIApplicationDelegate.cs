@@ -277,8 +277,9 @@ namespace Intersoft.Crosslight.iOS
 		private LocalNotification CreateLocalNotification(UILocalNotification notification)
 		{
 			LocalNotification result;
+			Guid identifier;
 
-			var localNotification = new LocalNotification()
+			var localNotification = new LocalNotification(notification.UserInfo != null && Guid.TryParse(Convert.ToString(notification.UserInfo[MobileServices.NotificationService.NotificationIdentifierKey]), out identifier) ? identifier : Guid.NewGuid())
 			{
 				Title = notification.AlertAction,
 				Message = notification.AlertBody,
