@@ -66,7 +66,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
             if (IsFileExisted(fileName, folderKind))
             {
-                FileMode fileMode = FileMode.Open;
+                FileMode fileMode = FileMode.Truncate;
 
                 if (writeMode == FileWriteMode.Append)
                     fileMode = FileMode.Append;
@@ -119,7 +119,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
         public async Task<bool> WriteTextFileAsync(string data, string fileName, LocalFolderKind folderKind = LocalFolderKind.PrivateData,
             FileWriteMode writeMode = FileWriteMode.Overwrite)
         {
-            return await WriteFileAsync(Encoding.ASCII.GetBytes(data), fileName, folderKind, writeMode);
+            return await WriteFileAsync(Encoding.UTF8.GetBytes(data), fileName, folderKind, writeMode);
         }
         /// <summary>
         /// Deletes the specified file asynchronously.
