@@ -20,8 +20,18 @@ namespace Intersoft.Crosslight.iOS.Tests
 {
     // The device services as an app reaches them: IMobileService after the test app is launched; the stand-in
     // devices and Apple's apps answer from the state each test sets.
-    public class MobileServicesTests
+    public class MobileServicesTests : IDisposable
     {
+        // The device state a test changed goes back to a fresh device's.
+        public void Dispose()
+        {
+            CLLocationManager.Status = CLAuthorizationStatus.NotDetermined;
+            CLLocationManager.CurrentLocation = null;
+            UIImagePickerController.AvailableSourceTypes.Clear();
+            UIApplication.InstalledUrlSchemes.RemoveAll(s => s != "http" && s != "https");
+            ABAddressBook.AuthorizationStatus = ABAuthorizationStatus.NotDetermined;
+        }
+
         private static IMobileService Launch()
         {
             TestHost.Launch();
