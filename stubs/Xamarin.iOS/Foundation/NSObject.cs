@@ -54,7 +54,7 @@ namespace Foundation
         public virtual string Description { get { return ToString(); } }
 
         /// <summary>
-        /// Key-value coding: a value set for the key, else the public property of that name.
+        /// Key-value coding: a value set for the key, else the public or outlet property of that name.
         /// </summary>
         public virtual NSObject ValueForKey(NSString key)
         {
@@ -62,7 +62,9 @@ namespace Foundation
             if (values.TryGetValue(key, out value))
                 return value;
 
-            var property = GetType().GetProperty(key.ToString(), BindingFlags.Public | BindingFlags.Instance);
+            var property = GetType().GetProperty(key.ToString(), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (property != null && !property.GetMethod.IsPublic && property.GetCustomAttribute<OutletAttribute>() == null)
+                property = null;
             return property != null ? FromObject(property.GetValue(this)) : null;
         }
 

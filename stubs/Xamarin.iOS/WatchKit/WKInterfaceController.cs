@@ -1,6 +1,6 @@
 // Stand-in for Apple's WatchKit interface controller (WKInterfaceController) and the watch's navigation: controllers
-// are created by their registered or class name, woken with their context and activated or deactivated as they are
-// pushed, presented, popped or dismissed. ReloadRootControllers starts the watch app, as the watch's host does.
+// are created by their registered or class name (outlets connected as a storyboard does), woken with their context and
+// activated or deactivated as they are pushed, presented, popped or dismissed. ReloadRootControllers starts the watch app, as the watch's host does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +41,7 @@ namespace WatchKit
                 levels.Clear();
             }
             foreach (var controller in shown.Reverse()) controller.DidDeactivate();
-            Show(names, contexts, false);
+            if (names.Length > 0) Show(names, contexts, false);
         }
 
         public void PushController(string name, NSObject context) { Show(new[] { name }, new[] { context }, false); }
@@ -86,7 +86,18 @@ namespace WatchKit
             if (type == null)
                 throw new InvalidOperationException("No interface controller is named " + name);
             var withHandle = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr) }, null);
-            return (WKInterfaceController)(withHandle != null ? withHandle.Invoke(new object[] { IntPtr.Zero }) : Activator.CreateInstance(type, true));
+            return Connect((WKInterfaceController)(withHandle != null ? withHandle.Invoke(new object[] { IntPtr.Zero }) : Activator.CreateInstance(type, true)));
+        }
+
+        /// <summary>
+        /// Connects the object's outlets as the storyboard does: each empty outlet gets a new interface object of its type.
+        /// </summary>
+        internal static T Connect<T>(T obj)
+        {
+            foreach (var outlet in obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (outlet.CanWrite && typeof(WKInterfaceObject).IsAssignableFrom(outlet.PropertyType) && outlet.GetCustomAttribute<OutletAttribute>() != null && outlet.GetValue(obj) == null)
+                    outlet.SetValue(obj, Activator.CreateInstance(outlet.PropertyType));
+            return obj;
         }
 
         /// <summary>

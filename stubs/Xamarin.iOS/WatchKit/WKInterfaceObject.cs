@@ -73,7 +73,7 @@ namespace WatchKit
             var type = WKInterfaceController.FindType(typeof(NSObject), rowType);
             rows.Clear();
             for (var i = 0; type != null && i < numberOfRows; i++)
-                rows.Add((NSObject)Activator.CreateInstance(type, true));
+                rows.Add(WKInterfaceController.Connect((NSObject)Activator.CreateInstance(type, true)));
         }
 
         public NSObject GetRowController(nint index) { return index >= 0 && index < rows.Count ? rows[(int)index] : null; }

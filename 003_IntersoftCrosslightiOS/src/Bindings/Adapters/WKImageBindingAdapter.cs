@@ -109,6 +109,8 @@ namespace Intersoft.Crosslight.iOS.Watch
 
         internal void SetImage(WKInterfaceObject obj, UIImage image)
         {
+            var imageSettings = this.imageSettings;
+
             if (imageSettings == null)
             {
                 var tableSettings = obj.GetPropertyValue<WKTableViewSettings>(WKProperties.TableSettingsProperty);

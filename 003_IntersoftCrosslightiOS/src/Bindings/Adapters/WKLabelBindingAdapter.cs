@@ -24,7 +24,7 @@ namespace Intersoft.Crosslight.iOS.Watch
                     // So create an attributed string to set the text.
                     if (attributes.Strikethrough == true)
                     {
-                        NSMutableAttributedString aString = new NSMutableAttributedString(value.ToString());
+                        NSMutableAttributedString aString = new NSMutableAttributedString(System.Convert.ToString(obj.GetPropertyValue(BindableProperties.TextProperty)));
                         aString.AddAttribute(UIStringAttributeKey.StrikethroughStyle, NSObject.FromObject(NSUnderlineStyle.Single), new NSRange(0, aString.Length));
 
                         obj.SetText(aString);
@@ -35,8 +35,6 @@ namespace Intersoft.Crosslight.iOS.Watch
                         obj.SetTextColor(attributes.ForegroundColor.ToUIColor());
                     }
                 }
-
-                return;
             }
             else if (property == BindableProperties.TextProperty)
             {

@@ -48,6 +48,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 			if (_initializer != null)
 				_initializer.InitializeApplication(this);
 			service.OnStart(startParameter);
+			service.GetContext().RootViewModel = ViewModel;
 			service.OnActivate();
 		}
 

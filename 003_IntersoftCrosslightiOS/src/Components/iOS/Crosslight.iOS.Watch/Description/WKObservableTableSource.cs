@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Dynamic;
@@ -29,14 +30,15 @@ namespace Intersoft.Crosslight.iOS.Watch
 namespace Intersoft.Crosslight.iOS.Watch
 {
     /// <summary>
-    /// Fills a watch table with one row per item of the view model's items, and runs the selection
-    /// command or the detail navigation when a row is selected.
+    /// Fills a watch table with one row per item of the view model's items (again as they change), and runs the
+    /// selection command or the owner's detail navigation when a row is selected.
     /// </summary>
     public class WKObservableTableSource : IDisposable
     {
         private readonly WKInterfaceTable table;
         private readonly ItemBindingDescription binding;
         private List<object> items = new List<object>();
+        private INotifyCollectionChanged observedItems;
 
         public WKObservableTableSource(WKInterfaceTable table, ItemBindingDescription binding, IViewModel viewModel)
         {
@@ -55,8 +57,9 @@ namespace Intersoft.Crosslight.iOS.Watch
         {
             var source = ViewModel == null ? null : ViewModel.GetPropertyPathValue(binding.ItemsMemberPath ?? "Items") as IEnumerable;
             items = source == null ? new List<object>() : source.Cast<object>().ToList();
+            ObserveItems(source as INotifyCollectionChanged);
 
-            table.SetNumberOfRows(items.Count, "default");
+            table.SetNumberOfRows(items.Count, nameof(WKTableRowController));
 
             for (var i = 0; i < items.Count; i++)
             {
@@ -79,14 +82,16 @@ namespace Intersoft.Crosslight.iOS.Watch
 
             var command = table.GetPropertyValue<System.Windows.Input.ICommand>(BindableProperties.SelectedCommandProperty);
             var target = table.GetPropertyValue<NavigationTarget>(BindableProperties.DetailNavigationTargetProperty);
+            var owner = table.GetPropertyValue<WKInterfaceController>(WKProperties.OwnerProperty) as ISupportViewModel;
+            var navigable = (owner != null ? owner.ViewModel : ViewModel) as INavigable;
 
             if (command != null && command.CanExecute(item))
                 command.Execute(item);
-            else if (target != null && ViewModel is INavigable)
+            else if (target != null && navigable != null)
             {
                 var navigationTarget = target.Clone();
                 navigationTarget.Parameter = new NavigationParameter(item);
-                ((INavigable)ViewModel).NavigationService.Navigate(navigationTarget);
+                navigable.NavigationService.Navigate(navigationTarget);
             }
         }
 
@@ -96,7 +101,24 @@ namespace Intersoft.Crosslight.iOS.Watch
             if (notify != null)
                 notify.PropertyChanged -= OnViewModelPropertyChanged;
 
+            ObserveItems(null);
             ViewModel = null;
+        }
+
+        private void ObserveItems(INotifyCollectionChanged source)
+        {
+            if (observedItems != null)
+                observedItems.CollectionChanged -= OnItemsCollectionChanged;
+
+            observedItems = source;
+
+            if (observedItems != null)
+                observedItems.CollectionChanged += OnItemsCollectionChanged;
+        }
+
+        private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ReloadTableView(sender);
         }
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -8,5 +8,11 @@ namespace Intersoft.Crosslight.iOS.Watch
         public WKTableRowController()
         {
         }
+
+        [Outlet]
+        public WKInterfaceLabel TextLabel { get; set; }
+
+        [Outlet]
+        public WKInterfaceLabel DetailTextLabel { get; set; }
     }
 }

@@ -171,7 +171,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 
             if (context != null)
             {
-                binding.ItemsMemberPath = context.Binding.Path;
+                binding.ItemsMemberPath = context.Binding.Path.Substring(context.Binding.Path.IndexOf(".") + 1);
             }
 
             if (string.IsNullOrEmpty(binding.DisplayMemberPath))

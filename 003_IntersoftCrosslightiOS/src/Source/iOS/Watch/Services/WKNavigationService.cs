@@ -116,7 +116,7 @@ namespace Intersoft.Crosslight.iOS.Watch.Services
 
                     for (int i = 0; attr2 != null && i < attr2.Controllers.Length; i++)
                     {
-                        var type = GetViewModelType(targetViewContext);
+                        var type = GetViewModelType(attr2.Controllers[i]);
                         INavigable navigable2 = null;
 
                         if (typeof(IViewModel).IsAssignableFrom(type))

@@ -24,7 +24,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 			ServiceProvider.GetService<IViewService>().RunOnUIThreadIfNeeded(() =>
 				{
 					if (property == BindableProperties.OpacityProperty)
-						obj.SetAlpha((float)value);
+						obj.SetAlpha(System.Convert.ToSingle(value));
 					else if (property == BindableProperties.IsVisibleProperty)
 						obj.SetHidden(!(bool)value);
 					else
