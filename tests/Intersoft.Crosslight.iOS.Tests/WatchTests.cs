@@ -32,7 +32,10 @@ namespace Intersoft.Crosslight.iOS.Tests
         public string Greeting { get { return greeting; } set { greeting = value; OnPropertyChanged("Greeting"); } }
         public StyleAttributes GreetingStyle { get; set; } = new StyleAttributes { Strikethrough = true, ForegroundColor = Color.FromHex("#FF0000") };
         public DelegateCommand SayCommand { get; set; }
-        public string SayParameter { get; set; } = "hi";
+        private string sayParameter = "hi";
+        public string SayParameter { get { return sayParameter; } set { sayParameter = value; OnPropertyChanged("SayParameter"); } }
+        private string pictureUrl;
+        public string PictureUrl { get { return pictureUrl; } set { pictureUrl = value; OnPropertyChanged("PictureUrl"); } }
         public byte[] Picture { get; set; } = WatchTests.Png(40, 30);
         public bool IsOn { get { return isOn; } set { isOn = value; OnPropertyChanged("IsOn"); } }
         public float Level { get; set; } = 0.25f;
@@ -47,7 +50,7 @@ namespace Intersoft.Crosslight.iOS.Tests
 
         public WatchHomeViewModel()
         {
-            SayCommand = new DelegateCommand(p => Said.Add(p));
+            SayCommand = new DelegateCommand(p => Said.Add(p), p => p != null);
             OpenCommand = new DelegateCommand(p => Said.Add(p));
         }
     }
@@ -61,6 +64,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             AddBinding("SayButton", BindableProperties.TextProperty, "Greeting");
             AddBinding("SayButton", BindableProperties.CommandParameterProperty, "SayParameter");
             AddBinding("SayButton", BindableProperties.CommandProperty, "SayCommand");
+            AddBinding("SayButton", BindableProperties.ImageSourceProperty, "PictureUrl");
             AddBinding("PictureImage", BindableProperties.ImageProperty, "Picture");
             AddBinding("PictureImage", BindableProperties.OpacityProperty, "PictureOpacity");
             AddBinding("OnSwitch", BindableProperties.ValueProperty, "IsOn", BindingMode.TwoWay);
@@ -183,6 +187,10 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             home.InvokeCommand(home.SayButton);
             Assert.Equal(new object[] { "hi" }, viewModel.Said);
+            viewModel.SayParameter = null;
+            Assert.False(home.SayButton.Enabled);
+            home.InvokeCommand(home.SayButton);
+            Assert.Single(viewModel.Said);
 
             Assert.Equal(40, (int)home.PictureImage.Image.Size.Width);
             Assert.Equal(0.5f, (float)home.PictureImage.Alpha);
@@ -193,6 +201,12 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.False(viewModel.IsOn);
             home.UpdateSource(home.LevelSlider, 0.75f);
             Assert.Equal(0.75f, viewModel.Level);
+
+            // The watch app ends: the controller's bindings and table source are disposed.
+            WKInterfaceController.ReloadRootControllers(new string[0], null);
+            viewModel.Greeting = "Gone";
+            Assert.Equal("Bye", home.GreetingLabel.Text);
+            Assert.Null(home.ItemsTable.GetPropertyValue(WKProperties.TableSourceProperty));
         }
 
         [Fact]
@@ -255,6 +269,44 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(new[] { typeof(WatchDetailViewModel), typeof(WatchOtherPageViewModel) }, WatchDetailViewModel.Created.ConvertAll(v => v.GetType()));
             Assert.Equal(new object[] { "first page", "second page" }, WatchDetailViewModel.Created.ConvertAll(v => v.Parameter.Data));
             Assert.Same(WatchDetailViewModel.Created[0], ((WatchDetailController)WKInterfaceController.Current).ViewModel);
+        }
+
+        private class UrlImageLoader : IImageLoaderService
+        {
+            public List<string> Urls { get; } = new List<string>();
+
+            public void Configure(ImageLoaderGlobalSettings settings) { }
+            public void CancelLoad(CancellationTokenSource cancellationToken) { }
+            public IResourceCacheSession GetImageLoaderCacheSession() { return null; }
+            public void OnStateChanged(IApplicationService service, ApplicationState oldState, ApplicationState newState) { }
+
+            public Task<byte[]> LoadImageAsync(string url, string placeHolderImage, object userData = null, IImageLoaderDelegate loaderDelegate = null,
+                ImageLoaderSettings loaderSettings = null, CancellationTokenSource cancellationToken = null)
+            {
+                Urls.Add(url);
+                return Task.FromResult(Png(12, 12));
+            }
+        }
+
+        [Fact]
+        public void WatchImagesLoadFromUrlsAndKeepTheirOwnSettings()
+        {
+            var loader = new UrlImageLoader();
+            ServiceProvider.AddService<IImageLoaderService>(loader);
+            var home = StartWatch();
+
+            home.ViewModel.PictureUrl = "http://127.0.0.1/picture.png";
+            Assert.Equal(new[] { "http://127.0.0.1/picture.png" }, loader.Urls);
+            Assert.Equal(12, (int)home.SayButton.BackgroundImage.Size.Width);
+
+            var settings = new WKTableViewSettings();
+            settings.CellImageSettings.ImageSize = new CoreGraphics.CGSize(20, 20);
+            var rowImage = new WKInterfaceImage();
+            rowImage.SetPropertyValue(WKProperties.TableSettingsProperty, settings);
+            rowImage.SetPropertyValue(BindableProperties.ImageProperty, Png(40, 30));
+            Assert.Equal(20, (int)rowImage.Image.Size.Width);
+            home.PictureImage.SetPropertyValue(BindableProperties.ImageProperty, Png(40, 30));
+            Assert.Equal(40, (int)home.PictureImage.Image.Size.Width);
         }
     }
 }
