@@ -96,6 +96,7 @@ namespace Intersoft.Crosslight.iOS
 			}
 
 			this.UIActionSheet = actionSheet;
+			ActionPresenter.Presenter = this;
 
 			Owner = null;
 		}

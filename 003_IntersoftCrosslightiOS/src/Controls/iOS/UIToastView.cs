@@ -395,7 +395,7 @@ namespace Intersoft.Crosslight.iOS.Views
             }
 
             if (this.ResolvedSettings.Gravity == ToastGravity.Top)
-                return new CGPoint(width/2, toast.Frame.Size.Height/2 + this.ResolvedSettings.VerticalPadding);
+                return new CGPoint(width/2, toast.Frame.Size.Height/2 + this.ResolvedSettings.VerticalPadding + top);
 
             if (this.ResolvedSettings.Gravity == ToastGravity.Center)
                 return new CGPoint(width/2, height/2);

@@ -10,7 +10,6 @@ namespace Intersoft.Crosslight.iOS
 	public class ActivityPresenter : IActivityPresenter
 	{
 		private static object owner;
-		private UIActivityToastView toast;
 
 		public void SetOwner (object owner)
 		{
@@ -37,18 +36,16 @@ namespace Intersoft.Crosslight.iOS
 				view = ((UIViewController)owner).View;
 			}
 
-			toast = new UIActivityToastView (message, style);
-			toast.Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
+			new UIActivityToastView (message, style).Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
 
 			owner = null;
 		}
 
 		public void Hide ()
 		{
-			if (toast != null)
-				toast.Hide ();
-
-			toast = null;
+			// the activity shown is the one toast that may be visible at a time, whichever presenter showed it
+			if (UIActivityToastView.current != null)
+				UIActivityToastView.current.Hide ();
 		}
 	}
 }

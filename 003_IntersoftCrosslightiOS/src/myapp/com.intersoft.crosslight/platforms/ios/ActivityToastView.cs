@@ -103,7 +103,7 @@ namespace Intersoft.Crosslight.iOS.Views
                 }
                 else
                 {
-                    activityView.Frame = new CGRect(settings.VerticalPadding, settings.HorizontalPadding, activityView.IntrinsicContentSize.Width, activityView.IntrinsicContentSize.Height);
+                    activityView.Frame = new CGRect(settings.HorizontalPadding, settings.VerticalPadding, activityView.IntrinsicContentSize.Width, activityView.IntrinsicContentSize.Height);
 
                     label = new UILabel();
                     label.Lines = 1;
@@ -161,6 +161,8 @@ namespace Intersoft.Crosslight.iOS.Views
         public ActivityToastSettings(object view)
             : base(view)
         {
+            this.ActivityFrameWidth = 100f;
+            this.ActivityFrameHeight = 100f;
         }
 
         public float ActivityFrameWidth
