@@ -247,7 +247,8 @@ namespace Intersoft.Crosslight.iOS
         {
             base.DismissalTransitionDidEnd(completed);
 
-            ContainerView.RemoveFromSuperview();
+            if (completed)
+                ContainerView.RemoveFromSuperview();
         }
 
         /// <summary>
