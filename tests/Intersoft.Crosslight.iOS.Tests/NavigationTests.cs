@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CoreGraphics;
 using Foundation;
 using UIKit;
 using Intersoft.Crosslight;
@@ -14,10 +15,33 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override void Navigated(NavigatedParameter parameter) { Parameter = parameter; base.Navigated(parameter); }
     }
 
-    public class DetailViewController : UIViewController<DetailViewModel> { }
+    public class DetailViewController : UIViewController<DetailViewModel>
+    {
+        public DetailViewController() { Last = this; }
 
-    [RegisterNavigation("Compact")]
-    public class CompactDetailViewController : UIViewController<DetailViewModel> { }
+        public static DetailViewController Last { get; private set; }
+    }
+
+    public class MasterViewModel : ViewModelBase { }
+
+    public class MasterViewController : UIViewController<MasterViewModel> { }
+
+    [RegisterNavigation("Split", IsRootView = true)]
+    public class SplitViewController : UIMasterDetailViewController<MasterViewModel> { }
+
+    public class SceneViewModel : ViewModelBase { }
+
+    [Storyboard("Orders", "OrderScene")]
+    public class StoryboardViewController : UIViewController<SceneViewModel> { }
+
+    [Storyboard(null)]
+    public class MainSceneViewController : UIViewController<SceneViewModel> { }
+
+    [Register("OrderScene")]
+    public class OrderSceneViewController : UIViewController<SceneViewModel>
+    {
+        public OrderSceneViewController(IntPtr handle) : base(handle) { }
+    }
 
     public class NavigationTests
     {
@@ -57,6 +81,106 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             Assert.Null(Navigation.PresentedViewController);
             Assert.Equal("x", result.Data);
+        }
+
+        [Fact]
+        public void ModalPresentationTakesItsStylesAndReportsItsDismissal()
+        {
+            var start = Start();
+            var parameter = new NavigationParameter(NavigationMode.Modal) { ModalTransitionStyle = ModalTransitionStyle.CrossDissolve, ModalPresentationStyle = ModalPresentationStyle.FormSheet };
+
+            start.NavigationService.Navigate<DetailViewModel>(parameter);
+            var detail = (DetailViewController)Navigation.PresentedViewController;
+            Assert.Equal(UIModalTransitionStyle.CrossDissolve, detail.ModalTransitionStyle);
+            Assert.Equal(UIModalPresentationStyle.FormSheet, detail.ModalPresentationStyle);
+            NavigationResult dismissed = null;
+            detail.ViewDismissed += (sender, e) => dismissed = e.Result;
+
+            detail.ViewModel.NavigationService.Close();
+            Assert.Equal(NavigationResultAction.Done, dismissed.Action);
+        }
+
+        [Fact]
+        public void ForwardNavigationFromTheMasterSetsTheSplitViewsDetail()
+        {
+            var start = Start();
+
+            start.NavigationService.Navigate(new NavigationTarget(typeof(MasterViewModel), "Split", new NavigationParameter { Animated = false }));
+            MainThread.Drain();
+            var split = Assert.IsType<SplitViewController>(UIApplication.SharedApplication.KeyWindow.RootViewController);
+            Assert.IsType<MasterViewModel>(ServiceProvider.GetService<IApplicationService>().GetContext().RootViewModel);
+
+            split.MasterViewModel.NavigationService.Navigate<DetailViewModel>();
+            Assert.IsType<DetailViewController>(((UINavigationController)split.ViewControllers[1]).TopViewController);
+        }
+
+        [Fact]
+        public void PopoverOnATabletClosesFromItsViewModel()
+        {
+            UIDevice.CurrentDevice.UserInterfaceIdiom = UIUserInterfaceIdiom.Pad;
+            try
+            {
+                var start = Start();
+                Intersoft.Crosslight.iOS.Services.NavigationService.LastNavigationInitiator = new UIBarButtonItem(UIBarButtonSystemItem.Add);
+
+                var parameter = new NavigationParameter { PreferPopover = true };
+                parameter.AddPlatformFlag("PopoverContentWidth", 300f);
+                parameter.AddPlatformFlag("PopoverContentHeight", 200f);
+                start.NavigationService.Navigate<DetailViewModel>(parameter);
+                var detail = DetailViewController.Last;
+                var popover = PopoverManager.GetPopover(detail);
+                Assert.Equal(new CGSize(300, 200), popover.PopoverContentSize);
+                Assert.IsType<StartViewController>(Navigation.TopViewController);
+
+                detail.ViewModel.NavigationService.Close();
+                Assert.False(popover.PopoverVisible);
+                Assert.Null(PopoverManager.GetPopover(detail));
+            }
+            finally
+            {
+                UIDevice.CurrentDevice.UserInterfaceIdiom = UIUserInterfaceIdiom.Phone;
+            }
+        }
+
+        [Fact]
+        public void ControllerFactoryCreatesByTypeWithAViewModelOrFromAStoryboard()
+        {
+            Start();
+            var viewModel = new SceneViewModel();
+
+            var detail = new DetailViewModel();
+            var byType = (DetailViewController)Navigation.TopViewController.CreateViewController(typeof(DetailViewController), detail);
+            Assert.Same(detail, byType.ViewModel);
+
+            var scene = (OrderSceneViewController)UIViewControllerExtensions.CreateViewController(null, typeof(StoryboardViewController), viewModel);
+            Assert.Equal("Orders", scene.Storyboard.Name);
+            Assert.Same(viewModel, scene.ViewModel);
+
+            NSBundle.MainBundle.InfoDictionary[new NSString("UIMainStoryboardFile")] = new NSString("Main");
+            var main = UIViewControllerExtensions.CreateViewController(null, typeof(MainSceneViewController), viewModel);
+            Assert.Equal("Main", main.Storyboard.Name);
+        }
+
+        [Fact]
+        public void NavigatingToNoTargetIsRefused()
+        {
+            var start = Start();
+            Assert.Throws<ArgumentNullException>(() => start.NavigationService.Navigate(null));
+        }
+
+        [Fact]
+        public void CloseFromAResultsViewClosesItsSourceView()
+        {
+            var start = Start();
+            start.NavigationService.Navigate<DetailViewModel>(new NavigationParameter { Animated = false });
+            var source = DetailViewController.Last;
+            var results = new DetailViewController();
+            _ = results.View;
+
+            results.SetPropertyValue(UIProperties.SourceViewControllerProperty, source);
+            results.ViewModel.NavigationService.Close();
+
+            Assert.IsType<StartViewController>(Navigation.TopViewController);
         }
     }
 }

@@ -168,6 +168,10 @@ namespace Foundation
         public static NSBundle MainBundle { get { return main; } }
 
         public string BundlePath { get { return AppContext.BaseDirectory; } }
+
+        // The keys and values of the app's Info.plist, as the app declares them.
+        public NSDictionary InfoDictionary { get; } = new NSDictionary();
+        public NSObject ObjectForInfoDictionary(string key) { return InfoDictionary[new NSString(key)]; }
         public string ResourcePath { get { return AppContext.BaseDirectory; } }
 
         public string PathForResource(string name, string ofType)

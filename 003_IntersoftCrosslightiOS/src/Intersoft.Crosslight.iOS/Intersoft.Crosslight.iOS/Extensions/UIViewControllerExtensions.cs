@@ -338,7 +338,7 @@ namespace Intersoft.Crosslight.iOS
                     if (String.IsNullOrEmpty(attribute.NibName))
                     {
                         if (viewController == null)
-                            instance = UIStoryboard.FromName("UIMainStoryboardFile", null)
+                            instance = UIStoryboard.FromName(Foundation.NSBundle.MainBundle.ObjectForInfoDictionary("UIMainStoryboardFile").ToString(), null)
                                                .InstantiateViewController(identifier);
                         else
                             instance = viewController.Storyboard

@@ -9,6 +9,6 @@ namespace Intersoft.Crosslight.iOS
 		public static readonly BindableProperty HasStaticViewProperty = BindableProperty.Register ("HasStaticView", typeof (bool));
 		public static readonly BindableProperty SplitViewControllerProperty = BindableProperty.Register ("SplitViewController", typeof (UIViewController));
 		public static readonly BindableProperty IsClosedFromNavigationProperty = BindableProperty.Register ("IsClosedFromNavigation", typeof (bool));
-		public static readonly BindableProperty SourceViewControllerProperty = BindableProperty.Register ("SourceViewController", typeof (bool));
+		public static readonly BindableProperty SourceViewControllerProperty = BindableProperty.Register ("SourceViewController", typeof (UIViewController));
 	}
 }

@@ -126,6 +126,11 @@ namespace Intersoft.Crosslight.iOS.Services
             bool rootViewControlled = false;
             bool isInDetailNavigation = false;
 
+            if (target == null)
+            {
+                throw new ArgumentNullException("target", "target cannot be null");
+            }
+
             if (target.Parameter.NavigationMode == NavigationMode.Forward)
             {
                 viewContextController = BindingManager.GetViewContext(this.viewModel) as UIViewController;
@@ -151,11 +156,6 @@ namespace Intersoft.Crosslight.iOS.Services
                 {
                     isInDetailNavigation = true;
                 }
-            }
-
-            if (target == null)
-            {
-                throw new ArgumentNullException("target", "target cannot be null");
             }
 
             if (!this.initialized)

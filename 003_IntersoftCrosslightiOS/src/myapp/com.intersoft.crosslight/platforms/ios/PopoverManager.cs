@@ -46,9 +46,9 @@ namespace Intersoft.Crosslight.iOS
 
                 popover.DidDismiss -= HandleDidDismiss;
 
-                popover.Dispose();
-
                 ManagedPropertyBag.ClearValue(popover.GetHashCode(), "Initiator");
+
+                popover.Dispose();
             }
         }
 
