@@ -20,7 +20,12 @@ namespace Intersoft.Crosslight.iOS.Tests
     [RegisterNavigation("Overlay")]
     public class OverlayViewController : UIViewController<DetailViewModel>
     {
-        public OverlayViewController() { this.RegisterPresenter<OverlayModalPresenter>(settings => settings.PreferredContentSize = new CGSize(400, 200)); }
+        public OverlayViewController()
+        {
+            this.RegisterPresenter<OverlayModalPresenter>(settings => { settings.PreferredContentSize = new CGSize(400, 200); settings.EntryTransition = EntryTransition; });
+        }
+
+        public static IViewTransition EntryTransition { get; set; }
     }
 
     public class ContentPresentationTests
@@ -109,6 +114,38 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.NotNull(container.Superview);
             presented.ViewModel.NavigationService.Close();
             Assert.Null(container.Superview);
+        }
+
+        [Theory]
+        [InlineData(typeof(FadeTransition))]
+        [InlineData(typeof(ScaleTransition))]
+        [InlineData(typeof(SlideFromLeftTransition))]
+        [InlineData(typeof(SlideFromRightTransition))]
+        [InlineData(typeof(SlideFromTopTransition))]
+        [InlineData(typeof(SlideFromBottomTransition))]
+        [InlineData(typeof(ZoomTransition))]
+        public void TransitionsBringThePushedAndPresentedViewsToTheirFinalPlace(Type transitionType)
+        {
+            var start = Start();
+            var startView = Navigation.TopViewController.View;
+            Navigation.SetTransition((IViewTransition)Activator.CreateInstance(transitionType));
+
+            start.NavigationService.Navigate<DetailViewModel>();
+            MainThread.Drain();
+            var pushed = DetailViewController.Last.View;
+            Assert.Same(DetailViewController.Last, Navigation.TopViewController);
+            Assert.Equal(new[] { 1.0, 0, 0 }, new[] { (double)pushed.Alpha, pushed.Frame.X, pushed.Frame.Y });
+            Assert.True(pushed.Transform.IsIdentity);
+            Assert.Null(startView.Superview);
+
+            OverlayViewController.EntryTransition = (IViewTransition)Activator.CreateInstance(transitionType);
+            DetailViewController.Last.ViewModel.NavigationService.Navigate(new NavigationTarget(typeof(DetailViewModel), "Overlay", new NavigationParameter(NavigationMode.Modal)));
+            MainThread.Drain();
+            OverlayViewController.EntryTransition = null;
+            var content = Navigation.PresentedViewController.PresentationController.ContainerView.ViewWithTag(101);
+            Assert.Equal(new CGRect(20, 184, 280, 200), content.Frame);
+            Assert.Equal(1, content.Alpha);
+            Assert.True(content.Transform.IsIdentity);
         }
     }
 }

@@ -29,6 +29,14 @@ namespace Intersoft.Crosslight.iOS.Tests
     [RegisterNavigation("Split", IsRootView = true)]
     public class SplitViewController : UIMasterDetailViewController<MasterViewModel> { }
 
+    // A form whose scroll view makes room for the keyboard.
+    [RegisterNavigation("Form")]
+    public class FormViewController : UIViewController<DetailViewModel>
+    {
+        public override bool AutoScrollToVisible { get { return true; } }
+        public override void LoadView() { View = new UIScrollView(UIScreen.MainScreen.Bounds); View.AddSubview(new UITextField(new CGRect(10, 500, 200, 30))); }
+    }
+
     public class SceneViewModel : ViewModelBase { }
 
     [Storyboard("Orders", "OrderScene")]
@@ -181,6 +189,34 @@ namespace Intersoft.Crosslight.iOS.Tests
             results.ViewModel.NavigationService.Close();
 
             Assert.IsType<StartViewController>(Navigation.TopViewController);
+        }
+
+        [Fact]
+        public void KeyboardInsetsTheScrollingFormWhileAFieldIsFocused()
+        {
+            var start = Start();
+            start.NavigationService.Navigate<DetailViewModel>("Form");
+            var form = (UIScrollView)Navigation.TopViewController.View;
+            var field = (UITextField)form.Subviews.OfType<UITextField>().Single();
+
+            field.BecomeFirstResponder();
+            Assert.Equal(UIKeyboard.Height, form.ContentInset.Bottom);
+            field.ResignFirstResponder();
+            Assert.Equal(0, form.ContentInset.Bottom);
+        }
+
+        [Fact]
+        public void ViewServiceRunsWorkOnTheUIThreadInTheBackgroundAndAfterADelay()
+        {
+            Start();
+            var service = ServiceProvider.GetService<IViewService>();
+            var ran = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+            var later = (System.Threading.Tasks.Task)service.RunOnBackgroundThread(() => ran.Enqueue("delayed"), 50);
+            var now = (System.Threading.Tasks.Task)service.RunOnBackgroundThread(() => service.RunOnUIThread(() => ran.Enqueue("ui " + service.IsRunningOnUIThread())), 0);
+            Assert.True(System.Threading.Tasks.Task.WaitAll(new[] { later, now }, 5000));
+
+            Assert.Equal(new[] { "ui True", "delayed" }, ran);
         }
     }
 }
