@@ -14,7 +14,7 @@ namespace Foundation
 
     public class NSAttributedString : NSObject
     {
-        protected readonly List<Tuple<NSString, NSObject, NSRange>> attributes = new List<Tuple<NSString, NSObject, NSRange>>();
+        protected internal readonly List<Tuple<NSString, NSObject, NSRange>> attributes = new List<Tuple<NSString, NSObject, NSRange>>();
 
         public NSAttributedString(string str) { Value = str ?? string.Empty; }
 
@@ -40,6 +40,7 @@ namespace Foundation
     public class NSMutableAttributedString : NSAttributedString
     {
         public NSMutableAttributedString(string str) : base(str) { }
+        public NSMutableAttributedString(NSAttributedString attrStr) : base(attrStr.Value) { attributes.AddRange(attrStr.attributes); }
 
         public void AddAttribute(NSString attributeName, NSObject value, NSRange range) { attributes.Add(Tuple.Create(attributeName, value, range)); }
     }

@@ -22,7 +22,10 @@ namespace Intersoft.Crosslight
             {
                 List<object> list;
                 if (!views.TryGetValue(command, out list))
+                {
                     views[command] = list = new List<object>();
+                    command.CanExecuteChanged += OnCanExecuteChanged;
+                }
                 if (!list.Contains(view))
                     list.Add(view);
             }
@@ -34,8 +37,20 @@ namespace Intersoft.Crosslight
             {
                 List<object> list;
                 if (command != null && views.TryGetValue(command, out list) && list.Remove(view) && list.Count == 0)
+                {
                     views.Remove(command);
+                    command.CanExecuteChanged -= OnCanExecuteChanged;
+                }
             }
+        }
+
+        // Each adapter of the command's views asks the command again for its views.
+        private static void OnCanExecuteChanged(object sender, System.EventArgs e)
+        {
+            var command = (ICommand)sender;
+
+            foreach (var adapter in GetViews(command).Select(o => BindingManager.GetBindingAdapter(o.GetType())).OfType<ICommandBindingAdapter>().Distinct())
+                adapter.OnCommandCanExecuteChanged(command);
         }
 
         public static IEnumerable<object> GetViews(ICommand command)

@@ -26,14 +26,14 @@ namespace Intersoft.Crosslight.iOS
                 {
                     if (attributes.Strikethrough == true)
                     {
-                        var text = obj.AttributedText as NSMutableAttributedString;
+                        var text = new NSMutableAttributedString(obj.AttributedText);
                         text.AddAttribute(UIStringAttributeKey.StrikethroughStyle, NSObject.FromObject(NSUnderlineStyle.Single), new NSRange(0, text.Length));
                         obj.AttributedText = text;
                     }
 
                     if (!attributes.ForegroundColor.IsEmpty)
                     {
-                        var text = obj.AttributedText as NSMutableAttributedString;
+                        var text = new NSMutableAttributedString(obj.AttributedText);
                         text.AddAttribute(UIStringAttributeKey.ForegroundColor, UIColor.FromRGBA(attributes.ForegroundColor.R, attributes.ForegroundColor.G, attributes.ForegroundColor.B, attributes.ForegroundColor.A), new NSRange(0, text.Length));
                         obj.AttributedText = text;
                     }
