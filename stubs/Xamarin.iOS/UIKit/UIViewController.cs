@@ -41,12 +41,16 @@ namespace UIKit
                 {
                     LoadView();
                     if (view == null) view = new UIView();
+                    view.Controller = this;
                     ViewDidLoad();
                 }
                 return view;
             }
-            set { view = value; }
+            set { view = value; if (value != null) value.Controller = this; }
         }
+
+        // The controller's view passes events to the controller, the controller to its view's superview.
+        public override UIResponder NextResponder { get { return view != null ? view.Superview : null; } }
 
         public virtual UINavigationItem NavigationItem { get { return navigationItem ?? (navigationItem = new UINavigationItem(title)); } }
         public virtual bool Editing { get; set; }
