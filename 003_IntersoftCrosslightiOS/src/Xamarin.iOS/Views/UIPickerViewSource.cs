@@ -204,7 +204,7 @@ namespace Intersoft.Crosslight.iOS
                 views = new List<UIView>();
             }
 
-            if (views.Count < nrow + 1)
+            if (views.Count <= nrow || views[nrow] == null)
             {
                 UIView v = new UIView();
 
@@ -233,7 +233,9 @@ namespace Intersoft.Crosslight.iOS
 
                 v.AddSubview(label);
 
-                views.Insert(nrow, v);
+                while (views.Count <= nrow)
+                    views.Add(null);
+                views[nrow] = v;
             }
 
             LayoutSubviews(views[nrow]);
