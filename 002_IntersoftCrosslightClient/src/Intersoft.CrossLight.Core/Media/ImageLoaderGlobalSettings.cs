@@ -1,6 +1,6 @@
 namespace Intersoft.Crosslight
 {
-    public class ImageLoaderGlobalSettings
+    public class ImageLoaderGlobalSettings : IResourceCacheSettings
     {
         #region Private members
 

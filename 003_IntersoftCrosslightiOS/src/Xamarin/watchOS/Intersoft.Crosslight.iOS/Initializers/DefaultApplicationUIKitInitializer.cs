@@ -24,6 +24,8 @@ namespace Intersoft.Crosslight.iOS
 
             ServiceProvider.AddService<Intersoft.Crosslight.Services.IHashCryptographicService, Intersoft.Crosslight.iOS.Services.HashCryptographicService>();
             ServiceProvider.AddService<Intersoft.Crosslight.Mobile.ILocalStorageService, Intersoft.Crosslight.iOS.MobileServices.LocalStorageService>();
+            ServiceProvider.AddService<IResourceCacheService, Intersoft.Crosslight.iOS.Services.ResourceCacheService>();
+            ServiceProvider.AddService<IImageLoaderService, Intersoft.Crosslight.iOS.Services.ImageLoaderService>();
 			ServiceProvider.AddService<Intersoft.Crosslight.Services.ITypeResolverService, Intersoft.Crosslight.Services.DefaultTypeResolverService>();
 			ServiceProvider.AddService<IActivatorService, Intersoft.Crosslight.Services.ActivatorService>();
 
