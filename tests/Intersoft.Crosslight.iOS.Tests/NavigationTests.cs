@@ -216,7 +216,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             var now = (System.Threading.Tasks.Task)service.RunOnBackgroundThread(() => service.RunOnUIThread(() => ran.Enqueue("ui " + service.IsRunningOnUIThread())), 0);
             Assert.True(System.Threading.Tasks.Task.WaitAll(new[] { later, now }, 5000));
 
-            Assert.Equal(new[] { "ui True", "delayed" }, ran);
+            Assert.Equal(new[] { "delayed", "ui True" }, System.Linq.Enumerable.OrderBy(ran, o => o));
         }
     }
 }

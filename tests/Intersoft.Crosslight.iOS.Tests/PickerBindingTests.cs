@@ -17,14 +17,14 @@ namespace Intersoft.Crosslight.iOS.Tests
     }
 
     // A screen of choosers: date, progress, page, segments and a picker over a list of statuses.
-    public class ChoiceViewModel : ViewModelBase
+    public class PickerChoiceViewModel : ViewModelBase
     {
         private DateTime dueDate;
         private float progress;
         private string page;
         private object segmentValue, statusId, status;
 
-        public ChoiceViewModel()
+        public PickerChoiceViewModel()
         {
             Statuses = Enumerable.Range(1, 10).Select(i => new Status { Id = i, Name = "S" + i }).ToList();
         }
@@ -39,7 +39,7 @@ namespace Intersoft.Crosslight.iOS.Tests
     }
 
     [ImportBinding(typeof(ChoiceBindingProvider))]
-    public class ChoiceViewController : UIViewController<ChoiceViewModel>
+    public class PickerChoiceViewController : UIViewController<PickerChoiceViewModel>
     {
         public UIDatePicker DuePicker { get; private set; }
         public UIProgressView ProgressBar { get; private set; }
@@ -85,7 +85,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             TimeZoneInfo.ClearCachedData();
             try
             {
-                var screen = ControlBindingTests.Show(new ChoiceViewController());
+                var screen = ControlBindingTests.Show(new PickerChoiceViewController());
                 screen.ViewModel.DueDate = new DateTime(2024, 5, 1, 9, 30, 0, DateTimeKind.Local);
                 Assert.Equal(new DateTime(2024, 5, 1, 6, 30, 0), UIDatePickerBindingAdapter.NSDateToDateTime(screen.DuePicker.Date));
 
@@ -105,7 +105,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         {
             var page = Path.Combine(Path.GetTempPath(), "crosslight-page.html");
             File.WriteAllText(page, "<html><title>Terms</title></html>");
-            var screen = ControlBindingTests.Show(new ChoiceViewController());
+            var screen = ControlBindingTests.Show(new PickerChoiceViewController());
 
             screen.ViewModel.Progress = 0.5f;
             screen.ViewModel.Page = new Uri(page).AbsoluteUri;
@@ -118,7 +118,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         [Fact]
         public void SegmentedControlShowsItsItemsAndCarriesTheSelectionBothWays()
         {
-            var screen = ControlBindingTests.Show(new ChoiceViewController());
+            var screen = ControlBindingTests.Show(new PickerChoiceViewController());
             Assert.Equal(10, (int)screen.Segments.NumberOfSegments);
             Assert.Equal("S3", screen.Segments.TitleAt(2));
 
@@ -133,7 +133,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         [Fact]
         public void PickerSelectsTheBoundValueAndAPickSetsValueAndItem()
         {
-            var screen = ControlBindingTests.Show(new ChoiceViewController());
+            var screen = ControlBindingTests.Show(new PickerChoiceViewController());
             var picker = screen.StatusPicker;
             Assert.Equal(10, (int)picker.RowsInComponent(0));
 

@@ -292,8 +292,8 @@ namespace Intersoft.Crosslight.iOS.Tests
         public void WatchImagesLoadFromUrlsAndKeepTheirOwnSettings()
         {
             var loader = new UrlImageLoader();
-            ServiceProvider.AddService<IImageLoaderService>(loader);
             var home = StartWatch();
+            ServiceProvider.AddService<IImageLoaderService>(loader);
 
             home.ViewModel.PictureUrl = "http://127.0.0.1/picture.png";
             Assert.Equal(new[] { "http://127.0.0.1/picture.png" }, loader.Urls);

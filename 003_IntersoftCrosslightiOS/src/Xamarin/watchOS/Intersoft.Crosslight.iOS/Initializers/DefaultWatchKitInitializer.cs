@@ -23,6 +23,8 @@ namespace Intersoft.Crosslight.iOS.Watch
 			ServiceProvider.AddService<Intersoft.Crosslight.Mobile.ILocalStorageService, Intersoft.Crosslight.iOS.MobileServices.LocalStorageService>();
 			ServiceProvider.AddService<Intersoft.Crosslight.Services.ITypeResolverService, Intersoft.Crosslight.Services.DefaultTypeResolverService>();
 			ServiceProvider.AddService<IActivatorService, Intersoft.Crosslight.Services.ActivatorService>();
+            ServiceProvider.AddService<IResourceCacheService, Intersoft.Crosslight.iOS.Services.ResourceCacheService>();
+            ServiceProvider.AddService<IImageLoaderService, Intersoft.Crosslight.iOS.Services.ImageLoaderService>();
 
             ServiceProvider.AddService<INavigationService, Crosslight.iOS.Watch.Services.WKNavigationService>();
 
