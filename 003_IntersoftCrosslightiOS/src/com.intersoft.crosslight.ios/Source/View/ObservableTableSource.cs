@@ -810,7 +810,7 @@ namespace Intersoft.Crosslight.iOS
 
                 if (title == "#")
                 {
-                    return GroupItems.Count;
+                    return GroupItems.Count - 1;
                 }
             }
 

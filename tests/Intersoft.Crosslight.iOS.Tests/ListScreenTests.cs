@@ -1,0 +1,136 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using Foundation;
+using UIKit;
+using Intersoft.Crosslight;
+using Intersoft.Crosslight.ViewModels;
+using Xunit;
+
+namespace Intersoft.Crosslight.iOS.Tests
+{
+    public class Fruit
+    {
+        public Fruit(string name, string detail = null) { Name = name; Detail = detail; }
+        public string Name { get; set; }
+        public string Detail { get; set; }
+        public byte[] Image { get; set; }
+        public override string ToString() { return Name; }
+    }
+
+    public class FruitListViewModel : EditableListViewModelBase<Fruit>
+    {
+        public FruitListViewModel()
+        {
+            SourceItems = new ObservableCollection<Fruit> { new Fruit("Apple", "red") { Image = new UIImage(new CoreGraphics.CGSize(3, 2)).AsPNG().ToArray() }, new Fruit("Banana", "yellow") };
+        }
+    }
+
+    public class FruitGroup : IGroupItem
+    {
+        public FruitGroup(string title, IList items) { Title = title; Items = items; }
+        public string Title { get; private set; }
+        public IList Items { get; private set; }
+    }
+
+    public class Basket : List<Fruit> { }
+
+    // Fruits of one basket in sections by their first letter.
+    public class BasketViewModel : GroupListViewModelBase<Basket, Fruit>
+    {
+        public BasketViewModel()
+        {
+            Group = new Basket { new Fruit("Apple"), new Fruit("Avocado"), new Fruit("Banana") };
+        }
+
+        public override void RefreshGroupItems()
+        {
+            GroupItems = Items.GroupBy(o => o.Name.Substring(0, 1)).Select(o => new FruitGroup(o.Key, o.ToList())).ToList();
+        }
+
+        protected override void OnItemsChanged(IEnumerable<Fruit> items) { RefreshGroupItems(); }
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e) { RefreshGroupItems(); }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class BasketTableViewController : UITableViewController<BasketViewModel>
+    {
+        public override bool ShowGroupHeader { get { return true; } }
+        public override bool ShowSectionIndex { get { return true; } }
+    }
+
+    public class FruitBindingProvider : BindingProvider
+    {
+        public FruitBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.ItemsSourceProperty, "Items");
+            AddBinding("TableView", BindableProperties.DisplayMemberPathProperty, "Name", true);
+            AddBinding("TableView", BindableProperties.DetailMemberPathProperty, "Detail", true);
+            AddBinding("TableView", BindableProperties.ImageMemberPathProperty, "Image", true);
+        }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class FruitTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Subtitle; } }
+    }
+
+    public class ListScreenTests
+    {
+        private static TScreen Show<TScreen>(TScreen screen) where TScreen : UIViewController
+        {
+            TestHost.Launch();
+            var navigation = (UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController;
+            navigation.PushViewController(screen, false);
+            MainThread.Drain();
+            return screen;
+        }
+
+        [Fact]
+        public void RowsShowTheItemsAndFollowTheCollection()
+        {
+            var screen = Show(new FruitTableViewController());
+            var table = screen.TableView;
+            var items = (ObservableCollection<Fruit>)screen.ViewModel.Items;
+            Assert.Equal(new[] { "Apple", "Banana" }, table.VisibleCells.Select(o => o.TextLabel.Text));
+            Assert.Equal("yellow", table.VisibleCells[1].DetailTextLabel.Text);
+
+            Assert.Equal(new CoreGraphics.CGSize(3, 2), table.VisibleCells[0].ImageView.Image.Size);
+
+            items.Add(new Fruit("Cherry"));
+            items.RemoveAt(0);
+            items[0] = new Fruit("Blueberry");
+            items.Move(0, 1);
+            MainThread.Drain();
+            Assert.Equal(new[] { "Cherry", "Blueberry" }, table.VisibleCells.Select(o => o.TextLabel.Text));
+
+            items[0].Name = "Sour cherry";
+            ((IDataChangeTracker)screen.ViewModel).OnDataChanged(items[0]);
+            Assert.Equal("Sour cherry", table.VisibleCells[0].TextLabel.Text);
+
+            items.Clear();
+            Assert.Empty(table.VisibleCells);
+        }
+    
+        [Fact]
+        public void GroupsMakeSectionsWithHeadersAndAnIndex()
+        {
+            var screen = Show(new BasketTableViewController());
+            var table = screen.TableView;
+            var source = table.Source;
+            Assert.Equal(2, (int)source.NumberOfSections(table));
+            Assert.Equal(new[] { "A", "B" }, table.Subviews.OfType<UITableViewHeaderFooterView>().Select(o => o.TextLabel.Text));
+            Assert.Equal(27, source.SectionIndexTitles(table).Length);
+            Assert.Equal(1, (int)source.SectionFor(table, "b", 1));
+            Assert.Equal(1, (int)source.SectionFor(table, "#", 26));
+
+            ((ObservableCollection<Fruit>)screen.ViewModel.Items).Add(new Fruit("Cherry"));
+            MainThread.Drain();
+            Assert.Equal(new[] { "A", "B", "C" }, table.Subviews.OfType<UITableViewHeaderFooterView>().Select(o => o.TextLabel.Text));
+            Assert.Equal("Cherry", table.CellAt(NSIndexPath.FromRowSection(0, 2)).TextLabel.Text);
+        }
+    }
+}
