@@ -72,10 +72,31 @@ namespace Intersoft.Crosslight.iOS.Tests
         }
     }
 
+    public class SelectionBindingProvider : FruitBindingProvider
+    {
+        public SelectionBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.SelectedItemProperty, "SelectedItem", BindingMode.TwoWay);
+            AddBinding("TableView", BindableProperties.SelectedItemsProperty, "SelectedItems", BindingMode.TwoWay);
+        }
+    }
+
     [ImportBinding(typeof(FruitBindingProvider))]
     public class FruitTableViewController : UITableViewController<FruitListViewModel>
     {
         public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Subtitle; } }
+    }
+
+    [ImportBinding(typeof(SelectionBindingProvider))]
+    public class ChoiceTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public TableViewInteraction Interaction = TableViewInteraction.ChoiceInput;
+        public ChoiceInputMode Choice = ChoiceInputMode.Single;
+        public EditingOptions Editing = EditingOptions.AllowEditing | EditingOptions.AllowMultipleSelection;
+
+        public override TableViewInteraction InteractionMode { get { return Interaction; } }
+        public override ChoiceInputMode ChoiceInputMode { get { return Choice; } }
+        public override EditingOptions EditingOptions { get { return Editing; } }
     }
 
     public class ListScreenTests
@@ -115,6 +136,79 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Empty(table.VisibleCells);
         }
     
+        // What a touch on a row does: the table selects the row, then tells its delegate.
+        private static void Tap(UITableView table, int row, int section = 0)
+        {
+            var indexPath = NSIndexPath.FromRowSection(row, section);
+            var selected = (table.IndexPathsForSelectedRows ?? new NSIndexPath[0]).Contains(indexPath);
+            if (selected && table.Editing && table.AllowsMultipleSelectionDuringEditing)
+            {
+                table.DeselectRow(indexPath, false);
+                table.Source.RowDeselected(table, indexPath);
+                return;
+            }
+            table.SelectRow(indexPath, false, UITableViewScrollPosition.None);
+            table.Source.RowSelected(table, indexPath);
+        }
+
+        private static UITableViewCellAccessory[] Marks(UITableView table) { return table.VisibleCells.Select(o => o.Accessory).ToArray(); }
+
+        [Fact]
+        public void SingleChoiceMarksTheSelectedItemBothWays()
+        {
+            var screen = Show(new ChoiceTableViewController());
+            var table = screen.TableView;
+            var items = screen.ViewModel.Items.ToList();
+
+            Tap(table, 1);
+            Assert.Same(items[1], screen.ViewModel.SelectedItem);
+            Assert.Equal(new[] { UITableViewCellAccessory.None, UITableViewCellAccessory.Checkmark }, Marks(table));
+            Assert.Null(table.IndexPathForSelectedRow);
+
+            screen.ViewModel.SelectedItem = items[0];
+            Assert.Equal(new[] { UITableViewCellAccessory.Checkmark, UITableViewCellAccessory.None }, Marks(table));
+        }
+
+        [Fact]
+        public void MultipleChoiceTogglesSelectedItemsBothWays()
+        {
+            var screen = Show(new ChoiceTableViewController { Choice = ChoiceInputMode.Multiple });
+            var table = screen.TableView;
+            var items = screen.ViewModel.Items.ToList();
+
+            Tap(table, 0);
+            Tap(table, 1);
+            Tap(table, 0);
+            Assert.Equal(new[] { items[1] }, screen.ViewModel.SelectedItems);
+            Assert.Equal(new[] { UITableViewCellAccessory.None, UITableViewCellAccessory.Checkmark }, Marks(table));
+
+            screen.ViewModel.SelectedItems.Add(items[0]);
+            Assert.Equal(new[] { UITableViewCellAccessory.Checkmark, UITableViewCellAccessory.Checkmark }, Marks(table));
+        }
+
+        [Fact]
+        public void RowsSelectedWhileEditingFillSelectedItemsBothWays()
+        {
+            var screen = Show(new ChoiceTableViewController { Interaction = TableViewInteraction.Standard });
+            var table = screen.TableView;
+            var items = screen.ViewModel.Items.ToList();
+
+            Tap(table, 0);
+            Assert.Same(items[0], screen.ViewModel.SelectedItem);
+            Assert.Empty(screen.ViewModel.SelectedItems);
+
+            screen.SetEditing(true, false);
+            Tap(table, 1);
+            Assert.Equal(new[] { items[1] }, screen.ViewModel.SelectedItems);
+            screen.ViewModel.SelectedItems.Add(items[0]);
+            Assert.Equal(2, table.IndexPathsForSelectedRows.Length);
+            Tap(table, 1);
+            Assert.Equal(new[] { items[0] }, screen.ViewModel.SelectedItems);
+
+            screen.SetEditing(false, false);
+            Assert.Empty(screen.ViewModel.SelectedItems);
+        }
+
         [Fact]
         public void GroupsMakeSectionsWithHeadersAndAnIndex()
         {
