@@ -26,6 +26,27 @@ namespace Intersoft.Crosslight.iOS.Tests
         {
             SourceItems = new ObservableCollection<Fruit> { new Fruit("Apple", "red") { Image = new UIImage(new CoreGraphics.CGSize(3, 2)).AsPNG().ToArray() }, new Fruit("Banana", "yellow") };
         }
+
+        public List<string> Changes { get; } = new List<string>();
+
+        private ObservableCollection<Fruit> List { get { return (ObservableCollection<Fruit>)Items; } }
+
+        protected override void ExecuteAdd(object parameter) { Changes.Add("Add " + parameter); List.Insert(0, new Fruit("Cherry")); }
+        protected override void ExecuteDelete(object parameter) { Changes.Add("Delete " + parameter); List.Remove((Fruit)parameter); }
+
+        protected override void ExecuteReorder(object parameter)
+        {
+            var reorder = (ReorderParameter)parameter;
+            Changes.Add("Reorder " + reorder.Item + " " + reorder.RowIndex + ">" + reorder.ProposedRowIndex);
+            List.Move(reorder.RowIndex, reorder.ProposedRowIndex);
+        }
+
+        protected override void ExecuteEditAction(object parameter)
+        {
+            var edit = (EditingParameter)parameter;
+            Changes.Add(edit.CustomAction + " " + edit.Item);
+            edit.ShouldEndEditing = true;
+        }
     }
 
     public class FruitGroup : IGroupItem
@@ -79,6 +100,24 @@ namespace Intersoft.Crosslight.iOS.Tests
             AddBinding("TableView", BindableProperties.SelectedItemProperty, "SelectedItem", BindingMode.TwoWay);
             AddBinding("TableView", BindableProperties.SelectedItemsProperty, "SelectedItems", BindingMode.TwoWay);
         }
+    }
+
+    public class EditingBindingProvider : FruitBindingProvider
+    {
+        public EditingBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.IsEditingProperty, "IsEditing", BindingMode.TwoWay);
+            AddBinding("TableView", BindableProperties.AddItemCommandProperty, "AddCommand");
+            AddBinding("TableView", BindableProperties.DeleteItemCommandProperty, "DeleteCommand");
+            AddBinding("TableView", BindableProperties.ReorderItemCommandProperty, "ReorderCommand");
+            AddBinding("TableView", BindableProperties.EditActionCommandProperty, "EditActionCommand");
+        }
+    }
+
+    [ImportBinding(typeof(EditingBindingProvider))]
+    public class EditingTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public override EditingOptions EditingOptions { get { return EditingOptions.AllowEditing | EditingOptions.AllowReorder; } }
     }
 
     [ImportBinding(typeof(FruitBindingProvider))]
@@ -136,20 +175,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Empty(table.VisibleCells);
         }
     
-        // What a touch on a row does: the table selects the row, then tells its delegate.
-        private static void Tap(UITableView table, int row, int section = 0)
-        {
-            var indexPath = NSIndexPath.FromRowSection(row, section);
-            var selected = (table.IndexPathsForSelectedRows ?? new NSIndexPath[0]).Contains(indexPath);
-            if (selected && table.Editing && table.AllowsMultipleSelectionDuringEditing)
-            {
-                table.DeselectRow(indexPath, false);
-                table.Source.RowDeselected(table, indexPath);
-                return;
-            }
-            table.SelectRow(indexPath, false, UITableViewScrollPosition.None);
-            table.Source.RowSelected(table, indexPath);
-        }
+        private static void Tap(UITableView table, int row, int section = 0) { table.TapRow(NSIndexPath.FromRowSection(row, section)); }
 
         private static UITableViewCellAccessory[] Marks(UITableView table) { return table.VisibleCells.Select(o => o.Accessory).ToArray(); }
 
@@ -207,6 +233,35 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             screen.SetEditing(false, false);
             Assert.Empty(screen.ViewModel.SelectedItems);
+        }
+
+        [Fact]
+        public void EditingChangesReachTheEditableListViewModel()
+        {
+            var screen = Show(new EditingTableViewController());
+            var table = screen.TableView;
+            var model = screen.ViewModel;
+            var edit = screen.NavigationItem.RightBarButtonItem;
+
+            UIApplication.SharedApplication.SendAction(edit.Action, edit.Target, edit, null);
+            Assert.True(model.IsEditing);
+            Assert.True(table.Editing);
+            model.ToggleEditModeCommand.Execute(null);
+            Assert.False(screen.Editing);
+
+            var delete = table.SwipeRow(NSIndexPath.FromRowSection(0, 0));
+            table.TapRowAction(delete.Single(), NSIndexPath.FromRowSection(0, 0));
+            table.Source.CommitEditingStyle(table, UITableViewCellEditingStyle.Insert, NSIndexPath.FromRowSection(0, 0));
+            table.DragRow(NSIndexPath.FromRowSection(0, 0), NSIndexPath.FromRowSection(1, 0));
+            Assert.Equal(new[] { "Banana", "Cherry" }, table.VisibleCells.Select(o => o.TextLabel.Text));
+
+            screen.EditActions.Add(new UIEditAction("Flag"));
+            screen.Appearance.ToggleEditModeOnCellActions = true;
+            var actions = table.SwipeRow(NSIndexPath.FromRowSection(1, 0));
+            Assert.True(screen.Editing);
+            table.TapRowAction(actions.Single(), NSIndexPath.FromRowSection(1, 0));
+            Assert.False(screen.Editing);
+            Assert.Equal(new[] { "Delete Apple", "Add Banana", "Reorder Cherry 0>1", "Flag Cherry" }, model.Changes);
         }
 
         [Fact]

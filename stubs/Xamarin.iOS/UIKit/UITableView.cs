@@ -120,6 +120,56 @@ namespace UIKit
             if (IndexPathForSelectedRow != null) ScrollToRow(IndexPathForSelectedRow, atScrollPosition, animated);
         }
 
+        // What a finger does on the rows. UIKit has no API for touches; these members do what its gestures do.
+
+        /// <summary>
+        /// A tap on a row: selects it (a selected row is deselected when editing with multiple selection) and
+        /// tells the delegate, after deselecting the row selected before.
+        /// </summary>
+        public virtual void TapRow(NSIndexPath indexPath)
+        {
+            var multiple = Editing && AllowsMultipleSelectionDuringEditing;
+            foreach (var selected in selection.Where(o => multiple ? o.Equals(indexPath) : !o.Equals(indexPath)).ToArray())
+            {
+                DeselectRow(selected, false);
+                if (source != null) source.RowDeselected(this, selected);
+                if (multiple) return;
+            }
+            if (!AllowsSelection && !Editing) return;
+            SelectRow(indexPath, false, UITableViewScrollPosition.None);
+            if (source != null) source.RowSelected(this, indexPath);
+        }
+
+        /// <summary>
+        /// A swipe across an editable row: the actions it shows, or UIKit's Delete button when the delegate gives none.
+        /// </summary>
+        public virtual UITableViewRowAction[] SwipeRow(NSIndexPath indexPath)
+        {
+            if (source == null || !source.CanEditRow(this, indexPath)) return null;
+            source.WillBeginEditing(this, indexPath);
+            return source.EditActionsForRow(this, indexPath) ?? new[] { UITableViewRowAction.Create(UITableViewRowActionStyle.Destructive, "Delete", (action, path) => source.CommitEditingStyle(this, UITableViewCellEditingStyle.Delete, path)) };
+        }
+
+        /// <summary>
+        /// A tap on an action a swipe showed; then the row leaves its editing state.
+        /// </summary>
+        public virtual void TapRowAction(UITableViewRowAction action, NSIndexPath indexPath)
+        {
+            action.Handler(action, indexPath);
+            if (source != null) source.DidEndEditing(this, indexPath);
+        }
+
+        /// <summary>
+        /// A row dragged by its reorder control: the delegate may move the target, the source is told and the
+        /// rows are shown in the source's new order.
+        /// </summary>
+        public virtual void DragRow(NSIndexPath fromIndexPath, NSIndexPath toIndexPath)
+        {
+            if (source == null || !source.CanMoveRow(this, fromIndexPath)) return;
+            source.MoveRow(this, fromIndexPath, source.CustomizeMoveTarget(this, fromIndexPath, toIndexPath));
+            Load();
+        }
+
         /// <summary>
         /// Asks the source for everything again; the selection is cleared, as UIKit does.
         /// </summary>
