@@ -120,6 +120,93 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override EditingOptions EditingOptions { get { return EditingOptions.AllowEditing | EditingOptions.AllowReorder; } }
     }
 
+    // A custom cell whose height grows with its item's name.
+    public class NoteCell : UITableViewCell, ISupportDynamicHeight
+    {
+        public NoteCell() { ContentView.AddSubview(NameLabel = new UILabel()); }
+        public UILabel NameLabel { get; private set; }
+        public void WillDisplay(ITableViewController viewController, object item) { }
+        public float GetHeight(ITableViewController viewController, object item) { return 10 * ((Fruit)item).Name.Length; }
+    }
+
+    public class BadgeCell : NoteCell { }
+
+    public class NoteBindingProvider : BindingProvider
+    {
+        public NoteBindingProvider()
+        {
+            var template = new ItemBindingDescription();
+            template.ItemBindings.Add(new BindingContext("NameLabel", BindableProperties.TextProperty, new BindingDescription("Name")));
+            AddBinding("TableView", BindableProperties.ItemsSourceProperty, "Items");
+            AddBinding("TableView", BindableProperties.ItemTemplateBindingProperty, template, true);
+        }
+    }
+
+    [ImportBinding(typeof(NoteBindingProvider))]
+    public class NoteTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public NoteTableViewController()
+        {
+            CellTemplateSelector = new UIViewTemplateSelector(
+                new Dictionary<string, UIViewTemplate> { { "Note", new UIViewTemplate(typeof(NoteCell)) }, { "Badge", new UIViewTemplate(typeof(BadgeCell)) } },
+                (indexPath, item) => indexPath.Row == 0 ? "Note" : "Badge");
+        }
+
+        public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Custom; } }
+        public override UIViewTemplate CellTemplate { get { return CellTemplateSelector.CellTemplates["Note"]; } }
+    }
+
+    // A list that loads ten more fruits each time the end is reached.
+    public class PagedFruitViewModel : FruitListViewModel, ISupportIncrementalLoading
+    {
+        public PagedFruitViewModel() { EnableIncrementalLoading = true; }
+
+        public bool IsDataLoading { get; set; }
+        public bool EnableIncrementalLoading { get; set; }
+        public bool HasMoreItems { get { return Items.Count() < 30; } }
+        public int Loads { get; private set; }
+
+        public void LoadDataIncremental()
+        {
+            Loads++;
+            IsDataLoading = true;
+            OnPropertyChanged("IsDataLoading");
+        }
+
+        public void FinishLoading()
+        {
+            for (var i = 0; i < 10; i++)
+                ((ObservableCollection<Fruit>)Items).Add(new Fruit("Fig " + i));
+            IsDataLoading = false;
+            OnPropertyChanged("IsDataLoading");
+        }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class PagedTableViewController : UITableViewController<PagedFruitViewModel> { }
+
+    public class FruitDetailViewModel : ViewModelBase
+    {
+        public object Data { get; private set; }
+        public override void Navigated(NavigatedParameter parameter) { base.Navigated(parameter); Data = parameter.Data; }
+    }
+
+    public class FruitDetailViewController : UIViewController<FruitDetailViewModel> { }
+
+    public class NavigationBindingProvider : FruitBindingProvider
+    {
+        public NavigationBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(FruitDetailViewModel)), true);
+        }
+    }
+
+    [ImportBinding(typeof(NavigationBindingProvider))]
+    public class NavigationTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public override TableViewInteraction InteractionMode { get { return TableViewInteraction.Navigation; } }
+    }
+
     [ImportBinding(typeof(FruitBindingProvider))]
     public class FruitTableViewController : UITableViewController<FruitListViewModel>
     {
@@ -262,6 +349,57 @@ namespace Intersoft.Crosslight.iOS.Tests
             table.TapRowAction(actions.Single(), NSIndexPath.FromRowSection(1, 0));
             Assert.False(screen.Editing);
             Assert.Equal(new[] { "Delete Apple", "Add Banana", "Reorder Cherry 0>1", "Flag Cherry" }, model.Changes);
+        }
+
+        [Fact]
+        public void CustomCellsComeFromTheTemplateSelectorWithTheirOwnHeights()
+        {
+            var screen = Show(new NoteTableViewController());
+            var table = screen.TableView;
+            var cells = table.VisibleCells;
+            Assert.IsType<NoteCell>(cells[0]);
+            Assert.IsType<BadgeCell>(cells[1]);
+            Assert.Equal(new[] { "Apple", "Banana" }, cells.Select(o => ((NoteCell)o).NameLabel.Text));
+            Assert.Equal(new nfloat[] { 50, 60 }, cells.Select(o => o.Frame.Height));
+
+            var source = (DynamicHeightTableSource)table.Source;
+            screen.ViewModel.Items.First().Name = "Pear";
+            Assert.Equal(50, (double)source.GetHeightForRow(table, NSIndexPath.FromRowSection(0, 0)));
+            source.InvalidateRowCache();
+            Assert.Equal(40, (double)source.GetHeightForRow(table, NSIndexPath.FromRowSection(0, 0)));
+        }
+
+        [Fact]
+        public void ReachingTheEndLoadsMoreItemsOnce()
+        {
+            var screen = Show(new PagedTableViewController());
+            var table = screen.TableView;
+            table.Frame = new CoreGraphics.CGRect(0, 0, 320, 60);
+            var model = screen.ViewModel;
+            model.FinishLoading();
+
+            table.SetContentOffset(new CoreGraphics.CGPoint(0, table.ContentSize.Height - 60), true);
+            table.SetContentOffset(new CoreGraphics.CGPoint(0, table.ContentSize.Height - 50), true);
+            Assert.Equal(1, model.Loads);
+            Assert.IsType<UIActivityIndicatorView>(table.TableFooterView);
+
+            model.FinishLoading();
+            Assert.Null(table.TableFooterView);
+            Assert.Equal(22, table.VisibleCells.Length);
+            table.SetContentOffset(new CoreGraphics.CGPoint(0, table.ContentSize.Height - 60), true);
+            Assert.Equal(2, model.Loads);
+        }
+
+        [Fact]
+        public void TappedRowNavigatesToItsTargetWithTheItem()
+        {
+            var screen = Show(new NavigationTableViewController());
+            Tap(screen.TableView, 1);
+            MainThread.Drain();
+
+            var detail = Assert.IsType<FruitDetailViewController>(screen.NavigationController.TopViewController);
+            Assert.Same(screen.ViewModel.Items.ElementAt(1), detail.ViewModel.Data);
+            Assert.Equal(UITableViewCellAccessory.DisclosureIndicator, screen.TableView.VisibleCells[0].Accessory);
         }
 
         [Fact]
