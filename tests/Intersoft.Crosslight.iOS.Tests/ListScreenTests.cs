@@ -207,6 +207,32 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override TableViewInteraction InteractionMode { get { return TableViewInteraction.Navigation; } }
     }
 
+    // Fruits filtered by the start of their name, and by their colour unless the scope is "All".
+    public class SearchFruitViewModel : FruitListViewModel
+    {
+        public override void Filter(string query, string scope)
+        {
+            FilterItems = Items.Where(o => o.Name.StartsWith(query) && (scope == null || scope == "All" || o.Detail == scope)).ToList();
+        }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class SearchResultsViewController : UITableViewController<SearchFruitViewModel> { }
+
+    public class FruitSearchController : UISearchController<SearchFruitViewModel> { }
+
+    public class SearchingViewModel : SearchFruitViewModel
+    {
+        public SearchingViewModel() { ((ObservableCollection<Fruit>)Items).Add(new Fruit("Avocado", "green")); }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class SearchingTableViewController : UITableViewController<SearchingViewModel>
+    {
+        public override bool AllowSearching { get { return true; } }
+        public override string[] SearchScopes { get { return new[] { "All", "red" }; } }
+    }
+
     [ImportBinding(typeof(FruitBindingProvider))]
     public class FruitTableViewController : UITableViewController<FruitListViewModel>
     {
@@ -400,6 +426,42 @@ namespace Intersoft.Crosslight.iOS.Tests
             var detail = Assert.IsType<FruitDetailViewController>(screen.NavigationController.TopViewController);
             Assert.Same(screen.ViewModel.Items.ElementAt(1), detail.ViewModel.Data);
             Assert.Equal(UITableViewCellAccessory.DisclosureIndicator, screen.TableView.VisibleCells[0].Accessory);
+        }
+
+        [Fact]
+        public void SearchControllerFiltersIntoTheResultsScreen()
+        {
+            TestHost.Launch();
+            var search = new FruitSearchController();
+            var results = Assert.IsType<SearchResultsViewController>(search.SearchResultsController);
+            Assert.Same(results.ViewModel, search.ViewModel);
+            _ = results.View;
+
+            search.SearchBar.BecomeFirstResponder();
+            search.SearchBar.InsertText("B");
+            Assert.Equal(new[] { "Banana" }, results.TableView.VisibleCells.Select(o => o.TextLabel.Text));
+
+            var model = new SearchFruitViewModel();
+            Assert.Same(model, new UISearchController<SearchFruitViewModel>(model).ViewModel);
+        }
+
+        [Fact]
+        public void SearchDisplayFiltersByQueryAndScope()
+        {
+            var screen = Show(new SearchingTableViewController());
+            var searchBar = screen.SearchBar;
+            var results = screen.SearchDisplayController.SearchResultsTableView;
+            Assert.Same(searchBar, screen.TableView.TableHeaderView);
+
+            searchBar.BecomeFirstResponder();
+            searchBar.InsertText("A");
+            Assert.Equal(new[] { "Apple", "Avocado" }, results.VisibleCells.Select(o => o.TextLabel.Text));
+            searchBar.SelectedScopeButtonIndex = 1;
+            Assert.Equal(new[] { "Apple" }, results.VisibleCells.Select(o => o.TextLabel.Text));
+
+            searchBar.ScopeButtonTitles = null;
+            Assert.True(screen.SearchDisplayController.Delegate.ShouldReloadForSearchScope(screen.SearchDisplayController, 0));
+            Assert.Equal(new[] { "Apple", "Avocado" }, results.VisibleCells.Select(o => o.TextLabel.Text));
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace Intersoft.Crosslight.iOS
 
                 string searchOption = null;
 
-                if (controller.SearchBar.ScopeButtonTitles.Length > 0)
+                if (controller.SearchBar.ScopeButtonTitles != null && controller.SearchBar.ScopeButtonTitles.Length > 0)
                     searchOption = controller.SearchBar.ScopeButtonTitles[forSearchOption];
 
                 filteredModel.Filter(controller.SearchBar.Text, searchOption);

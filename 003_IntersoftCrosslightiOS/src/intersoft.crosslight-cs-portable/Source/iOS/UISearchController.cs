@@ -70,7 +70,8 @@ namespace Intersoft.Crosslight.iOS
 
         private void Initialize() {
             SearchResultsUpdater = this;
-            SearchResultsController.SetPropertyValue(UIProperties.SourceViewControllerProperty, this);
+            if (SearchResultsController != null)
+                SearchResultsController.SetPropertyValue(UIProperties.SourceViewControllerProperty, this);
         }
 
         #endregion
@@ -154,7 +155,7 @@ namespace Intersoft.Crosslight.iOS
 
         public IViewModel ViewModel {
             get {
-                return ((IViewContext)SearchResultsController).ViewModel;
+                return viewModel ?? ((IViewContext)SearchResultsController).ViewModel;
             }
         }
     }
