@@ -17,6 +17,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public string Name { get; set; }
         public string Detail { get; set; }
         public byte[] Image { get; set; }
+        public NavigationTarget Target { get; set; }
         public override string ToString() { return Name; }
     }
 
@@ -231,6 +232,24 @@ namespace Intersoft.Crosslight.iOS.Tests
     {
         public override bool AllowSearching { get { return true; } }
         public override string[] SearchScopes { get { return new[] { "All", "red" }; } }
+    }
+
+    public class TallHeaderView : UITableViewHeaderFooterView
+    {
+        public TallHeaderView(NSString reuseIdentifier) : base(reuseIdentifier) { Frame = new CoreGraphics.CGRect(0, 0, 320, 30); }
+    }
+
+    public class FruitHeaderView : UIView
+    {
+        public FruitHeaderView() { CountLabel = new UILabel(); Divider = new UIView(); }
+        [Outlet] private UILabel CountLabel { get; set; }
+        private UIView Divider { get; set; }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class HeaderTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public override UIViewTemplate HeaderViewTemplate { get { return new UIViewTemplate(typeof(FruitHeaderView)); } }
     }
 
     [ImportBinding(typeof(FruitBindingProvider))]
@@ -462,6 +481,33 @@ namespace Intersoft.Crosslight.iOS.Tests
             searchBar.ScopeButtonTitles = null;
             Assert.True(screen.SearchDisplayController.Delegate.ShouldReloadForSearchScope(screen.SearchDisplayController, 0));
             Assert.Equal(new[] { "Apple", "Avocado" }, results.VisibleCells.Select(o => o.TextLabel.Text));
+        }
+
+        [Fact]
+        public void OnlyOutletsOfTheHeaderViewAreRegisteredByName()
+        {
+            var screen = Show(new HeaderTableViewController());
+            Assert.IsType<UILabel>(screen.FindName("CountLabel"));
+            Assert.Null(screen.FindName("Divider"));
+        }
+
+        [Fact]
+        public void DisposingASearchingScreenLeavesTheResultsTableAlone()
+        {
+            var screen = Show(new SearchingTableViewController());
+            var results = screen.SearchDisplayController.SearchResultsTableView;
+            screen.Dispose();
+            Assert.Equal(44, (double)results.RowHeight);
+        }
+
+        [Fact]
+        public void TableSourceOnATableOfItsOwnUsesThatTable()
+        {
+            var screen = Show(new BasketTableViewController());
+            var table = new UITableView();
+            table.RegisterClassForHeaderFooterViewReuse(typeof(TallHeaderView), "HeaderTableCell");
+            var source = new ObservableTableSource(screen, new ItemBindingDescription { ItemsMemberPath = "Items" }, screen.ViewModel, table);
+            Assert.Equal(30, (double)source.GetHeightForHeader(table, 0));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ using UIKit;
 
 namespace Intersoft.Crosslight.iOS {
   public class UICollectionViewController<TViewModel> : UIKit.UICollectionViewController, ICollectionViewController, IChildController, INavigationContext, IViewContext, ISupportViewModel, IViewNotification, IViewModelInitializer, IServiceAccessor, ISupportItemBinding where TViewModel : class, IViewModel {
-    private bool? navigationBarHidden = false;
+    private bool? navigationBarHidden = null;
     private object navigationData = null;
     private TViewModel viewModel = null;
     private List<BindingContext> bindings = null;

@@ -78,6 +78,17 @@ namespace UIKit
             SetContentOffset(offset, animated);
         }
 
+        /// <summary>
+        /// What a finger's tap on an item does (UIKit has no API for touches): the item is selected and the delegate told.
+        /// </summary>
+        public virtual void TapItem(NSIndexPath indexPath)
+        {
+            if (!AllowsSelection || source == null || !source.ShouldSelectItem(this, indexPath)) return;
+            var cell = CellForItem(indexPath);
+            if (cell != null) cell.Selected = true;
+            source.ItemSelected(this, indexPath);
+        }
+
         public virtual void ReloadData() { Load(); }
 
         public virtual void InsertItems(NSIndexPath[] indexPaths) { updates.InsertedRows.AddRange(indexPaths); Update(); }

@@ -880,7 +880,7 @@ namespace Intersoft.Crosslight.iOS
 			{
 				if (typeof(UIView).IsAssignableFrom(childProperty.PropertyType) 
 				    && childProperty.DeclaringType != typeof(UIView)
-				    && childProperty.GetCustomAttributes(typeof(OutletAttribute), inherit: false) != null)
+				    && childProperty.GetCustomAttributes(typeof(OutletAttribute), inherit: false).Length > 0)
 				{
 					this.RegisterViewIdentifier(childProperty.Name, childProperty.GetValue(view, null) as NSObject);
 				}
@@ -1240,8 +1240,8 @@ namespace Intersoft.Crosslight.iOS
 				if (TableSource != null)
 					TableSource.Dispose();
 
-				if (FilteredTableSource != null)
-					FilteredTableSource.Dispose();
+				if (filteredTableSource != null)
+					filteredTableSource.Dispose();
 
 				if (this.SearchDisplayController != null)
 					this.SearchDisplayController.Dispose();

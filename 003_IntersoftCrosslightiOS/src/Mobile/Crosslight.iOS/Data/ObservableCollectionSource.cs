@@ -70,7 +70,7 @@ namespace Intersoft.Crosslight.iOS
             {
                 this.bindingDictionary = new Dictionary<string, List<BindingContext>>();
 
-                List<BindingContext> bindings = this.bindingDescription.ItemBindings;
+                List<BindingContext> bindings = new List<BindingContext>(this.bindingDescription.ItemBindings);
                 bindings.AddRange(this.bindingDescription.GroupBindings);
 
                 foreach (BindingContext context in bindings)
@@ -717,6 +717,8 @@ namespace Intersoft.Crosslight.iOS
                     target = target.Clone();
                     target.Parameter.Data = item;
                 }
+                else if (target.Parameter.Data == null)
+                    target.Parameter.Data = item;
 
                 if (navigable != null)
                 {
@@ -1020,8 +1022,7 @@ namespace Intersoft.Crosslight.iOS
                         position++;
                     }
 
-                    collectionView.InsertItems(replaceIndexPaths.ToArray());
-                    collectionView.DeleteItems(deleteIndexPaths.ToArray());
+                    collectionView.ReloadItems(replaceIndexPaths.ToArray());
                 }
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)

@@ -81,8 +81,21 @@ namespace Intersoft.Crosslight.iOS
         /// <param name="bindingDescription">The ItemBindingDescription instance to describe item binding settings.</param>
         /// <param name="viewModel">The ViewModel instance.</param>
         public ObservableTableSource(UIViewController viewController, ItemBindingDescription bindingDescription, IViewModel viewModel)
+            : this(viewController, bindingDescription, viewModel, null)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the ObservableTableSource class with the target UITableView instance.
+        /// </summary>
+        /// <param name="viewController"></param>
+        /// <param name="bindingDescription"></param>
+        /// <param name="viewModel">The ViewModel instance.</param>
+        /// <param name="specificTableView"></param>
+        public ObservableTableSource(UIViewController viewController, ItemBindingDescription bindingDescription, IViewModel viewModel, UITableView specificTableView)
             : this()
         {
+            this.specificTableView = specificTableView;
             this.parentController = viewController;
             this.viewModel = viewModel;
             this.bindingDescription = bindingDescription;
@@ -155,19 +168,6 @@ namespace Intersoft.Crosslight.iOS
             }
             footerHeight = footer.Bounds.Height;
             footer.Dispose();
-        }
-
-        /// <summary>
-        /// Initializes a new instance of the ObservableTableSource class with the target UITableView instance.
-        /// </summary>
-        /// <param name="viewController"></param>
-        /// <param name="bindingDescription"></param>
-        /// <param name="viewModel">The ViewModel instance.</param>
-        /// <param name="specificTableView"></param>
-        public ObservableTableSource(UIViewController viewController, ItemBindingDescription bindingDescription, IViewModel viewModel, UITableView specificTableView)
-            : this(viewController, bindingDescription, viewModel)
-        {
-            this.specificTableView = specificTableView;
         }
 
         /// <summary>
