@@ -234,6 +234,19 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override string[] SearchScopes { get { return new[] { "All", "red" }; } }
     }
 
+    public class TypedFruitCell : UITableViewCell<FruitListViewModel, Fruit>
+    {
+        public TypedFruitCell() { }
+        public TypedFruitCell(UITableViewCellStyle style, NSString reuseIdentifier) : base(style, reuseIdentifier) { }
+    }
+
+    [ImportBinding(typeof(FruitBindingProvider))]
+    public class TypedCellTableViewController : UITableViewController<FruitListViewModel>
+    {
+        public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Custom; } }
+        public override UIViewTemplate CellTemplate { get { return new UIViewTemplate(typeof(TypedFruitCell)); } }
+    }
+
     public class TallHeaderView : UITableViewHeaderFooterView
     {
         public TallHeaderView(NSString reuseIdentifier) : base(reuseIdentifier) { Frame = new CoreGraphics.CGRect(0, 0, 320, 30); }
@@ -412,6 +425,15 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(50, (double)source.GetHeightForRow(table, NSIndexPath.FromRowSection(0, 0)));
             source.InvalidateRowCache();
             Assert.Equal(40, (double)source.GetHeightForRow(table, NSIndexPath.FromRowSection(0, 0)));
+        }
+
+        [Fact]
+        public void TypedCellsGetTheirItemAndViewModel()
+        {
+            var screen = Show(new TypedCellTableViewController());
+            var cell = Assert.IsType<TypedFruitCell>(screen.TableView.VisibleCells[1]);
+            Assert.Same(screen.ViewModel.Items.ElementAt(1), cell.Item);
+            Assert.Same(screen.ViewModel, cell.ViewModel);
         }
 
         [Fact]
