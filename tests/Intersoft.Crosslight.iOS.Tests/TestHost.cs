@@ -49,6 +49,9 @@ namespace Intersoft.Crosslight.iOS.Tests
         public static TestAppDelegate Launch(NSDictionary launchOptions = null)
         {
             var application = UIApplication.SharedApplication;
+            foreach (var window in application.Windows)
+                window.EndEditing(true);
+
             var appDelegate = new TestAppDelegate();
             application.Delegate = appDelegate;
 

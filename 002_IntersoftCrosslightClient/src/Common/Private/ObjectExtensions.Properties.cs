@@ -58,8 +58,8 @@ namespace Intersoft.Crosslight
         }
 
         /// <summary>
-        /// Sets the value of a bindable property through the binding adapter of the object's type; a property that
-        /// the adapter supports two-way hands the value on to the source of its two-way binding.
+        /// Sets the value of a bindable property through the binding adapter of the object's type; a two-way
+        /// binding of that property passes the value on to its source.
         /// </summary>
         public static void SetPropertyValue(this object obj, BindableProperty property, object value)
         {
@@ -70,7 +70,7 @@ namespace Intersoft.Crosslight
             else
                 ManagedPropertyBag.SetValue(obj, property.Name, value);
 
-            var context = adapter != null && adapter.IsPropertySupported(property, true) ? obj.GetBindingContext(property) : null;
+            var context = BindingManager.GetBindingContext(obj, property);
 
             if (context != null && context.Binding.Mode == BindingMode.TwoWay)
                 context.UpdateSource(value);
