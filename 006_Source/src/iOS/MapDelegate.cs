@@ -29,6 +29,7 @@ namespace Intersoft.Crosslight.UI.iOS {
 	    private Route selectedRoute;
 	    private bool showAllRoutes;
 	    private IEnumerable<object> markers;
+	    private bool setTargetRect;
 
         public MapDelegate(MKMapView mapView) {
 			this.mapView = mapView;
@@ -131,6 +132,15 @@ namespace Intersoft.Crosslight.UI.iOS {
 	        }
 	        set {
 	            showAllRoutes = value;
+	        }
+	    }
+
+	    internal Boolean SetTargetRect {
+	        get {
+	            return setTargetRect;
+	        }
+	        set {
+	            setTargetRect = value;
 	        }
 	    }
 
@@ -257,7 +267,7 @@ namespace Intersoft.Crosslight.UI.iOS {
                         MapView.SetPropertyValue(MapProperties.RoutesProperty, list);
                         MapView.SetPropertyValue(MapProperties.SelectedRouteProperty, list.FirstOrDefault());
 
-                        var includeAlternativesRoutes = MapView.GetPropertyValue<bool>(MapProperties.IncludeAlternativeRoutesProperty);
+                        var includeAlternativesRoutes = metadata.IncludeAlternativeRoutes;
 
                         foreach (MKRoute route in response.Routes) {
                             OverlayList.Add(route);
@@ -330,7 +340,7 @@ namespace Intersoft.Crosslight.UI.iOS {
 	                avw.LeftCalloutAccessoryView = i;
 	            }
 
-	            var t = MapView.GetPropertyValue(MapProperties.MarkerNavigationTargetProperty);
+	            var t = MapView.GetPropertyValue(MapProperties.MarkerNavigationTargetProperty) ?? MapView.GetPropertyValue(MapProperties.MarkerNavigateCommandProperty);
 
 	            if (t != null) {
 	                var button = UIButton.FromType(UIButtonType.DetailDisclosure);
@@ -375,10 +385,10 @@ namespace Intersoft.Crosslight.UI.iOS {
 	            }
 	        }
             else {
-                var command = MapView.GetPropertyValue(MapProperties.CreateMarkerCommandProperty) as ICommand;
+                var command = MapView.GetPropertyValue(MapProperties.MarkerNavigateCommandProperty) as ICommand;
 
                 if (command != null) {
-                    var commandArgs = new MarkerNavigateCommandArgs(null);
+                    var commandArgs = new MarkerNavigateCommandArgs(accessoryObjects[button]);
 
                     if (command.CanExecute(commandArgs))
                         command.Execute(commandArgs);

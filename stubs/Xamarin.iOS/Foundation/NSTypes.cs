@@ -137,6 +137,7 @@ namespace Foundation
         public string Domain { get; private set; }
         public nint Code { get; private set; }
         public string LocalizedDescription { get { return Domain + " error " + Code; } }
+        public override string Description { get { return "Error Domain=" + Domain + " Code=" + Code + " \"" + LocalizedDescription + "\""; } }
     }
 
     public class NSSet : NSObject

@@ -16,6 +16,8 @@ namespace Intersoft.Crosslight
     {
         void Show(string message, ActivityStyle style);
 
+        void Show(string message, ActivityStyle style, bool useOverlay);
+
         void Hide();
     }
 

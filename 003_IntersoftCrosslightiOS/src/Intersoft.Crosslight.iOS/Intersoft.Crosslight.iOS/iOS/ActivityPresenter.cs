@@ -24,6 +24,11 @@ namespace Intersoft.Crosslight.iOS
 
 		public void Show (string message, ActivityStyle style)
 		{
+			Show (message, style, false);
+		}
+
+		public void Show (string message, ActivityStyle style, bool useOverlay)
+		{
 			object view = owner;
 
 			if (owner is IViewModel)
@@ -38,6 +43,7 @@ namespace Intersoft.Crosslight.iOS
 			}
 
 			toast = new UIActivityToastView (message, style);
+			toast.Settings.OverlayEnabled = useOverlay;
 			toast.Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
 
 			owner = null;

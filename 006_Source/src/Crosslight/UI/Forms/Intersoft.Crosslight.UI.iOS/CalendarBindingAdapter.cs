@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Foundation;
@@ -34,7 +37,61 @@ namespace Intersoft.Crosslight.UI.iOS
         private void OnSelectedDayCanExecuteChanged(ICommand command, UICalendar calendarView)
         {
             if (calendarView != null)
-                command.CanExecute(calendarView.GetPropertyValue(BindableProperties.CommandParameterProperty));
+                calendarView.UserInteractionEnabled = command.CanExecute(calendarView.GetPropertyValue(BindableProperties.CommandParameterProperty));
+        }
+
+        public override void SetValue(UICalendar view, BindableProperty property, object value)
+        {
+            if (property == Core.CalendarProperties.DisplayDateProperty)
+            {
+                if (value is DateTime)
+                    view.DisplayDate = (DateTime)value;
+            }
+            else if (property == Core.CalendarProperties.CalendarEventsProperty)
+            {
+                view.Events = GetEvents(view, value as IEnumerable);
+            }
+            else if (property == Core.CalendarProperties.SelectDayCommandProperty)
+            {
+                ICommand command = view.SelectDayCommand;
+
+                if (command != null)
+                {
+                    command.CanExecuteChanged -= OnCommandCanExecuteChanged;
+                    CommandManager.UnregisterCommand(command, view);
+                }
+
+                view.SelectDayCommand = command = value as ICommand;
+
+                if (command != null)
+                {
+                    command.CanExecuteChanged += OnCommandCanExecuteChanged;
+                    CommandManager.RegisterCommand(command, view);
+                    OnSelectedDayCanExecuteChanged(command, view);
+                }
+            }
+
+            base.SetValue(view, property, value);
+        }
+
+        // The bound items become calendar events: as they are, or through the calendar's binding description, whose
+        // members give each event's date and text while the item itself is the event's data.
+        private static IEnumerable<CalendarEvent> GetEvents(UICalendar view, IEnumerable items)
+        {
+            if (items == null)
+                return null;
+
+            var description = view.BindingDescription;
+
+            if (description == null)
+                return items.OfType<CalendarEvent>().ToList();
+
+            return items.Cast<object>().Select(item => new CalendarEvent()
+            {
+                Date = item.GetPropertyPathValue<DateTime>(description.DateMemberPath),
+                Text = Convert.ToString(item.GetPropertyPathValue(description.TextMemberPath)),
+                AdditionalData = item
+            }).ToList();
         }
     }
 }

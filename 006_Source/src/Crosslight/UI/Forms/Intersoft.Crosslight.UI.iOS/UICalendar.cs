@@ -40,7 +40,7 @@ namespace Intersoft.Crosslight.UI.iOS
         {
             get
             {
-                if (_bindingDescription != null)
+                if (_bindingDescription == null)
                 {
                     var description = this.GetPropertyValue<CalendarEventBindingDescription>(CalendarProperties.CalendarEventBindingDescriptionProperty);
                     if (description != null)
@@ -174,7 +174,7 @@ namespace Intersoft.Crosslight.UI.iOS
                         };
                     }
 
-                    cells[x, y].viewController = this;
+                    cells[x, y].Calendar = this;
                     cells[x, y].InitializeButton();
                 }
             }

@@ -1,0 +1,4 @@
+using Intersoft.Crosslight;
+
+// The application's start runs this assembly's ServiceInitializer (UIApplicationDelegate.RunExternalInitializer).
+[assembly: AutoInitializeServices]
