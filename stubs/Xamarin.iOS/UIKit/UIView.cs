@@ -48,7 +48,9 @@ namespace UIKit
         public virtual UIView Superview { get; private set; }
         public virtual UIView[] Subviews { get { return subviews.ToArray(); } }
         public virtual UIWindow Window { get { var view = this; while (view != null && !(view is UIWindow)) view = view.Superview; return view as UIWindow; } }
-        public override UIResponder NextResponder { get { return Superview; } }
+        // A view controller's root view answers to its controller first, as in UIKit's responder chain.
+        internal UIViewController ViewController { get; set; }
+        public override UIResponder NextResponder { get { return (UIResponder)ViewController ?? Superview; } }
         public virtual bool Hidden { get; set; }
         public virtual nfloat Alpha { get; set; } = 1;
         public virtual UIColor BackgroundColor { get; set; }
