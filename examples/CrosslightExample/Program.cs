@@ -7,6 +7,9 @@ using Foundation;
 using UIKit;
 using Intersoft.Crosslight;
 using Intersoft.Crosslight.iOS;
+using Intersoft.Crosslight.Services.PushNotification;
+using Intersoft.Crosslight.Services.Reporting;
+using Intersoft.Crosslight.Services.Reporting.iOS;
 using Intersoft.Crosslight.ViewModels;
 
 namespace CrosslightExample
@@ -38,7 +41,7 @@ namespace CrosslightExample
     }
 
     [Register("AppDelegate")]
-    public class AppDelegate : Intersoft.Crosslight.iOS.UIApplicationDelegate
+    public class AppDelegate : Intersoft.Crosslight.iOS.UIPushApplicationDelegate
     {
         public override bool FinishedLaunching(UIApplication application, NSDictionary launchOptions)
         {
@@ -60,7 +63,12 @@ namespace CrosslightExample
 
     public sealed class AppInitializer : IApplicationInitializer
     {
-        public void InitializeServices(IApplicationHost appHost) { }
+        // The app's push and reporting services; the push assembly's own initializer then adds its iOS provider.
+        public void InitializeServices(IApplicationHost appHost)
+        {
+            ServiceProvider.AddService<IPushNotificationService, PushNotificationService>();
+            ServiceProvider.AddService<IReportingService, ReportingService>();
+        }
 
         public void InitializeComponents(IApplicationHost appHost) { }
 

@@ -159,6 +159,10 @@ namespace UIKit
 
         public static void Main(string[] args, string principalClassName, string delegateClassName)
         {
+            // iOS loads the assemblies of the app bundle before the app starts.
+            foreach (var file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                try { Assembly.Load(AssemblyName.GetAssemblyName(file)); } catch (BadImageFormatException) { }
+
             shared = principalClassName == null ? new UIApplication() : (UIApplication)Activator.CreateInstance(FindClass(principalClassName));
             var app = shared;
             if (delegateClassName != null)
