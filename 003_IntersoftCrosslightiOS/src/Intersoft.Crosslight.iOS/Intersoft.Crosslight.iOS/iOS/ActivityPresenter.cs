@@ -23,6 +23,11 @@ namespace Intersoft.Crosslight.iOS
 
 		public void Show (string message, ActivityStyle style)
 		{
+			Show (message, style, false);
+		}
+
+		public void Show (string message, ActivityStyle style, bool useOverlay)
+		{
 			object view = owner;
 
 			if (owner is IViewModel)
@@ -36,7 +41,9 @@ namespace Intersoft.Crosslight.iOS
 				view = ((UIViewController)owner).View;
 			}
 
-			new UIActivityToastView (message, style).Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
+			var toast = new UIActivityToastView (message, style);
+			toast.Settings.OverlayEnabled = useOverlay;
+			toast.Show (view as UIView ?? UIApplication.SharedApplication.KeyWindow);
 
 			owner = null;
 		}
