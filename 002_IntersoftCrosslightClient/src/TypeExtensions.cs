@@ -29,7 +29,7 @@ namespace Intersoft.Crosslight
 		/// </summary>
 		public static T GetAttribute<T>(this Attribute[] attributes) where T : Attribute
 		{
-			return attributes.OfType<T>().FirstOrDefault();
+			return attributes.FirstOrDefault(o => o.GetType() == typeof(T)) as T;
 		}
 
 		/// <summary>

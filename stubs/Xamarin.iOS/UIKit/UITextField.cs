@@ -30,7 +30,8 @@ namespace UIKit
         public UITextField(IntPtr handle) : base(handle) { }
         public UITextField(NSCoder coder) : base(coder) { }
 
-        public virtual string Text { get; set; } = string.Empty;
+        private string text = string.Empty;
+        public virtual string Text { get { return text; } set { text = value ?? string.Empty; } }
         public virtual string Placeholder { get; set; }
         public virtual UIFont Font { get; set; } = UIFont.SystemFontOfSize(17);
         public virtual UIColor TextColor { get; set; } = UIColor.Black;
@@ -102,7 +103,8 @@ namespace UIKit
         public UITextView(IntPtr handle) : base(handle) { }
         public UITextView(NSCoder coder) : base(coder) { }
 
-        public virtual string Text { get; set; } = string.Empty;
+        private string text = string.Empty;
+        public virtual string Text { get { return text; } set { text = value ?? string.Empty; } }
         public virtual NSAttributedString AttributedText { get; set; }
         public virtual UIFont Font { get; set; } = UIFont.SystemFontOfSize(12);
         public virtual UIColor TextColor { get; set; } = UIColor.Black;

@@ -56,7 +56,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (pickerAttribute != null)
             {
-                isModal = pickerAttribute.Style == PickerStyle.Inline;
+                isModal = pickerAttribute.Style == PickerStyle.Modal;
                 title = this.GetString(pickerAttribute.Caption, pickerAttribute.CaptionKey);
             }
 

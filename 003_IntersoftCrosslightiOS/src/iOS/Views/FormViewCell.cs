@@ -1209,7 +1209,7 @@ namespace Intersoft.Crosslight.iOS.Views
 				                   width, (float)Math.Ceiling(measuredValues[1]))
 			};
 
-			if (DisplayAttribute != null)
+			if (StringInputAttribute != null)
 				textField.Placeholder = GetString(StringInputAttribute.Placeholder, StringInputAttribute.PlaceHolderKey);
 			
 			if (this.property.InitialValue != null)

@@ -5,6 +5,6 @@ namespace Intersoft.Crosslight.Forms
         System,
         Yes,
         No,
-        None
+        None = System
     }
 }

@@ -100,17 +100,17 @@ namespace Intersoft.Crosslight.iOS.Views
 			picker.Picker.Mode = (UIDatePickerMode)Enum.Parse (typeof (UIDatePickerMode), inputMode.ToString ());
 			
 			if (minValue != DateTime.MinValue)
-				picker.Picker.MinimumDate = minValue.ToNSDate ();
+				picker.Picker.MinimumDate = minValue.ToUniversalTime ().ToNSDate ();
 			
-			if (maxValue != DateTime.MinValue)
-				picker.Picker.MaximumDate = maxValue.ToNSDate ();
+			if (maxValue != DateTime.MaxValue)
+				picker.Picker.MaximumDate = maxValue.ToUniversalTime ().ToNSDate ();
 			
 			if (Property.InitialValue != null)
 			{
 				if (Property.InitialValue is string)
-					picker.Picker.SetDate (DateTime.Parse (Property.InitialValue.ToString(), CultureInfo.InvariantCulture).ToNSDate (), false);
+					picker.Picker.SetDate (DateTime.Parse (Property.InitialValue.ToString(), CultureInfo.InvariantCulture).ToUniversalTime ().ToNSDate (), false);
 				else if (Property.InitialValue is DateTime)
-					picker.Picker.SetDate (((DateTime)Property.InitialValue).ToNSDate (), false);
+					picker.Picker.SetDate (((DateTime)Property.InitialValue).ToUniversalTime ().ToNSDate (), false);
 			}
 			ConfigureBinding (picker.Picker, BindableProperties.ValueProperty);
 			

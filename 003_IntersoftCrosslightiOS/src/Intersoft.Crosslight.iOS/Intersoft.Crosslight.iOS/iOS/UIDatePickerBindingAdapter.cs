@@ -37,7 +37,7 @@ namespace Intersoft.Crosslight.iOS
 			if (property == BindableProperties.ValueProperty)
 			{
 				if (value != null && value is DateTime)
-					obj.SetDate (((DateTime)value).ToNSDate (), false);
+					obj.SetDate (((DateTime)value).ToUniversalTime ().ToNSDate (), false);
 			}
 			
 			base.SetValue (obj, property, value);

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
+using PropertyChangedEventHandler = System.ComponentModel.PropertyChangedEventHandler;
+using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Foundation;
+using UIKit;
+using Intersoft.Crosslight;
+using Intersoft.Crosslight.Forms;
+using Intersoft.Crosslight.Input;
+using Intersoft.Crosslight.iOS.Views;
+using Intersoft.Crosslight.ViewModels;
+using Xunit;
+
+namespace Intersoft.Crosslight.iOS.Tests
+{
+    // The item a form edits: every property raises PropertyChanged; the item is valid when it has a name.
+    [FormMetadataType(typeof(OrderMetadata))]
+    public class Order : INotifyPropertyChanged, IDataValidation
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string Pin { get { return Get<string>(); } set { Set(value); } }
+        public int Quantity { get { return Get<int>(); } set { Set(value); } }
+        public string Note { get { return Get<string>(); } set { Set(value); } }
+        public bool Express { get { return Get<bool>(); } set { Set(value); } }
+        public bool Gift { get { return Get<bool>(); } set { Set(value); } }
+        public bool Small { get { return Get<bool>(); } set { Set(value); } }
+        public bool Large { get { return Get<bool>(); } set { Set(value); } }
+        public float Rating { get { return Get<float>(); } set { Set(value); } }
+        public string Size { get { return Get<string>(); } set { Set(value); } }
+        public string Color { get { return Get<string>(); } set { Set(value); } }
+        public DateTime Delivery { get { return Get<DateTime>(); } set { Set(value); } }
+        public double Count { get { return Get<double>(); } set { Set(value); } }
+        public string Website { get { return Get<string>(); } set { Set(value); } }
+        public string Country { get { return Get<string>(); } set { Set(value); } }
+        public bool HasErrors { get; private set; }
+
+        public void Validate() { HasErrors = string.IsNullOrEmpty(Name); }
+
+        private T Get<T>([CallerMemberName] string name = null) { object value; return values.TryGetValue(name, out value) ? (T)value : default(T); }
+        private void Set(object value, [CallerMemberName] string name = null) { values[name] = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); }
+    }
+
+    [Form(Title = "{FormState} Order")]
+    public class OrderMetadata
+    {
+        [Section("Text")] public static TextSection Text;
+        [Section("Booleans")] public static BooleanSection Booleans;
+        [Section("Choices")] public static ChoiceSection Choices;
+        [Section("Actions")] public static ActionSection Actions;
+
+        public class TextSection
+        {
+            [StringInput(Placeholder = "Name", MaxLength = 5)]
+            [CommandBinding(Path = "FindCommand", SourceType = BindingSourceType.ViewModel, Parameter = "find")]
+            public static string Name;
+            [Editor(EditorType.Password)] public static string Pin;
+            public static int Quantity;
+            [Editor(EditorType.Entry)] [StringInput(Placeholder = "Note", AutoResize = true, MaxHeight = 80)] public static string Note;
+        }
+
+        public class BooleanSection
+        {
+            [Editor(EditorType.Switch)] public static bool Express;
+            public static bool Gift;
+            [Editor(EditorType.Switcher)] public static bool Small;
+            [Editor(EditorType.Switcher)] public static bool Large;
+        }
+
+        public class ChoiceSection
+        {
+            [Editor(EditorType.Slider)] [RangeInput(MinValue = 1, MaxValue = 10)] public static float Rating;
+            [Editor(EditorType.Segmented)] [SelectionInput(ListSourceMemberPath = "Sizes")] [SelectedValueBinding(Path = "Size")] public static string Size;
+            [Editor(EditorType.Picker)] [SelectionInput(ListSourceMemberPath = "Colors")] public static string Color;
+            [Editor(EditorType.Date)] [RangeInput(MinValue = "2020-01-01", MaxValue = "2020-12-31")] public static DateTime Delivery;
+            [Editor(EditorType.NumericStepper)] [RangeInput(MinValue = 0, MaxValue = 5)] public static double Count;
+        }
+
+        public class ActionSection
+        {
+            [Editor(EditorType.Button)] [Button(Parameter = "now")] [Binding(Path = "SubmitCommand", SourceType = BindingSourceType.ViewModel)]
+            public static string Submit;
+            [Editor(EditorType.Web)] public static string Website;
+            [Editor(EditorType.View)] public static string Country;
+        }
+    }
+
+    public class OrderEditorViewModel : EditorViewModelBase<Order>
+    {
+        public List<object> Executed { get; } = new List<object>();
+        public DelegateCommand FindCommand { get; private set; }
+        public DelegateCommand SubmitCommand { get; private set; }
+        public List<string> Sizes { get; } = new List<string> { "S", "M", "L" };
+        public List<string> Colors { get; } = new List<string> { "Red", "Green", "Blue" };
+
+        public OrderEditorViewModel()
+        {
+            FindCommand = new DelegateCommand(o => Executed.Add(o));
+            SubmitCommand = new DelegateCommand(o => Executed.Add(o));
+        }
+    }
+
+    public class OrderEditorViewController : UIFormViewController<OrderEditorViewModel>
+    {
+        public OrderEditorViewController(OrderEditorViewModel viewModel) : base(viewModel) { }
+    }
+
+    public class FormTests
+    {
+        private OrderEditorViewController controller;
+
+        private OrderEditorViewController Show(Order item, bool isNew = false)
+        {
+            TestHost.Launch();
+            var navigation = (UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController;
+            var viewModel = new OrderEditorViewModel { Item = item, IsNewItem = isNew };
+            controller = new OrderEditorViewController(viewModel);
+            navigation.PushViewController(controller, false);
+            MainThread.Drain();
+            return controller;
+        }
+
+        private T Cell<T>(string property) where T : FormViewCell { return (T)controller.Form.GetProperty(property).View; }
+
+        private void Tap(string property)
+        {
+            var table = controller.TableView;
+            table.Source.RowSelected(table, table.IndexPathForCell(Cell<FormViewCell>(property)));
+        }
+
+        private static T Find<T>(UIView view) where T : UIView
+        {
+            return view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(o => o != null);
+        }
+
+        [Fact]
+        public void FormShowsSectionsAndRowsFromTheMetadataClass()
+        {
+            Show(new Order { Name = "Ann" }, true);
+            var table = controller.TableView;
+
+            Assert.Equal(4, (int)table.Source.NumberOfSections(table));
+            Assert.Equal(new[] { 4, 4, 5, 3 }, Enumerable.Range(0, 4).Select(o => (int)table.Source.RowsInSection(table, o)));
+            Assert.Equal("Booleans", table.Source.TitleForHeader(table, 1));
+            Assert.Equal("Add Order", controller.Title);
+            Assert.IsType<SwitchViewCell>(Cell<FormViewCell>("Express"));
+            Assert.IsType<TextViewCell>(Cell<FormViewCell>("Note"));
+            Assert.IsType<DateViewCell>(Cell<FormViewCell>("Delivery"));
+            Assert.IsType<ButtonViewCell>(Cell<FormViewCell>("Submit"));
+        }
+
+        [Fact]
+        public void TextFieldsTakeTheirTraitsAndReturnMovesOn()
+        {
+            var item = new Order();
+            Show(item);
+            var name = Find<UITextField>(Cell<FormViewCell>("Name"));
+            var pin = Find<UITextField>(Cell<FormViewCell>("Pin"));
+            var quantity = Find<UITextField>(Cell<FormViewCell>("Quantity"));
+
+            Assert.Equal("Name", name.Placeholder);
+            Assert.True(pin.SecureTextEntry);
+            Assert.Equal(UIKeyboardType.NumberPad, quantity.KeyboardType);
+
+            Tap("Name");
+            foreach (var c in "Alexander") name.InsertText(c.ToString());
+            Assert.Equal("Alexa", name.Text);
+            name.InsertText("\n");
+
+            Assert.Equal("Alexa", item.Name);
+            Assert.Equal(new object[] { "find" }, controller.ViewModel.Executed);
+            Assert.True(pin.IsFirstResponder);
+        }
+    }
+}
