@@ -176,5 +176,59 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(new object[] { "find" }, controller.ViewModel.Executed);
             Assert.True(pin.IsFirstResponder);
         }
+
+        [Fact]
+        public void BooleanRowsSwitchToggleAndChooseOneInTheirSection()
+        {
+            var item = new Order { Large = true };
+            Show(item);
+            var express = (UISwitch)Cell<FormViewCell>("Express").AccessoryView;
+
+            express.SetState(true, true);
+            Tap("Gift");
+            Tap("Small");
+
+            Assert.True(item.Express);
+            Assert.True(item.Gift);
+            Assert.Equal(UITableViewCellAccessory.Checkmark, Cell<FormViewCell>("Gift").Accessory);
+            Assert.True(item.Small);
+            Assert.False(item.Large);
+            Assert.Equal(UITableViewCellAccessory.None, Cell<FormViewCell>("Large").Accessory);
+        }
+
+        [Fact]
+        public void SliderSegmentsAndStepperTakeTheirRangeAndSetTheItem()
+        {
+            var item = new Order();
+            Show(item);
+            var slider = Find<UISlider>(Cell<FormViewCell>("Rating"));
+            var segments = Find<UISegmentedControl>(Cell<FormViewCell>("Size"));
+            var stepper = Find<UIStepper>(Cell<FormViewCell>("Count"));
+
+            Assert.Equal(new[] { 1f, 10f }, new[] { slider.MinValue, slider.MaxValue });
+            Assert.Equal(3, (int)segments.NumberOfSegments);
+            Assert.Equal(new[] { 0d, 5d }, new[] { stepper.MinimumValue, stepper.MaximumValue });
+
+            slider.Value = 7;
+            slider.SendActionForControlEvents(UIControlEvent.ValueChanged);
+            segments.SelectedSegment = 1;
+            segments.SendActionForControlEvents(UIControlEvent.ValueChanged);
+            stepper.Value = 2;
+            stepper.SendActionForControlEvents(UIControlEvent.ValueChanged);
+
+            Assert.Equal(7f, item.Rating);
+            Assert.Equal("M", item.Size);
+            Assert.Equal(2d, item.Count);
+        }
+
+        [Fact]
+        public void ButtonRowExecutesItsCommandWithItsParameter()
+        {
+            Show(new Order());
+
+            Tap("Submit");
+
+            Assert.Equal(new object[] { "now" }, controller.ViewModel.Executed);
+        }
     }
 }
