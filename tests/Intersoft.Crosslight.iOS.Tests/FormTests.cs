@@ -76,7 +76,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         {
             [Editor(EditorType.Slider)] [RangeInput(MinValue = 1, MaxValue = 10)] public static float Rating;
             [Editor(EditorType.Segmented)] [SelectionInput(ListSourceMemberPath = "Sizes")] [SelectedValueBinding(Path = "Size")] public static string Size;
-            [Editor(EditorType.Picker)] [SelectionInput(ListSourceMemberPath = "Colors")] public static string Color;
+            [Editor(EditorType.Picker)] [SelectionInput(ListSourceMemberPath = "Colors")] [SelectedItemBinding(Path = "Color")] public static string Color;
             [Editor(EditorType.Date)] [RangeInput(MinValue = "2020-01-01", MaxValue = "2020-12-31")] public static DateTime Delivery;
             [Editor(EditorType.NumericStepper)] [RangeInput(MinValue = 0, MaxValue = 5)] public static double Count;
         }
@@ -229,6 +229,42 @@ namespace Intersoft.Crosslight.iOS.Tests
             Tap("Submit");
 
             Assert.Equal(new object[] { "now" }, controller.ViewModel.Executed);
+        }
+
+        [Fact]
+        public void InlinePickerOpensARowUnderItsCellAndSetsTheSelectedItem()
+        {
+            var item = new Order();
+            Show(item);
+            var table = controller.TableView;
+
+            Tap("Color");
+            var row = table.CellAt(NSIndexPath.FromRowSection(3, 2));
+            var picker = Find<UIPickerView>(row);
+            picker.Select(2, 0, false);
+            picker.Model.Selected(picker, 2, 0);
+            Tap("Color");
+
+            Assert.Equal("Blue", item.Color);
+            Assert.Equal(5, (int)table.Source.RowsInSection(table, 2));
+            Assert.Null(controller.ActivePicker);
+        }
+
+        [Fact]
+        public void DatePickerTakesItsModeAndRangeAndSetsTheDate()
+        {
+            var item = new Order { Delivery = new DateTime(2020, 3, 1) };
+            Show(item);
+
+            Tap("Delivery");
+            var picker = Find<UIDatePicker>(controller.TableView.CellAt(NSIndexPath.FromRowSection(4, 2)));
+            picker.SetDate(new DateTime(2020, 5, 6).ToUniversalTime().ToNSDate(), false);
+            picker.SendActionForControlEvents(UIControlEvent.ValueChanged);
+
+            Assert.Equal(UIDatePickerMode.Date, picker.Mode);
+            Assert.Equal(new DateTime(2020, 1, 1), picker.MinimumDate.ToDateTime().ToLocalTime());
+            Assert.Equal(new DateTime(2020, 12, 31), picker.MaximumDate.ToDateTime().ToLocalTime());
+            Assert.Equal(new DateTime(2020, 5, 6), item.Delivery);
         }
     }
 }

@@ -6,8 +6,8 @@ using Intersoft.Crosslight.Forms;
 namespace Intersoft.Crosslight.iOS
 {
     /// <summary>
-    /// The base of the form pickers: shows the picker view at the bottom of the host view, or modally
-    /// at the bottom of the key window, and hides it again.
+    /// The base of the form pickers: shows the picker view inline, in a row of the host table under its owner's
+    /// row, or modally at the bottom of the key window, and hides it again.
     /// </summary>
     public abstract class PickerBase<TPicker> : IPicker where TPicker : UIView
     {
@@ -25,9 +25,20 @@ namespace Intersoft.Crosslight.iOS
 
         public PropertyDefinition OwnerProperty { get; private set; }
 
+        private PickerContainerCell<TPicker> cellView;
+
         public IComponentView CellView
         {
-            get { return OwnerProperty.View; }
+            get
+            {
+                if (cellView == null)
+                {
+                    Picker.Frame = new CGRect(0, 0, HostView.Bounds.Width, GetDefaultPickerHeight(HostView.Bounds.Height >= HostView.Bounds.Width));
+                    cellView = new PickerContainerCell<TPicker>(Picker);
+                }
+
+                return cellView;
+            }
         }
 
         public string Title { get; set; }
@@ -69,15 +80,36 @@ namespace Intersoft.Crosslight.iOS
             if (IsShown)
                 return;
 
-            var host = view ?? (IsModal ? UIApplication.SharedApplication.KeyWindow : HostView) ?? HostView;
+            if (IsModal)
+            {
+                UIApplication.SharedApplication.KeyWindow.AddSubview(Picker);
+                InvalidateFrame(false);
+            }
 
-            host.AddSubview(Picker);
             IsShown = true;
-            InvalidateFrame(false);
             IsAnimationCompleted = true;
 
             if (Shown != null)
                 Shown(this, EventArgs.Empty);
+
+            if (!IsModal)
+                UpdateRow(true);
+        }
+
+        private void UpdateRow(bool isInserted)
+        {
+            var table = HostView as UITableView;
+            var owner = OwnerProperty.GetVisibleIndexPath();
+
+            if (table == null || table.Source == null)
+                return;
+
+            var rows = new[] { Foundation.NSIndexPath.FromRowSection(owner.Row + 1, owner.Section) };
+
+            if (isInserted)
+                table.InsertRows(rows, UITableViewRowAnimation.Fade);
+            else
+                table.DeleteRows(rows, UITableViewRowAnimation.Fade);
         }
 
         public void Hide(bool animated, PickerHideInitiator initiator = PickerHideInitiator.Programmatic)
@@ -85,11 +117,16 @@ namespace Intersoft.Crosslight.iOS
             if (!IsShown)
                 return;
 
-            Picker.RemoveFromSuperview();
+            if (IsModal)
+                Picker.RemoveFromSuperview();
+
             IsShown = false;
 
             if (Hidden != null)
                 Hidden(this, EventArgs.Empty);
+
+            if (!IsModal)
+                UpdateRow(false);
         }
 
         public void InvalidateFrame(bool animated)
@@ -102,7 +139,7 @@ namespace Intersoft.Crosslight.iOS
             var isPortrait = host.Bounds.Height >= host.Bounds.Width;
             var height = GetDefaultPickerHeight(isPortrait);
 
-            Picker.Frame = new CGRect(0, host.Bounds.Height - height, host.Bounds.Width, height);
+            Picker.Frame = new CGRect(0, IsModal ? host.Bounds.Height - height : 0, host.Bounds.Width, height);
         }
 
         public void Dispose()
