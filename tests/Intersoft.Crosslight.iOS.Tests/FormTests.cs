@@ -32,6 +32,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public bool Small { get { return Get<bool>(); } set { Set(value); } }
         public bool Large { get { return Get<bool>(); } set { Set(value); } }
         public float Rating { get { return Get<float>(); } set { Set(value); } }
+        public string Shade { get { return Get<string>(); } set { Set(value); } }
         public string Size { get { return Get<string>(); } set { Set(value); } }
         public string Color { get { return Get<string>(); } set { Set(value); } }
         public DateTime Delivery { get { return Get<DateTime>(); } set { Set(value); } }
@@ -77,6 +78,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             [Editor(EditorType.Slider)] [RangeInput(MinValue = 1, MaxValue = 10)] public static float Rating;
             [Editor(EditorType.Segmented)] [SelectionInput(ListSourceMemberPath = "Sizes")] [SelectedValueBinding(Path = "Size")] public static string Size;
             [Editor(EditorType.Picker)] [SelectionInput(ListSourceMemberPath = "Colors")] [SelectedItemBinding(Path = "Color")] public static string Color;
+            [Editor(EditorType.Picker)] [Picker(Style = PickerStyle.Modal)] [SelectionInput(ListSourceMemberPath = "Shades", DisplayMemberPath = "Key", ValueMemberPath = "Value")] [SelectedValueBinding(Path = "Shade")] public static string Shade;
             [Editor(EditorType.Date)] [RangeInput(MinValue = "2020-01-01", MaxValue = "2020-12-31")] public static DateTime Delivery;
             [Editor(EditorType.NumericStepper)] [RangeInput(MinValue = 0, MaxValue = 5)] public static double Count;
         }
@@ -97,6 +99,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public DelegateCommand SubmitCommand { get; private set; }
         public List<string> Sizes { get; } = new List<string> { "S", "M", "L" };
         public List<string> Colors { get; } = new List<string> { "Red", "Green", "Blue" };
+        public Dictionary<string, string> Shades { get; } = new Dictionary<string, string> { { "Light", "#eee" }, { "Dark", "#333" } };
 
         public OrderEditorViewModel()
         {
@@ -145,7 +148,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             var table = controller.TableView;
 
             Assert.Equal(4, (int)table.Source.NumberOfSections(table));
-            Assert.Equal(new[] { 4, 4, 5, 3 }, Enumerable.Range(0, 4).Select(o => (int)table.Source.RowsInSection(table, o)));
+            Assert.Equal(new[] { 4, 4, 6, 3 }, Enumerable.Range(0, 4).Select(o => (int)table.Source.RowsInSection(table, o)));
             Assert.Equal("Booleans", table.Source.TitleForHeader(table, 1));
             Assert.Equal("Add Order", controller.Title);
             Assert.IsType<SwitchViewCell>(Cell<FormViewCell>("Express"));
@@ -232,7 +235,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         }
 
         [Fact]
-        public void InlinePickerOpensARowUnderItsCellAndSetsTheSelectedItem()
+        public void ItemPickersOpenInlineOrModalAndSetTheSelectedItemOrValue()
         {
             var item = new Order();
             Show(item);
@@ -245,9 +248,15 @@ namespace Intersoft.Crosslight.iOS.Tests
             picker.Model.Selected(picker, 2, 0);
             Tap("Color");
 
+            Tap("Shade");
+            var modal = Find<UIPickerView>(UIApplication.SharedApplication.KeyWindow);
+            modal.Select(1, 0, false);
+            modal.Model.Selected(modal, 1, 0);
+
             Assert.Equal("Blue", item.Color);
-            Assert.Equal(5, (int)table.Source.RowsInSection(table, 2));
-            Assert.Null(controller.ActivePicker);
+            Assert.Equal("#333", item.Shade);
+            Assert.Equal(6, (int)table.Source.RowsInSection(table, 2));
+            Assert.Same(modal, ((PickerBase<UIPickerView>)controller.ActivePicker).Picker);
         }
 
         [Fact]
@@ -257,7 +266,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             Show(item);
 
             Tap("Delivery");
-            var picker = Find<UIDatePicker>(controller.TableView.CellAt(NSIndexPath.FromRowSection(4, 2)));
+            var picker = Find<UIDatePicker>(controller.TableView.CellAt(NSIndexPath.FromRowSection(5, 2)));
             picker.SetDate(new DateTime(2020, 5, 6).ToUniversalTime().ToNSDate(), false);
             picker.SendActionForControlEvents(UIControlEvent.ValueChanged);
 

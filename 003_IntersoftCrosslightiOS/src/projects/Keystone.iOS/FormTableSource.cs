@@ -226,7 +226,7 @@ namespace Intersoft.Crosslight.iOS
 			var controller = this.controller as IFormViewController;
 			if (IsOS7)
 			{
-				if (controller.ActivePicker != null)
+				if (controller.ActivePicker != null && controller.ActivePicker.CellView != null)
 				{
 					return controller.ActivePicker.OwnerProperty;
 				}

@@ -31,7 +31,7 @@ namespace Intersoft.Crosslight.iOS
         {
             get
             {
-                if (cellView == null)
+                if (cellView == null && !IsModal)
                 {
                     Picker.Frame = new CGRect(0, 0, HostView.Bounds.Width, GetDefaultPickerHeight(HostView.Bounds.Height >= HostView.Bounds.Width));
                     cellView = new PickerContainerCell<TPicker>(Picker);
