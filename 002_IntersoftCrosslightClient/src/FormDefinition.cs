@@ -129,6 +129,8 @@ namespace Intersoft.Crosslight.Forms {
 
             form.Title = formAttr.Title;
             form.TitleKey = formAttr.TitleKey;
+            form.SaveCommand = formAttr.SaveCommand ?? form.SaveCommand;
+            form.CancelCommand = formAttr.CancelCommand ?? form.CancelCommand;
             form.MetadataType = type;
             form.Attributes = formAttributes;
 

@@ -47,7 +47,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         private void Set(object value, [CallerMemberName] string name = null) { values[name] = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); }
     }
 
-    [Form(Title = "{FormState} Order")]
+    [Form(Title = "{FormState} Order", SaveCommand = "PlaceCommand", CancelCommand = "DiscardCommand")]
     public class OrderMetadata
     {
         [Section("Text")] public static TextSection Text;
@@ -97,6 +97,8 @@ namespace Intersoft.Crosslight.iOS.Tests
         public List<object> Executed { get; } = new List<object>();
         public DelegateCommand FindCommand { get; private set; }
         public DelegateCommand SubmitCommand { get; private set; }
+        public DelegateCommand PlaceCommand { get; private set; }
+        public DelegateCommand DiscardCommand { get; private set; }
         public List<string> Sizes { get; } = new List<string> { "S", "M", "L" };
         public List<string> Colors { get; } = new List<string> { "Red", "Green", "Blue" };
         public Dictionary<string, string> Shades { get; } = new Dictionary<string, string> { { "Light", "#eee" }, { "Dark", "#333" } };
@@ -105,6 +107,8 @@ namespace Intersoft.Crosslight.iOS.Tests
         {
             FindCommand = new DelegateCommand(o => Executed.Add(o));
             SubmitCommand = new DelegateCommand(o => Executed.Add(o));
+            PlaceCommand = new DelegateCommand(o => { Executed.Add("place"); Validate(); SaveCommand.Execute(o); });
+            DiscardCommand = new DelegateCommand(o => { Executed.Add("discard"); CancelCommand.Execute(o); });
         }
     }
 
@@ -274,6 +278,33 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(new DateTime(2020, 1, 1), picker.MinimumDate.ToDateTime().ToLocalTime());
             Assert.Equal(new DateTime(2020, 12, 31), picker.MaximumDate.ToDateTime().ToLocalTime());
             Assert.Equal(new DateTime(2020, 5, 6), item.Delivery);
+        }
+
+        private static void Press(UIBarButtonItem button) { UIApplication.SharedApplication.SendAction(button.Action, button.Target, button, null); }
+
+        private static UIViewController Top { get { return ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).TopViewController; } }
+
+        [Fact]
+        public void DoneSavesAndClosesOnlyAValidItemAndCancelCloses()
+        {
+            Show(new Order(), true);
+            Assert.Same(controller.CancelButtonItem, controller.NavigationItem.LeftBarButtonItems.Single());
+
+            Press(controller.NavigationItem.RightBarButtonItem);
+            Assert.Same(controller, Top);
+            Press(controller.CancelButtonItem);
+            Assert.IsType<StartViewController>(Top);
+            Assert.True(controller.ViewModel.IsCancelled);
+            Assert.Equal(new object[] { "place", "discard" }, controller.ViewModel.Executed);
+
+            var item = new Order();
+            Show(item);
+            Find<UITextField>(Cell<FormViewCell>("Name")).BecomeFirstResponder();
+            Find<UITextField>(Cell<FormViewCell>("Name")).InsertText("Bo");
+            Press(controller.DoneButtonItem);
+
+            Assert.IsType<StartViewController>(Top);
+            Assert.Equal("Bo", item.Name);
         }
     }
 }
