@@ -88,7 +88,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             [Editor(EditorType.Button)] [Button(Parameter = "now")] [Binding(Path = "SubmitCommand", SourceType = BindingSourceType.ViewModel)]
             public static string Submit;
             [Editor(EditorType.Web)] public static string Website;
-            [Editor(EditorType.View)] public static string Country;
+            [Editor(EditorType.View)] [SelectionInput(SelectionMode.Single, ListSourceMemberPath = "Countries")] public static string Country;
         }
     }
 
@@ -99,6 +99,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public DelegateCommand SubmitCommand { get; private set; }
         public DelegateCommand PlaceCommand { get; private set; }
         public DelegateCommand DiscardCommand { get; private set; }
+        public List<string> Countries { get; } = new List<string> { "Egypt", "Syria" };
         public List<string> Sizes { get; } = new List<string> { "S", "M", "L" };
         public List<string> Colors { get; } = new List<string> { "Red", "Green", "Blue" };
         public Dictionary<string, string> Shades { get; } = new Dictionary<string, string> { { "Light", "#eee" }, { "Dark", "#333" } };
@@ -305,6 +306,28 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             Assert.IsType<StartViewController>(Top);
             Assert.Equal("Bo", item.Name);
+        }
+
+        [Fact]
+        public void NavigationRowsOpenTheWebPageAndTheSelectionList()
+        {
+            var item = new Order { Website = "http://127.0.0.1/a", Country = "Syria" };
+            Show(item);
+
+            Tap("Website");
+            MainThread.Drain();
+            var web = Assert.IsType<WebViewController>(Top);
+            Assert.Equal("http://127.0.0.1/a", web.ViewModel.Url);
+
+            ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PopViewController(false);
+            Tap("Country");
+            MainThread.Drain();
+            var selection = (SelectionTableViewController)(UIApplication.SharedApplication.KeyWindow.RootViewController.PresentedViewController ?? Top);
+            selection.TableView.Source.RowSelected(selection.TableView, NSIndexPath.FromRowSection(0, 0));
+            MainThread.Drain();
+
+            Assert.Equal("Egypt", item.Country);
+            Assert.Same(controller, Top);
         }
     }
 }

@@ -58,7 +58,8 @@ namespace Intersoft.Crosslight
         }
 
         /// <summary>
-        /// Sets the value of a bindable property through the binding adapter of the object's type.
+        /// Sets the value of a bindable property through the binding adapter of the object's type; a property that
+        /// the adapter supports two-way hands the value on to the source of its two-way binding.
         /// </summary>
         public static void SetPropertyValue(this object obj, BindableProperty property, object value)
         {
@@ -68,6 +69,11 @@ namespace Intersoft.Crosslight
                 adapter.SetValue(obj, property, value);
             else
                 ManagedPropertyBag.SetValue(obj, property.Name, value);
+
+            var context = adapter != null && adapter.IsPropertySupported(property, true) ? obj.GetBindingContext(property) : null;
+
+            if (context != null && context.Binding.Mode == BindingMode.TwoWay)
+                context.UpdateSource(value);
         }
 
         /// <summary>

@@ -163,15 +163,6 @@ namespace Intersoft.Crosslight.iOS
             }
 
             picker.SetPropertyValue(BindableProperties.SelectedItemProperty, this[(int)row]);
-
-            // The user's pick goes back to the two-way bound sources.
-            foreach (var property in new[] { BindableProperties.SelectedValueProperty, BindableProperties.SelectedItemProperty })
-            {
-                var binding = picker.GetBindingContext(property);
-
-                if (binding != null && binding.Binding.Mode == BindingMode.TwoWay)
-                    binding.UpdateSourceFromTarget();
-            }
         }
 
         protected override void Dispose(bool disposing)
