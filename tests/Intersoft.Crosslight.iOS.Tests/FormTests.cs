@@ -29,6 +29,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public string Note { get { return Get<string>(); } set { Set(value); } }
         public bool Express { get { return Get<bool>(); } set { Set(value); } }
         public bool Gift { get { return Get<bool>(); } set { Set(value); } }
+        public bool Wrapping { get { return Get<bool>(); } set { Set(value); } }
         public bool Small { get { return Get<bool>(); } set { Set(value); } }
         public bool Large { get { return Get<bool>(); } set { Set(value); } }
         public float Rating { get { return Get<float>(); } set { Set(value); } }
@@ -62,13 +63,14 @@ namespace Intersoft.Crosslight.iOS.Tests
             public static string Name;
             [Editor(EditorType.Password)] public static string Pin;
             public static int Quantity;
-            [Editor(EditorType.Entry)] [StringInput(Placeholder = "Note", AutoResize = true, MaxHeight = 80)] public static string Note;
+            [Editor(EditorType.Entry)] [StringInput(Placeholder = "Note", AutoResize = true, AcceptLineBreak = true, MaxHeight = 80)] public static string Note;
         }
 
         public class BooleanSection
         {
             [Editor(EditorType.Switch)] public static bool Express;
             public static bool Gift;
+            [VisibilityBinding(Path = "Gift")] [EnabledBinding(Path = "Express")] public static bool Wrapping;
             [Editor(EditorType.Switcher)] public static bool Small;
             [Editor(EditorType.Switcher)] public static bool Large;
         }
@@ -328,6 +330,43 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             Assert.Equal("Egypt", item.Country);
             Assert.Same(controller, Top);
+        }
+
+        [Fact]
+        public void VisibilityAndEnabledBindingsFollowTheItem()
+        {
+            var item = new Order();
+            Show(item);
+            var table = controller.TableView;
+            var wrapping = Cell<FormViewCell>("Wrapping");
+            Assert.Equal(4, (int)table.Source.RowsInSection(table, 1));
+            Assert.False(wrapping.UserInteractionEnabled);
+
+            Tap("Gift");
+            ((UISwitch)Cell<FormViewCell>("Express").AccessoryView).SetState(true, true);
+
+            Assert.Same(wrapping, table.CellAt(NSIndexPath.FromRowSection(2, 1)));
+            Assert.True(wrapping.UserInteractionEnabled);
+        }
+
+        [Fact]
+        public void MultilineTextCellGrowsToItsMaximumHeight()
+        {
+            var item = new Order();
+            Show(item);
+            var note = Cell<FormViewCell>("Note");
+            var text = Find<UITextView>(note);
+            var height = note.GetHeight();
+
+            Tap("Note");
+            text.InsertText("one\ntwo\nthree");
+            var grown = note.GetHeight();
+            text.InsertText(string.Concat(Enumerable.Repeat("\nmore", 20)));
+            text.ResignFirstResponder();
+
+            Assert.True(grown > height);
+            Assert.Equal(80f, note.GetHeight());
+            Assert.StartsWith("one\ntwo", item.Note);
         }
     }
 }
