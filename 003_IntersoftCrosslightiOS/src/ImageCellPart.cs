@@ -190,13 +190,13 @@ namespace Intersoft.Crosslight.iOS.Views
 			}
 
 			if (img != null)
-				img.Scale (new CGSize ((float)imgWidth, (float)imgHeight));
+				img = img.Scale (new CGSize ((float)imgWidth, (float)imgHeight));
 
 			var imgView = new UIImageView (new CGRect ((float)padding, (float)padding, (float)imgWidth, (float)imgHeight));
 			imgView.Image = img;
 			imgView.Tag = 1; //To access image from outside
 
-			if (imgAttr.UseCircleMask)
+			if (imgAttr != null && imgAttr.UseCircleMask)
 			{
 				imgView.Layer.CornerRadius = (nfloat)Math.Abs (imgView.Bounds.Width / 2);
 				imgView.Layer.BorderWidth = 0.5f;

@@ -14,6 +14,9 @@ namespace Intersoft.Crosslight.iOS.Views
 			var canCapture = mobile.Camera != null && mobile.Camera.IsSupported ();
 			var buttons = canCapture ? new[] { "Take Photo", "Choose Photo", "Cancel" } : new[] { "Choose Photo", "Cancel" };
 
+			// The action sheet shows from the row the user tapped.
+			CommandManager.LastCommandInitiator = part.Owner;
+
 			ServiceProvider.GetService<IPresenterService> ().GetPresenter<IActionPresenter> ().Show (null, buttons, -1, buttons.Length - 1, index =>
 			{
 				if (canCapture && index == 0)
@@ -21,6 +24,8 @@ namespace Intersoft.Crosslight.iOS.Views
 				else if (index == buttons.Length - 2)
 					mobile.MediaLibrary.ShowPicker (new MediaLibrarySettings (), result => OnPicked (part, result));
 			});
+
+			CommandManager.LastCommandInitiator = null;
 		}
 
 		protected virtual void OnPicked (ImageCellPart part, MediaPickerResult result)

@@ -120,6 +120,33 @@ namespace Intersoft.Crosslight.iOS.Tests
         public OrderEditorViewController(OrderEditorViewModel viewModel) : base(viewModel) { }
     }
 
+    [FormMetadataType(typeof(ProfileMetadata))]
+    public class Profile : INotifyPropertyChanged
+    {
+        private byte[] photo;
+        public event PropertyChangedEventHandler PropertyChanged;
+        public byte[] Photo { get { return photo; } set { photo = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Photo")); } }
+        public string Name { get; set; }
+    }
+
+    public class ProfileMetadata
+    {
+        [Section(Style = SectionLayoutStyle.ImageWithFields)] public static PhotoSection Card;
+
+        public class PhotoSection
+        {
+            [Editor(EditorType.Image)] [Image] public static byte[] Photo;
+            public static string Name;
+        }
+    }
+
+    public class ProfileViewModel : EditorViewModelBase<Profile> { }
+
+    public class ProfileViewController : UIFormViewController<ProfileViewModel>
+    {
+        public ProfileViewController(ProfileViewModel viewModel) : base(viewModel) { }
+    }
+
     public class FormTests
     {
         private OrderEditorViewController controller;
@@ -367,6 +394,27 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.True(grown > height);
             Assert.Equal(80f, note.GetHeight());
             Assert.StartsWith("one\ntwo", item.Note);
+        }
+
+        [Fact]
+        public void ImageCellShowsThePhotoScaledAndTakesTheOnePickedFromTheLibrary()
+        {
+            TestHost.Launch();
+            var item = new Profile { Photo = new UIImage(new CoreGraphics.CGSize(4, 3)).AsPNG().ToArray() };
+            var profile = new ProfileViewController(new ProfileViewModel { Item = item });
+            ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PushViewController(profile, false);
+            MainThread.Drain();
+            var part = (ImageCellPart)profile.Form.Sections[0].Properties[0].Properties[0].View;
+            Assert.Equal(60, (double)Find<UIImageView>(part.GetView()).Image.Size.Width);
+
+            UIImagePickerController.AvailableSourceTypes.Add(UIImagePickerControllerSourceType.PhotoLibrary);
+            UIImagePickerController.NextPick = new UIImagePickerMediaPickedEventArgs { OriginalImage = new UIImage(new CoreGraphics.CGSize(8, 6)) };
+            part.Activate();
+            Find<UIActionSheet>(UIApplication.SharedApplication.KeyWindow).DismissWithClickedButtonIndex(0, false);
+            MainThread.Drain();
+
+            Assert.Equal(8, (double)UIImage.LoadFromData(NSData.FromArray(item.Photo)).Size.Width);
+            UIImagePickerController.AvailableSourceTypes.Clear();
         }
     }
 }

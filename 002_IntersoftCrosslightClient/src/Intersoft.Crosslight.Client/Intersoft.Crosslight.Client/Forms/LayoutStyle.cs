@@ -14,6 +14,6 @@ namespace Intersoft.Crosslight.Forms
         Multiline,
         Caption,
         Line,
-        Inline
+        Inline = Composite
     }
 }

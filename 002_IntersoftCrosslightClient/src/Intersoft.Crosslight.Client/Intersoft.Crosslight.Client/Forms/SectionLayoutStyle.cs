@@ -8,7 +8,7 @@ namespace Intersoft.Crosslight.Forms
         LeftDetail,
         RowDetail,
         ImageWithFields,
-        Boxed,
-        Fieldset
+        Boxed = ImageWithFields,
+        Fieldset = ImageWithFields
     }
 }
