@@ -48,7 +48,8 @@ namespace UIKit
         public virtual UIView Superview { get; private set; }
         public virtual UIView[] Subviews { get { return subviews.ToArray(); } }
         public virtual UIWindow Window { get { var view = this; while (view != null && !(view is UIWindow)) view = view.Superview; return view as UIWindow; } }
-        public override UIResponder NextResponder { get { return Superview; } }
+        public override UIResponder NextResponder { get { return (UIResponder)ViewController ?? Superview; } }
+        internal UIViewController ViewController { get; set; }
         public virtual bool Hidden { get; set; }
         public virtual nfloat Alpha { get; set; } = 1;
         public virtual UIColor BackgroundColor { get; set; }

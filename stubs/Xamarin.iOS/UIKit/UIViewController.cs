@@ -41,11 +41,12 @@ namespace UIKit
                 {
                     LoadView();
                     if (view == null) view = new UIView();
+                    view.ViewController = this;
                     ViewDidLoad();
                 }
                 return view;
             }
-            set { view = value; }
+            set { view = value; if (value != null) value.ViewController = this; }
         }
 
         public virtual UINavigationItem NavigationItem { get { return navigationItem ?? (navigationItem = new UINavigationItem(title)); } }
