@@ -1,6 +1,6 @@
 // Stand-in for Apple's UIKit container controllers UISplitViewController (with its delegate) and
-// UITabBarController. The split view shows master and detail; in portrait it hides the master in a popover and
-// tells its delegate, in landscape it shows it again.
+// UITabBarController. The split view shows master and detail; in portrait it hides the master in a popover (its
+// button shows it) and tells its delegate, in landscape it shows it again.
 using System;
 using System.Linq;
 using Foundation;
@@ -22,6 +22,7 @@ namespace UIKit
     {
         private IUISplitViewControllerDelegate splitDelegate;
         private UIBarButtonItem masterButton;
+        private UIPopoverController popover;
         private bool? masterHidden;
 
         public UISplitViewController() { }
@@ -75,9 +76,14 @@ namespace UIKit
             var hide = orientation == UIInterfaceOrientation.Portrait || orientation == UIInterfaceOrientation.PortraitUpsideDown;
             if (handler == null || controllers.Length < 2 || masterHidden == hide) return;
             masterHidden = hide;
-            masterButton = masterButton ?? new UIBarButtonItem();
+            if (masterButton == null)
+            {
+                // A tap on the master button shows the hidden master in the popover.
+                masterButton = new UIBarButtonItem();
+                masterButton.Clicked += (sender, e) => { if (masterHidden == true) popover.PresentFromBarButtonItem(masterButton, UIPopoverArrowDirection.Any, true); };
+            }
             if (hide)
-                handler.WillHideViewController(this, controllers[0], masterButton, new UIPopoverController(controllers[0]));
+                handler.WillHideViewController(this, controllers[0], masterButton, popover = new UIPopoverController(controllers[0]));
             else
                 handler.WillShowViewController(this, controllers[0], masterButton);
         }

@@ -204,5 +204,10 @@ namespace Intersoft.Crosslight
 			get { return this.configureTargetAction; }
 			set { this.configureTargetAction = value; }
 		}
+
+		internal NavigationParameter Clone()
+		{
+			return (NavigationParameter)MemberwiseClone();
+		}
 	}
 }

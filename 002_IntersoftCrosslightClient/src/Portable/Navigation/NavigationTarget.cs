@@ -67,7 +67,9 @@ namespace Intersoft.Crosslight
 
         public NavigationTarget Clone()
         {
-            return (NavigationTarget)MemberwiseClone();
+            var clone = (NavigationTarget)MemberwiseClone();
+            clone.parameter = parameter != null ? parameter.Clone() : null;
+            return clone;
         }
     }
 

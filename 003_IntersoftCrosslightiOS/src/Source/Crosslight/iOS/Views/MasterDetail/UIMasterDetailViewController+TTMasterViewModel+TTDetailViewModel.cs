@@ -64,12 +64,12 @@ namespace Intersoft.Crosslight.iOS
 
             if (masterControllerType != null)
             {
-                masterViewController = Activator.CreateInstance(masterControllerType) as UIViewController;
+                masterViewController = this.CreateViewController(masterControllerType, viewModel);
             }
 
             if (detailControllerType != null)
             {
-                detailViewController = Activator.CreateInstance(detailControllerType) as UIViewController;
+                detailViewController = this.CreateViewController(detailControllerType, detailViewModel);
             }
 
             if (masterViewController == null)

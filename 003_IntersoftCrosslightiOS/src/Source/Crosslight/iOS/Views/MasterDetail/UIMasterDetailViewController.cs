@@ -33,7 +33,7 @@ namespace Intersoft.Crosslight.iOS
 
         #region Private Fields
 
-        private TMasterViewModel viewModel = null;
+        internal TMasterViewModel viewModel = null;
 
         private List<BindingContext> bindings;
         private List<BindingDefinition> pendingSetBindings;
@@ -202,7 +202,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (masterControllerType != null)
             {
-                masterViewController = Activator.CreateInstance(masterControllerType) as UIViewController;
+                masterViewController = this.CreateViewController(masterControllerType, viewModel);
             }
 
             if (masterViewController == null)

@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Foundation;
+using UIKit;
+using Intersoft.Crosslight;
+using Intersoft.Crosslight.ViewModels;
+using Xunit;
+
+namespace Intersoft.Crosslight.iOS.Tests
+{
+    public class Contact
+    {
+        public string Name { get; set; }
+    }
+
+    public class ContactListViewModel : ListViewModelBase<Contact>
+    {
+        public ContactListViewModel()
+        {
+            Items = new List<Contact> { new Contact { Name = "Ann" }, new Contact { Name = "Bob" } };
+            Title = "Contacts";
+        }
+    }
+
+    public class ContactViewModel : DetailViewModelBase<Contact>
+    {
+        public override void Navigated(NavigatedParameter parameter)
+        {
+            base.Navigated(parameter);
+            Item = parameter.Data as Contact;
+        }
+    }
+    public class ContactListBindingProvider : BindingProvider
+    {
+        public ContactListBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(ContactViewModel)), true);
+        }
+    }
+
+    [ImportBinding(typeof(ContactListBindingProvider))]
+    public class ContactListViewController : UITableViewController<ContactListViewModel>
+    {
+        public override TableViewInteraction InteractionMode { get { return TableViewInteraction.Navigation; } }
+    }
+    public class ContactViewController : UIDetailViewController<ContactViewModel> { }
+
+    public class ContactsScreen : UIMasterDetailViewController<ContactListViewModel, ContactViewModel>
+    {
+        public ContactsScreen(ContactListViewModel viewModel) : base(viewModel) { }
+        public override string MasterButtonDisplayMemberPath { get { return "Title"; } }
+    }
+
+    public class MasterDetailTests
+    {
+        static void Tap(UITableViewController controller, int row)
+        {
+            var indexPath = NSIndexPath.FromRowSection(row, 0);
+            controller.TableView.SelectRow(indexPath, false, UITableViewScrollPosition.None);
+            controller.TableView.Source.RowSelected(controller.TableView, indexPath);
+            MainThread.Drain();
+        }
+
+        [Fact]
+        public void SelectingInTheMasterShowsTheDetailBesideIt()
+        {
+            TestHost.Launch();
+            var master = new ContactListViewModel();
+            var screen = new ContactsScreen(master);
+            UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
+            MainThread.Drain();
+
+            Assert.Same(master, screen.MasterViewModel);
+            var list = (ContactListViewController)screen.MasterViewController;
+            var detail = (ContactViewController)screen.DetailViewController;
+            Assert.Same(master.Items.First(), master.SelectedItem);
+            Assert.Same(master.SelectedItem, detail.ViewModel.Item);
+
+            Tap(list, 1);
+            detail = (ContactViewController)screen.DetailViewController;
+            Assert.Equal("Bob", detail.ViewModel.Item.Name);
+            Assert.Same(detail, ((UINavigationController)screen.ViewControllers[1]).TopViewController);
+
+            var masterButton = detail.NavigationItem.LeftBarButtonItem;
+            Assert.Equal("Contacts", masterButton.Title);
+            master.Title = "People";
+            Assert.Equal("People", masterButton.Title);
+        }
+
+        [Fact]
+        public void SplitViewMasterButtonShowsTheMasterInAPopoverThatStaysWhileEditing()
+        {
+            TestHost.Launch();
+            var screen = new ContactsScreen(new ContactListViewModel());
+            UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
+            MainThread.Drain();
+            var detail = screen.DetailViewController;
+            var masterButton = detail.NavigationItem.LeftBarButtonItem;
+
+            UIApplication.SharedApplication.SendAction(masterButton.Action, masterButton.Target, masterButton, null);
+            var popover = screen.MasterViewController.NavigationController.View.Superview;
+            Assert.NotNull(popover.Window);
+
+            screen.MasterViewController.Editing = true;
+            var popoverController = (UIPopoverController)screen.Delegate.GetType().GetProperty("PopoverController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.Delegate);
+            popoverController.DismissByUser();
+            Assert.True(popoverController.PopoverVisible);
+            screen.MasterViewController.Editing = false;
+            popoverController.DismissByUser();
+            Assert.False(popoverController.PopoverVisible);
+
+            screen.WillRotate(UIInterfaceOrientation.LandscapeLeft, 0);
+            Assert.Null(detail.NavigationItem.LeftBarButtonItem);
+        }
+    }
+}
