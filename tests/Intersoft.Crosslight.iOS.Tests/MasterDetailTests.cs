@@ -36,6 +36,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public ContactListBindingProvider()
         {
             AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(ContactViewModel)), true);
+            AddBinding("TableView", BindableProperties.SelectedItemProperty, "SelectedItem");
         }
     }
 
@@ -52,8 +53,17 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override string MasterButtonDisplayMemberPath { get { return "Title"; } }
     }
 
+    public class NestedContactsScreen : UINestedMasterDetailViewController<ContactListViewModel, ContactViewModel> { }
+
     public class MasterDetailTests
     {
+        // Runs the main-thread work queued now and after short delays, as the run loop would.
+        static void Settle()
+        {
+            System.Threading.Thread.Sleep(100);
+            MainThread.Drain();
+        }
+
         static void Tap(UITableViewController controller, int row)
         {
             var indexPath = NSIndexPath.FromRowSection(row, 0);
@@ -112,6 +122,29 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             screen.WillRotate(UIInterfaceOrientation.LandscapeLeft, 0);
             Assert.Null(detail.NavigationItem.LeftBarButtonItem);
+        }
+    
+        [Fact]
+        public void NestedMasterDetailShowsBothPanelsAndSwapsTheDetail()
+        {
+            TestHost.Launch();
+            var screen = new NestedContactsScreen();
+            var navigation = (UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController;
+            navigation.PushViewController(screen, false);
+            Settle();
+
+            var list = (ContactListViewController)screen.MasterViewController;
+            var first = (ContactViewController)screen.DetailViewController;
+            Assert.Equal(320, (double)list.View.Superview.Frame.Width);
+            Assert.Equal(320, (double)first.View.Superview.Frame.X);
+            Assert.Same(screen.ViewModel, screen.MasterViewModel);
+            Assert.Equal("Ann", screen.MasterViewModel.SelectedItem.Name);
+
+            Tap(list, 1);
+            var shown = (ContactViewController)screen.DetailViewController;
+            Assert.NotSame(first, shown);
+            Assert.Equal("Bob", shown.ViewModel.Item.Name);
+            Assert.Equal(320, (double)shown.View.Superview.Frame.X);
         }
     }
 }
