@@ -1,7 +1,7 @@
 // Stand-in for Apple's UIKit collection view (UICollectionView, its cells and reusable views, its source, the
 // flow layout, the collection view controller and their enums). On ReloadData the view asks its source for
 // sections, items, cells and the section headers the flow layout has room for, and places them as a flow
-// layout does, so scrolling and visibility answer from those frames.
+// layout does, so scrolling and visibility answer from those frames; its first layout loads it too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,6 +79,9 @@ namespace UIKit
         }
 
         public virtual void ReloadData() { Load(); }
+
+        // Its first layout pass loads it, as UIKit does for a collection view nobody reloaded.
+        public override void LayoutSubviews() { base.LayoutSubviews(); if (!Loaded) Load(); }
 
         public virtual void InsertItems(NSIndexPath[] indexPaths) { updates.InsertedRows.AddRange(indexPaths); Update(); }
         public virtual void DeleteItems(NSIndexPath[] indexPaths) { updates.DeletedRows.AddRange(indexPaths); Update(); }

@@ -58,7 +58,8 @@ namespace Intersoft.Crosslight
         }
 
         /// <summary>
-        /// Sets the value of a bindable property through the binding adapter of the object's type.
+        /// Sets the value of a bindable property through the binding adapter of the object's type; a two-way
+        /// binding of that property passes the value on to its source.
         /// </summary>
         public static void SetPropertyValue(this object obj, BindableProperty property, object value)
         {
@@ -68,6 +69,12 @@ namespace Intersoft.Crosslight
                 adapter.SetValue(obj, property, value);
             else
                 ManagedPropertyBag.SetValue(obj, property.Name, value);
+
+            // A value the view sets on a two-way bound property goes back to the binding's source.
+            var context = BindingManager.GetBindingContext(obj, property);
+
+            if (context != null && context.Binding.Mode == BindingMode.TwoWay)
+                context.UpdateSource(value);
         }
 
         /// <summary>
