@@ -1,6 +1,7 @@
 // Stand-in for Apple's UIKit web view (UIWebView). It renders nothing and runs no script: it loads the page's
-// HTML (a file URL or a given string; other URLs load nothing), raises LoadStarted and LoadFinished (LoadError
-// when a file is missing), and answers "document.title" from the page's <title>.
+// HTML (a file URL or a given string; other URLs load nothing) on the main-thread queue, as a load finishes after
+// the call, raises LoadStarted and LoadFinished (LoadError when a file is missing), and answers "document.title"
+// from the page's <title>.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -30,6 +31,11 @@ namespace UIKit
         public virtual void LoadRequest(NSUrlRequest r)
         {
             Request = r;
+            MainThread.BeginInvoke(() => LoadRequested(r));
+        }
+
+        private void LoadRequested(NSUrlRequest r)
+        {
             var url = r != null && r.Url != null ? r.Url : null;
             if (url != null && url.Scheme == "file" && !File.Exists(url.Path))
             {
@@ -43,7 +49,7 @@ namespace UIKit
         public virtual void LoadHtmlString(string s, NSUrl baseUrl)
         {
             Request = baseUrl != null ? new NSUrlRequest(baseUrl) : null;
-            Load(s ?? string.Empty);
+            MainThread.BeginInvoke(() => Load(s ?? string.Empty));
         }
 
         private void Load(string page)
