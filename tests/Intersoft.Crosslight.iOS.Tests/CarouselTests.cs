@@ -77,6 +77,12 @@ namespace Intersoft.Crosslight.iOS.Tests
             carousel.EnableSlideShow = false;
             Assert.Equal(0, carousel.SelectedIndex);
             Assert.Same(gallery.ViewModel.Items.First(), gallery.ViewModel.SelectedItem);
+
+            carousel.CornerRadius = 5;
+            carousel.BorderWidth = 2;
+            Assert.Equal(5, (double)carousel.Layer.CornerRadius);
+            Assert.True(carousel.Layer.MasksToBounds);
+            Assert.Equal(2, (double)carousel.Layer.BorderWidth);
         }
     }
 }

@@ -53,6 +53,18 @@ namespace Intersoft.Crosslight.iOS.Tests
         public override string MasterButtonDisplayMemberPath { get { return "Title"; } }
     }
 
+    public class ContactCell : UITableViewCell<ContactListViewModel, Contact>
+    {
+        public ContactCell() { }
+        public ContactCell(UITableViewCellStyle style, NSString reuseIdentifier) : base(style, reuseIdentifier) { }
+    }
+
+    public class ContactCardsViewController : UITableViewController<ContactListViewModel>
+    {
+        public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Custom; } }
+        public override UIViewTemplate CellTemplate { get { return new UIViewTemplate(typeof(ContactCell)); } }
+    }
+
     public class NestedContactsScreen : UINestedMasterDetailViewController<ContactListViewModel, ContactViewModel> { }
 
     public class MasterDetailTests
@@ -145,6 +157,20 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.NotSame(first, shown);
             Assert.Equal("Bob", shown.ViewModel.Item.Name);
             Assert.Equal(320, (double)shown.View.Superview.Frame.X);
+        }
+    
+        [Fact]
+        public void TypedCellsFromTheCellTemplateGetTheirItems()
+        {
+            TestHost.Launch();
+            var cards = new ContactCardsViewController();
+            ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PushViewController(cards, false);
+            MainThread.Drain();
+
+            var cell = (ContactCell)cards.TableView.CellAt(NSIndexPath.FromRowSection(1, 0));
+            Assert.Equal("Bob", cell.Item.Name);
+            Assert.Same(cards.ViewModel, cell.ViewModel);
+            Assert.Null(cell.ValueForUndefinedKey(new NSString("Missing")));
         }
     }
 }
