@@ -1,0 +1,176 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Foundation;
+using UIKit;
+using Intersoft.Crosslight;
+using Intersoft.Crosslight.ViewModels;
+using Xunit;
+
+namespace Intersoft.Crosslight.iOS.Tests
+{
+    public class Contact
+    {
+        public string Name { get; set; }
+    }
+
+    public class ContactListViewModel : ListViewModelBase<Contact>
+    {
+        public ContactListViewModel()
+        {
+            Items = new List<Contact> { new Contact { Name = "Ann" }, new Contact { Name = "Bob" } };
+            Title = "Contacts";
+        }
+    }
+
+    public class ContactViewModel : DetailViewModelBase<Contact>
+    {
+        public override void Navigated(NavigatedParameter parameter)
+        {
+            base.Navigated(parameter);
+            Item = parameter.Data as Contact;
+        }
+    }
+    public class ContactListBindingProvider : BindingProvider
+    {
+        public ContactListBindingProvider()
+        {
+            AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(ContactViewModel)), true);
+            AddBinding("TableView", BindableProperties.SelectedItemProperty, "SelectedItem");
+        }
+    }
+
+    [ImportBinding(typeof(ContactListBindingProvider))]
+    public class ContactListViewController : UITableViewController<ContactListViewModel>
+    {
+        public override TableViewInteraction InteractionMode { get { return TableViewInteraction.Navigation; } }
+    }
+    public class ContactViewController : UIDetailViewController<ContactViewModel> { }
+
+    public class ContactsScreen : UIMasterDetailViewController<ContactListViewModel, ContactViewModel>
+    {
+        public ContactsScreen(ContactListViewModel viewModel) : base(viewModel) { }
+        public override string MasterButtonDisplayMemberPath { get { return "Title"; } }
+    }
+
+    public class ContactCell : UITableViewCell<ContactListViewModel, Contact>
+    {
+        public ContactCell() { }
+        public ContactCell(UITableViewCellStyle style, NSString reuseIdentifier) : base(style, reuseIdentifier) { }
+    }
+
+    public class ContactCardsViewController : UITableViewController<ContactListViewModel>
+    {
+        public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Custom; } }
+        public override UIViewTemplate CellTemplate { get { return new UIViewTemplate(typeof(ContactCell)); } }
+    }
+
+    public class NestedContactsScreen : UINestedMasterDetailViewController<ContactListViewModel, ContactViewModel> { }
+
+    public class MasterDetailTests
+    {
+        // Runs the main-thread work queued now and after short delays, as the run loop would.
+        static void Settle()
+        {
+            System.Threading.Thread.Sleep(100);
+            MainThread.Drain();
+        }
+
+        static void Tap(UITableViewController controller, int row)
+        {
+            var indexPath = NSIndexPath.FromRowSection(row, 0);
+            controller.TableView.SelectRow(indexPath, false, UITableViewScrollPosition.None);
+            controller.TableView.Source.RowSelected(controller.TableView, indexPath);
+            MainThread.Drain();
+        }
+
+        [Fact]
+        public void SelectingInTheMasterShowsTheDetailBesideIt()
+        {
+            TestHost.Launch();
+            var master = new ContactListViewModel();
+            var screen = new ContactsScreen(master);
+            UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
+            MainThread.Drain();
+
+            Assert.Same(master, screen.MasterViewModel);
+            var list = (ContactListViewController)screen.MasterViewController;
+            var detail = (ContactViewController)screen.DetailViewController;
+            Assert.Same(master.Items.First(), master.SelectedItem);
+            Assert.Same(master.SelectedItem, detail.ViewModel.Item);
+
+            Tap(list, 1);
+            detail = (ContactViewController)screen.DetailViewController;
+            Assert.Equal("Bob", detail.ViewModel.Item.Name);
+            Assert.Same(detail, ((UINavigationController)screen.ViewControllers[1]).TopViewController);
+
+            var masterButton = detail.NavigationItem.LeftBarButtonItem;
+            Assert.Equal("Contacts", masterButton.Title);
+            master.Title = "People";
+            Assert.Equal("People", masterButton.Title);
+        }
+
+        [Fact]
+        public void SplitViewMasterButtonShowsTheMasterInAPopoverThatStaysWhileEditing()
+        {
+            TestHost.Launch();
+            var screen = new ContactsScreen(new ContactListViewModel());
+            UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
+            MainThread.Drain();
+            var detail = screen.DetailViewController;
+            var masterButton = detail.NavigationItem.LeftBarButtonItem;
+
+            UIApplication.SharedApplication.SendAction(masterButton.Action, masterButton.Target, masterButton, null);
+            var popover = screen.MasterViewController.NavigationController.View.Superview;
+            Assert.NotNull(popover.Window);
+
+            screen.MasterViewController.Editing = true;
+            var popoverController = (UIPopoverController)screen.Delegate.GetType().GetProperty("PopoverController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.Delegate);
+            popoverController.DismissByUser();
+            Assert.True(popoverController.PopoverVisible);
+            screen.MasterViewController.Editing = false;
+            popoverController.DismissByUser();
+            Assert.False(popoverController.PopoverVisible);
+
+            screen.WillRotate(UIInterfaceOrientation.LandscapeLeft, 0);
+            Assert.Null(detail.NavigationItem.LeftBarButtonItem);
+        }
+    
+        [Fact]
+        public void NestedMasterDetailShowsBothPanelsAndSwapsTheDetail()
+        {
+            TestHost.Launch();
+            var screen = new NestedContactsScreen();
+            var navigation = (UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController;
+            navigation.PushViewController(screen, false);
+            Settle();
+
+            var list = (ContactListViewController)screen.MasterViewController;
+            var first = (ContactViewController)screen.DetailViewController;
+            Assert.Equal(320, (double)list.View.Superview.Frame.Width);
+            Assert.Equal(320, (double)first.View.Superview.Frame.X);
+            Assert.Same(screen.ViewModel, screen.MasterViewModel);
+            Assert.Equal("Ann", screen.MasterViewModel.SelectedItem.Name);
+
+            Tap(list, 1);
+            var shown = (ContactViewController)screen.DetailViewController;
+            Assert.NotSame(first, shown);
+            Assert.Equal("Bob", shown.ViewModel.Item.Name);
+            Assert.Equal(320, (double)shown.View.Superview.Frame.X);
+        }
+    
+        [Fact]
+        public void TypedCellsFromTheCellTemplateGetTheirItems()
+        {
+            TestHost.Launch();
+            var cards = new ContactCardsViewController();
+            ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PushViewController(cards, false);
+            MainThread.Drain();
+
+            var cell = (ContactCell)cards.TableView.CellAt(NSIndexPath.FromRowSection(1, 0));
+            Assert.Equal("Bob", cell.Item.Name);
+            Assert.Same(cards.ViewModel, cell.ViewModel);
+            Assert.Null(cell.ValueForUndefinedKey(new NSString("Missing")));
+        }
+    }
+}
