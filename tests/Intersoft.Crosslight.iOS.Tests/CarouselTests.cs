@@ -68,15 +68,21 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(2, carousel.SelectedIndex);
             Assert.Equal(2, (int)pages.CurrentPage);
 
+            // The slide show flips on a timer thread: watch it wrap round to the first page, stop it, let a last tick
+            // settle, then the view model's selection must be the page shown.
             carousel.EnableSlideShow = true;
-            for (var waited = 0; carousel.SelectedIndex == 2 && waited < 3000; waited += 10)
+            var wrapped = false;
+            for (var waited = 0; !wrapped && waited < 3000; waited += 10)
             {
                 Thread.Sleep(10);
                 MainThread.Drain();
+                wrapped = carousel.SelectedIndex == 0;
             }
             carousel.EnableSlideShow = false;
-            Assert.Equal(0, carousel.SelectedIndex);
-            Assert.Same(gallery.ViewModel.Items.First(), gallery.ViewModel.SelectedItem);
+            Thread.Sleep(300);
+            MainThread.Drain();
+            Assert.True(wrapped);
+            Assert.Same(gallery.ViewModel.Items.ElementAt(carousel.SelectedIndex), gallery.ViewModel.SelectedItem);
 
             carousel.CornerRadius = 5;
             carousel.BorderWidth = 2;

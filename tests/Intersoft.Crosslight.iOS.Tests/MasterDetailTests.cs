@@ -9,63 +9,63 @@ using Xunit;
 
 namespace Intersoft.Crosslight.iOS.Tests
 {
-    public class Contact
+    public class Person
     {
         public string Name { get; set; }
     }
 
-    public class ContactListViewModel : ListViewModelBase<Contact>
+    public class PersonListViewModel : ListViewModelBase<Person>
     {
-        public ContactListViewModel()
+        public PersonListViewModel()
         {
-            Items = new List<Contact> { new Contact { Name = "Ann" }, new Contact { Name = "Bob" } };
+            Items = new List<Person> { new Person { Name = "Ann" }, new Person { Name = "Bob" } };
             Title = "Contacts";
         }
     }
 
-    public class ContactViewModel : DetailViewModelBase<Contact>
+    public class PersonViewModel : DetailViewModelBase<Person>
     {
         public override void Navigated(NavigatedParameter parameter)
         {
             base.Navigated(parameter);
-            Item = parameter.Data as Contact;
+            Item = parameter.Data as Person;
         }
     }
     public class ContactListBindingProvider : BindingProvider
     {
         public ContactListBindingProvider()
         {
-            AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(ContactViewModel)), true);
+            AddBinding("TableView", BindableProperties.DetailNavigationTargetProperty, new NavigationTarget(typeof(PersonViewModel)), true);
             AddBinding("TableView", BindableProperties.SelectedItemProperty, "SelectedItem");
         }
     }
 
     [ImportBinding(typeof(ContactListBindingProvider))]
-    public class ContactListViewController : UITableViewController<ContactListViewModel>
+    public class ContactListViewController : UITableViewController<PersonListViewModel>
     {
         public override TableViewInteraction InteractionMode { get { return TableViewInteraction.Navigation; } }
     }
-    public class ContactViewController : UIDetailViewController<ContactViewModel> { }
+    public class ContactViewController : UIDetailViewController<PersonViewModel> { }
 
-    public class ContactsScreen : UIMasterDetailViewController<ContactListViewModel, ContactViewModel>
+    public class ContactsScreen : UIMasterDetailViewController<PersonListViewModel, PersonViewModel>
     {
-        public ContactsScreen(ContactListViewModel viewModel) : base(viewModel) { }
+        public ContactsScreen(PersonListViewModel viewModel) : base(viewModel) { }
         public override string MasterButtonDisplayMemberPath { get { return "Title"; } }
     }
 
-    public class ContactCell : UITableViewCell<ContactListViewModel, Contact>
+    public class PersonCell : UITableViewCell<PersonListViewModel, Person>
     {
-        public ContactCell() { }
-        public ContactCell(UITableViewCellStyle style, NSString reuseIdentifier) : base(style, reuseIdentifier) { }
+        public PersonCell() { }
+        public PersonCell(UITableViewCellStyle style, NSString reuseIdentifier) : base(style, reuseIdentifier) { }
     }
 
-    public class ContactCardsViewController : UITableViewController<ContactListViewModel>
+    public class ContactCardsViewController : UITableViewController<PersonListViewModel>
     {
         public override TableViewCellStyle CellStyle { get { return TableViewCellStyle.Custom; } }
-        public override UIViewTemplate CellTemplate { get { return new UIViewTemplate(typeof(ContactCell)); } }
+        public override UIViewTemplate CellTemplate { get { return new UIViewTemplate(typeof(PersonCell)); } }
     }
 
-    public class NestedContactsScreen : UINestedMasterDetailViewController<ContactListViewModel, ContactViewModel> { }
+    public class NestedContactsScreen : UINestedMasterDetailViewController<PersonListViewModel, PersonViewModel> { }
 
     public class MasterDetailTests
     {
@@ -74,6 +74,16 @@ namespace Intersoft.Crosslight.iOS.Tests
         {
             System.Threading.Thread.Sleep(100);
             MainThread.Drain();
+        }
+
+        // Work the screens start after a delay runs on a background thread: wait for its result, draining the main queue.
+        static void WaitFor(System.Func<bool> condition)
+        {
+            for (var waited = 0; !condition() && waited < 5000; waited += 20)
+            {
+                System.Threading.Thread.Sleep(20);
+                MainThread.Drain();
+            }
         }
 
         static void Tap(UITableViewController controller, int row)
@@ -88,7 +98,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public void SelectingInTheMasterShowsTheDetailBesideIt()
         {
             TestHost.Launch();
-            var master = new ContactListViewModel();
+            var master = new PersonListViewModel();
             var screen = new ContactsScreen(master);
             UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
             MainThread.Drain();
@@ -114,7 +124,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         public void SplitViewMasterButtonShowsTheMasterInAPopoverThatStaysWhileEditing()
         {
             TestHost.Launch();
-            var screen = new ContactsScreen(new ContactListViewModel());
+            var screen = new ContactsScreen(new PersonListViewModel());
             UIApplication.SharedApplication.KeyWindow.RootViewController = screen;
             MainThread.Drain();
             var detail = screen.DetailViewController;
@@ -143,7 +153,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             var screen = new NestedContactsScreen();
             var navigation = (UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController;
             navigation.PushViewController(screen, false);
-            Settle();
+            WaitFor(() => screen.MasterViewModel.SelectedItem != null && screen.DetailViewController != null);
 
             var list = (ContactListViewController)screen.MasterViewController;
             var first = (ContactViewController)screen.DetailViewController;
@@ -153,6 +163,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal("Ann", screen.MasterViewModel.SelectedItem.Name);
 
             Tap(list, 1);
+            WaitFor(() => screen.DetailViewController != first);
             var shown = (ContactViewController)screen.DetailViewController;
             Assert.NotSame(first, shown);
             Assert.Equal("Bob", shown.ViewModel.Item.Name);
@@ -167,7 +178,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PushViewController(cards, false);
             MainThread.Drain();
 
-            var cell = (ContactCell)cards.TableView.CellAt(NSIndexPath.FromRowSection(1, 0));
+            var cell = (PersonCell)cards.TableView.CellAt(NSIndexPath.FromRowSection(1, 0));
             Assert.Equal("Bob", cell.Item.Name);
             Assert.Same(cards.ViewModel, cell.ViewModel);
             Assert.Null(cell.ValueForUndefinedKey(new NSString("Missing")));

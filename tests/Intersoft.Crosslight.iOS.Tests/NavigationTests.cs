@@ -214,7 +214,11 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             var later = (System.Threading.Tasks.Task)service.RunOnBackgroundThread(() => ran.Enqueue("delayed"), 50);
             var now = (System.Threading.Tasks.Task)service.RunOnBackgroundThread(() => service.RunOnUIThread(() => ran.Enqueue("ui " + service.IsRunningOnUIThread())), 0);
-            Assert.True(System.Threading.Tasks.Task.WaitAll(new[] { later, now }, 5000));
+            for (var waited = 0; !(later.IsCompleted && now.IsCompleted) && waited < 5000; waited += 10)
+            {
+                System.Threading.Thread.Sleep(10);
+                MainThread.Drain();
+            }
 
             Assert.Equal(new[] { "delayed", "ui True" }, System.Linq.Enumerable.OrderBy(ran, o => o));
         }

@@ -109,6 +109,7 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             screen.ViewModel.Progress = 0.5f;
             screen.ViewModel.Page = new Uri(page).AbsoluteUri;
+            Foundation.MainThread.Drain();
 
             Assert.Equal(0.5f, screen.ProgressBar.Progress);
             Assert.Equal(new Uri(page).AbsoluteUri, screen.PageView.Request.Url.AbsoluteString);

@@ -57,6 +57,9 @@ namespace Intersoft.Crosslight.iOS.Tests
 
             appDelegate.WillFinishLaunching(application, launchOptions);
             appDelegate.FinishedLaunching(application, launchOptions);
+
+            // let the start's delayed work (the licence check and its toast) finish before the test goes on
+            System.Threading.Thread.Sleep(100);
             MainThread.Drain();
 
             return appDelegate;
