@@ -230,6 +230,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             contact.Websites.Add(new Website { Address = "http://www.example.com" });
             contact.Relationships.Add(new Relationship { Name = "Cody", Type = RelationshipType.Child });
             contact.Notes.Add(new Note { Contents = "Met at the fair" });
+            contact.InstantMessagingAccounts.Add(new InstantMessagingAccount { ServiceLabel = "Jabber", Account = "ann@jabber.org" });
 
             Assert.True(mobile.Contact.SaveContact(contact));
             var loaded = mobile.Contact.LoadContacts().Single(c => c.Id == contact.Id);
@@ -245,6 +246,9 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal("http://www.example.com", loaded.Websites.Single().Address);
             Assert.Equal(RelationshipType.Child, loaded.Relationships.Single().Type);
             Assert.StartsWith("Met at the fair", loaded.Notes.Single().Contents);
+            var messaging = loaded.InstantMessagingAccounts.Single();
+            Assert.Equal(InstantMessagingService.Jabber, messaging.Service);
+            Assert.Equal("ann@jabber.org", messaging.Account);
             Assert.Equal(contact.Photo, loaded.Photo);
 
             ContactPickerResult picked = null;

@@ -85,6 +85,7 @@ namespace AddressBook
         public void SetUrls(ABMultiValue<string> value) { multiValues["urls"] = new ABMultiValue<string>(value); }
         public void SetRelatedNames(ABMultiValue<string> value) { multiValues["related"] = new ABMultiValue<string>(value); }
         public void SetAddresses(ABMultiValue<NSDictionary> value) { multiValues["addresses"] = new ABMultiValue<NSDictionary>(value); }
+        public void SetInstantMessages(ABMultiValue<InstantMessageService> value) { multiValues["im"] = new ABMultiValue<InstantMessageService>(value); }
 
         public override string ToString()
         {

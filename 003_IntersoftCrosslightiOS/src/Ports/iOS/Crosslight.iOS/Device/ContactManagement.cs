@@ -132,6 +132,11 @@ namespace Intersoft.Crosslight.iOS.MobileServices
                 emails.Add(email.Address, NSStringNotNil(email.Label));
             person.SetEmails(emails);
 
+            ABMutableMultiValue<InstantMessageService> messagingAccounts = new ABMutableMultiValue<InstantMessageService>();
+            foreach (var account in contact.InstantMessagingAccounts)
+                messagingAccounts.Add(new InstantMessageService { ServiceName = account.ServiceLabel, Username = account.Account }, null);
+            person.SetInstantMessages(messagingAccounts);
+
             person.FirstName = contact.FirstName;
             person.LastName = contact.LastName;
             person.MiddleName = contact.MiddleName;
