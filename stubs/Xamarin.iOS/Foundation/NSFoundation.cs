@@ -85,7 +85,7 @@ namespace Foundation
             return data;
         }
 
-        public override void Encode(NSObject obj, string key) { base.Encode(obj == null ? null : Archive(obj), key); }
+        public override void Encode(NSObject obj, string key) { base.Encode(obj == null || obj is NSObjectValue ? obj : Archive(obj), key); }
 
         private static NSKeyedArchiver Archive(NSObject obj)
         {
@@ -107,7 +107,7 @@ namespace Foundation
 
         internal NSKeyedUnarchiver(NSKeyedArchiver archive) { this.archive = archive; }
 
-        public override NSObject DecodeObject(string key) { var value = archive.DecodeObject(key) as NSKeyedArchiver; return value == null ? null : value.Unarchive(); }
+        public override NSObject DecodeObject(string key) { var raw = archive.DecodeObject(key); var value = raw as NSKeyedArchiver; return value == null ? raw : value.Unarchive(); }
 
         public static NSObject UnarchiveObject(NSData data)
         {

@@ -26,7 +26,9 @@ namespace UIKit
         public UIView(CGRect frame) { this.frame = frame; }
         public UIView(NSObjectFlag t) : base(t) { }
         public UIView(IntPtr handle) : base(handle) { }
-        public UIView(NSCoder coder) : base(coder) { }
+        public UIView(NSCoder coder) : base(coder) { var value = coder.DecodeObject("frame") as NSObjectValue; if (value != null) frame = (CGRect)value.Value; }
+
+        public override void EncodeTo(NSCoder coder) { base.EncodeTo(coder); coder.Encode(new NSObjectValue(frame), "frame"); }
 
         public virtual CGRect Frame
         {
