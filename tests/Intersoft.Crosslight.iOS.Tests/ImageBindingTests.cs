@@ -127,18 +127,17 @@ namespace Intersoft.Crosslight.iOS.Tests
             var screen = ControlBindingTests.Show(new ImageViewController());
             var url = root + "logo-" + Guid.NewGuid().ToString("N") + ".png";
 
+            var loader = ServiceProvider.GetService<IImageLoaderService>();
+            var cache = ServiceProvider.GetService<IResourceCacheService>();
             screen.ViewModel.Picture = url;
             WaitFor(() => screen.PictureView.Image != null && screen.PictureView.Image.Size == new CGSize(5, 4));
+            WaitFor(() => cache.GetCachedItem(loader.GetImageLoaderCacheSession(), url) != null);
 
             UIApplication.SharedApplication.Delegate.DidEnterBackground(UIApplication.SharedApplication);
             var second = ControlBindingTests.Show(new ImageViewController());
             second.ViewModel.Picture = url;
-            WaitFor(() => second.PictureView.Image != null);
+            WaitFor(() => second.PictureView.Image != null && second.PictureView.Image.Size == new CGSize(5, 4));
             Assert.Equal(1, requests);
-
-            var loader = ServiceProvider.GetService<IImageLoaderService>();
-            var cache = ServiceProvider.GetService<IResourceCacheService>();
-            Assert.NotNull(cache.GetCachedItem(loader.GetImageLoaderCacheSession(), url));
         }
 
         [Fact]

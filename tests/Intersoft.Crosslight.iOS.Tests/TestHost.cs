@@ -58,9 +58,13 @@ namespace Intersoft.Crosslight.iOS.Tests
             appDelegate.WillFinishLaunching(application, launchOptions);
             appDelegate.FinishedLaunching(application, launchOptions);
 
-            // let the start's delayed work (the licence check and its toast) finish before the test goes on
-            System.Threading.Thread.Sleep(100);
-            MainThread.Drain();
+            // the start checks the licence in the background and, finding none, shows its toast on the key window:
+            // wait for it, so that it lands before the test goes on
+            for (var waited = 0; waited < 5000 && !System.Linq.Enumerable.Any(application.KeyWindow.Subviews, o => o.GetType().Name == "UIStaticView"); waited += 10)
+            {
+                System.Threading.Thread.Sleep(10);
+                MainThread.Drain();
+            }
 
             return appDelegate;
         }
