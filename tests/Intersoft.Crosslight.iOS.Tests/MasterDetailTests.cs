@@ -156,11 +156,13 @@ namespace Intersoft.Crosslight.iOS.Tests
             WaitFor(() => screen.MasterViewModel.SelectedItem != null && screen.DetailViewController != null);
 
             var list = (ContactListViewController)screen.MasterViewController;
+            WaitFor(() => screen.DetailViewController is ContactViewController shownFirst && shownFirst.ViewModel != null && shownFirst.ViewModel.Item != null);
             var first = (ContactViewController)screen.DetailViewController;
             Assert.Equal(320, (double)list.View.Superview.Frame.Width);
             Assert.Equal(320, (double)first.View.Superview.Frame.X);
             Assert.Same(screen.ViewModel, screen.MasterViewModel);
             Assert.Equal("Ann", screen.MasterViewModel.SelectedItem.Name);
+            Assert.Equal("Ann", first.ViewModel.Item.Name);
 
             Tap(list, 1);
             WaitFor(() => screen.DetailViewController != first);

@@ -314,9 +314,9 @@ namespace Intersoft.Crosslight.iOS
 			}
 		}
 
-		public override void ViewDidLoad()
+		public override void ViewDidAppear(bool animated)
 		{
-			base.ViewDidLoad();
+			base.ViewDidAppear(animated); // the master table has its rows once it has appeared
 			View.RunOnUIThread(10, () =>
 				{
 					SetInitialSelection(null, false);
