@@ -30,6 +30,7 @@ namespace UIKit
         private UITableViewSource source;
         private UIView tableHeaderView, tableFooterView;
         private int updateDepth;
+        private bool edited;
 
         public UITableView() { }
         public UITableView(CGRect frame) : base(frame) { }
@@ -185,7 +186,14 @@ namespace UIKit
         {
             if (updateDepth > 0 && --updateDepth > 0) return;
             updates.Check(rowCounts, source == null ? null : (Func<nint>)(() => source.NumberOfSections(this)), section => source.RowsInSection(this, section));
-            Load();
+            if (edited || source == null) { edited = false; Load(); return; }
+            // A batch without edits only animates the rows to the heights the source now gives; the cells stay.
+            for (var i = 0; i < rows.Count; i++)
+            {
+                var indexPath = cells.FirstOrDefault(o => o.Value == rows[i].Key).Key;
+                if (indexPath != null) rows[i] = new KeyValuePair<UIView, nfloat>(rows[i].Key, Height(source.GetHeightForRow(this, indexPath), EstimatedRowHeight > 0 ? EstimatedRowHeight : 44));
+            }
+            Layout();
         }
 
         public virtual void InsertRows(NSIndexPath[] atIndexPaths, UITableViewRowAnimation withRowAnimation) { Update(() => updates.InsertedRows.AddRange(atIndexPaths)); }
@@ -198,6 +206,7 @@ namespace UIKit
         private void Update(Action record)
         {
             BeginUpdates();
+            edited = true;
             record();
             EndUpdates();
         }

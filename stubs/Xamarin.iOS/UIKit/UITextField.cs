@@ -126,6 +126,13 @@ namespace UIKit
         public virtual NSTextContainer TextContainer { get { return textContainer ?? (textContainer = new NSTextContainer(this)); } }
         public virtual NSLayoutManager LayoutManager { get { return TextContainer.LayoutManager; } }
         public virtual UIEdgeInsets TextContainerInset { get; set; }
+
+        // The content grows with the text laid out in the text view's width (at least one line).
+        public override CGSize ContentSize
+        {
+            get { var inset = TextContainerInset; return new CGSize(Frame.Width, TextSize.Measure((Text ?? string.Empty) + " ", Font, Frame.Width - inset.Left - inset.Right).Height + inset.Top + inset.Bottom); }
+            set { base.ContentSize = value; }
+        }
         public virtual bool Editable { get; set; } = true;
         public virtual UIView InputView { get; set; }
         public virtual UIView InputAccessoryView { get; set; }
