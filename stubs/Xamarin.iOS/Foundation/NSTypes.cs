@@ -55,7 +55,6 @@ namespace Foundation
         public static NSDate Now { get { return new NSDate(); } }
 
         public static NSDate FromTimeIntervalSinceReferenceDate(double seconds) { return new NSDate(ReferenceDate.AddSeconds(seconds)); }
-        public static NSDate FromTimeIntervalSinceNow(double seconds) { return new NSDate(DateTime.UtcNow.AddSeconds(seconds)); }
 
         public static explicit operator DateTime(NSDate date) { return date.Utc; }
         public static explicit operator NSDate(DateTime date) { return new NSDate(date.Kind == DateTimeKind.Local ? date.ToUniversalTime() : DateTime.SpecifyKind(date, DateTimeKind.Utc)); }
@@ -76,7 +75,6 @@ namespace Foundation
         public override string Description { get { return "<" + string.Concat(bytes.Select((b, i) => (i > 0 && i % 4 == 0 ? " " : "") + b.ToString("x2"))) + ">"; } }
 
         public static NSData FromArray(byte[] buffer) { return new NSData(buffer); }
-        public static NSData FromString(string s) { return new NSData(System.Text.Encoding.UTF8.GetBytes(s)); }
         public static NSData FromFile(string path) { return System.IO.File.Exists(path) ? new NSData(System.IO.File.ReadAllBytes(path)) : null; }
 
         public byte[] ToArray() { return (byte[])bytes.Clone(); }

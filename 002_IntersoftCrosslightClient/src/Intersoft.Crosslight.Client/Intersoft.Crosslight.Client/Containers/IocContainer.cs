@@ -8,7 +8,7 @@ namespace Intersoft.Crosslight.Containers
     /// A dependency container that keeps registrations by type and name.
     /// Without a lifetime manager every resolve creates a new instance.
     /// </summary>
-    public class IocContainer : IDependencyContainer, IContainerFluent
+    public class IocContainer : IDependencyContainer
     {
         private static readonly IocContainer current = new IocContainer();
 
@@ -23,12 +23,6 @@ namespace Intersoft.Crosslight.Containers
         }
 
         public ILifetimeManager DefaultLifetimeManager { get; set; }
-
-        public IContainerFluent UsesDefaultLifetimeManagerOf(ILifetimeManager lifetimeManager)
-        {
-            DefaultLifetimeManager = lifetimeManager;
-            return this;
-        }
 
         #region IDependencyRegistrar Members
 
