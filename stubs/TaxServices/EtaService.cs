@@ -98,7 +98,9 @@ namespace TaxServicesStandIn
                 Documents[uuid] = stored;
                 accepted.Add(new JsonObject { ["uuid"] = uuid, ["longId"] = Hex(RandomNumberGenerator.GetBytes(16)), ["internalId"] = internalId });
             }
-            return Results.Json(new JsonObject { ["submissionId"] = Hex(RandomNumberGenerator.GetBytes(13)), ["acceptedDocuments"] = accepted, ["rejectedDocuments"] = rejected }, statusCode: 202);
+            // A submission with nothing accepted has no submissionId and no acceptedDocuments, only its rejections.
+            return Results.Json(accepted.Count == 0 ? new JsonObject { ["rejectedDocuments"] = rejected }
+                : new JsonObject { ["submissionId"] = Hex(RandomNumberGenerator.GetBytes(13)), ["acceptedDocuments"] = accepted, ["rejectedDocuments"] = rejected }, statusCode: 202);
         }
 
         async Task<IResult> SubmitReceipts(HttpRequest request)
@@ -126,7 +128,8 @@ namespace TaxServicesStandIn
                 Receipts[uuid] = new EtaDocument { Json = receipt.DeepClone().AsObject(), Status = "Valid" };
                 accepted.Add(new JsonObject { ["uuid"] = uuid, ["longId"] = Hex(RandomNumberGenerator.GetBytes(16)), ["receiptNumber"] = number });
             }
-            return Results.Json(new JsonObject { ["submissionUUID"] = Hex(RandomNumberGenerator.GetBytes(13)), ["acceptedDocuments"] = accepted, ["rejectedDocuments"] = rejected }, statusCode: 202);
+            return Results.Json(accepted.Count == 0 ? new JsonObject { ["rejectedDocuments"] = rejected }
+                : new JsonObject { ["submissionUUID"] = Hex(RandomNumberGenerator.GetBytes(13)), ["acceptedDocuments"] = accepted, ["rejectedDocuments"] = rejected }, statusCode: 202);
         }
 
         static IResult Raw(ConcurrentDictionary<string, EtaDocument> store, string uuid, bool receipt)

@@ -44,6 +44,32 @@ namespace EInvoice.Tests
         }
 
         [Fact]
+        public async Task ARefusedInvoiceOrReceiptIsRecordedNotResentAndTheReceiptChainStaysOnTheLastAcceptedOne()
+        {
+            await using var earlier = await new StandIns().Start();
+            await RunWorker(earlier);
+            await using var standIns = await new StandIns().Start();
+            // ETA already holds this invoice (its internalID) and the first receipt (its uuid), so it refuses both.
+            var invoice = earlier.Eta.Documents.Single();
+            var first = earlier.Eta.Receipts.Single(r => r.Value.Json["header"]["previousUUID"].ToString() == "");
+            standIns.Eta.Documents[invoice.Key] = invoice.Value;
+            standIns.Eta.Receipts[first.Key] = first.Value;
+            await RunWorker(standIns);
+
+            var rows = standIns.Database.Query("SELECT ID, Notes, Status, BillApiResponse, Response FROM mnrBillIntegration ORDER BY BillID");
+            Assert.Equal(new[] { ("1", 0), ("2", 0), ("2", 4) }, rows.Select(r => ((string)r["Notes"], (int)r["Status"])));
+            Assert.Contains("already submitted", (string)rows[0]["Response"]);
+            Assert.Contains("uuid does not match", (string)rows[1]["BillApiResponse"]);
+            string accepted = File.ReadAllText(standIns.Folder + "PreviousUUID.txt");
+            Assert.Equal(accepted, (string)rows[2]["BillApiResponse"]);
+            Assert.Equal("", standIns.Eta.Receipts[accepted].Json["header"]["previousUUID"].ToString());
+
+            File.Delete(standIns.Folder + "EgyptHistory.json");
+            await RunWorker(standIns);
+            Assert.Equal(rows.Select(r => r["ID"]), standIns.Database.Query("SELECT ID FROM mnrBillIntegration ORDER BY BillID").Select(r => r["ID"]));
+        }
+
+        [Fact]
         public async Task NothingIsSentOutsideTheExportWindow()
         {
             await using var standIns = await new StandIns().Start();

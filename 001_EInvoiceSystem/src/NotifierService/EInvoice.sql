@@ -22,7 +22,7 @@ GO
 CREATE TABLE mnrBillIntegration (ID uniqueidentifier PRIMARY KEY, Number int, BillID uniqueidentifier, Date datetime,
     SystemFlag int, Status int, BillApiResponse nvarchar(max), StatusResponse nvarchar(100), Notes nvarchar(100), Response nvarchar(max))
 GO
--- Bills not yet accepted by ETA (SystemFlag 3): result set 1 the bills (type B: invoice, P: receipt), 2 their lines.
+-- Bills not yet sent to ETA (SystemFlag 3), or found Invalid; a refused one (Status 0) is not sent again: result set 1 the bills (type B: invoice, P: receipt), 2 their lines.
 CREATE PROCEDURE mnrPrcEgyptianIntGetBills @DateStartSync nvarchar(20), @MatDefaultUnit nvarchar(20) = NULL
 AS
 BEGIN
@@ -35,7 +35,7 @@ BEGIN
         b.CurrencyIsoCode, b.ReceiptType, b.PaymentMethod AS paymentMethod
     FROM mnrBill b JOIN mnrCust c ON c.ID = b.CustID
     WHERE b.Date >= @DateStartSync
-        AND NOT EXISTS (SELECT 1 FROM mnrBillIntegration i WHERE i.BillID = b.ID AND i.SystemFlag = 3 AND i.Status IN (1, 3, 4))
+        AND NOT EXISTS (SELECT 1 FROM mnrBillIntegration i WHERE i.BillID = b.ID AND i.SystemFlag = 3 AND i.Status IN (0, 1, 3, 4))
     ORDER BY b.Number;
     SELECT CASE WHEN c.ActivityType = 0 OR COALESCE(c.TaxNum, '') = '' THEN 'P' ELSE 'B' END AS type,
         b.ID AS BillID, m.Name AS MatName, COALESCE(m.Unit, @MatDefaultUnit) AS Unit, m.Code AS mtCode,
@@ -48,7 +48,7 @@ BEGIN
         m.Status AS mtStatus, m.Spec AS mtSpec, (bi.Qty * bi.Price - bi.Disc) * bi.VATRatio / 100 AS biVAT, bi.VATRatio AS biVATRatio
     FROM mnrBillItem bi JOIN mnrBill b ON b.ID = bi.BillID JOIN mnrCust c ON c.ID = b.CustID JOIN mnrMat m ON m.ID = bi.MatID
     WHERE b.Date >= @DateStartSync
-        AND NOT EXISTS (SELECT 1 FROM mnrBillIntegration i WHERE i.BillID = b.ID AND i.SystemFlag = 3 AND i.Status IN (1, 3, 4))
+        AND NOT EXISTS (SELECT 1 FROM mnrBillIntegration i WHERE i.BillID = b.ID AND i.SystemFlag = 3 AND i.Status IN (0, 1, 3, 4))
     ORDER BY b.Number, bi.Number;
 END
 GO
