@@ -18,8 +18,11 @@ namespace Intersoft.Crosslight.Tests
         public TestApplicationService(IApplicationContext context) : base(context) { }
 
         public int Starts;
+        public List<string> Hooks = new List<string>();
 
         protected override void OnStart(StartParameter parameter) { Starts++; }
+        protected override void OnPause() { Hooks.Add("Pause"); }
+        protected override void OnStop() { Hooks.Add("Stop"); }
     }
 
     public class StateObserver : IService, INotifyApplicationStateChanged
@@ -112,6 +115,7 @@ namespace Intersoft.Crosslight.Tests
             app.OnTerminate();
 
             Assert.Equal(1, service.Starts);
+            Assert.Equal(new[] { "Pause", "Stop" }, service.Hooks);
             Assert.Equal(typeof(ShopViewModel), service.GetContext().RootViewModelType);
             Assert.Equal(ApplicationState.Terminated, service.State);
             Assert.Equal(new[] { "Started", "Activated", "Paused", "Deactivated", "Resumed", "Terminated" }, log.Events);

@@ -24,6 +24,13 @@ namespace Intersoft.Crosslight.Tests
         public bool HasSourceItems { get { return SourceItems != null; } }
     }
 
+    public class PersonDetailViewModel : EditableDetailViewModelBase<Person>
+    {
+        public int Edits;
+        protected override void ExecuteEdit(object parameter) { Edits++; }
+        protected override bool CanExecuteDelete(object sender) { return Item != null; }
+    }
+
     public class PersonEditorViewModel : EditorViewModelBase<Person>
     {
         public void Insert(Person person) { OnDataInserted(person); }
@@ -69,6 +76,32 @@ namespace Intersoft.Crosslight.Tests
             Assert.Same(ann, list.SelectedItem);
             Assert.Equal(typeof(Person), ((IPropertyAccessor)list).GetType("SelectedItem"));
             list.Dispose();
+        }
+
+        [Fact]
+        public void NextValidItemOfAFlatListIsItsNeighbour()
+        {
+            var list = new PeopleViewModel();
+            var people = new[] { new Person { Name = "Ann" }, new Person { Name = "Bea" }, new Person { Name = "Cy" } };
+            foreach (var person in people)
+                list.SourceItems.Add(person);
+
+            Assert.Same(people[1], list.GetNextValidItem(people[0]));
+            Assert.Same(people[1], list.GetNextValidItem(people[2]));
+            list.Dispose();
+        }
+
+        [Fact]
+        public void EditableDetailCommandsReachTheirOverrides()
+        {
+            var detail = new PersonDetailViewModel();
+
+            detail.EditCommand.Execute(null);
+            Assert.Equal(1, detail.Edits);
+            Assert.False(detail.DeleteCommand.CanExecute(null));
+            detail.Item = new Person { Name = "Ann" };
+            Assert.True(detail.DeleteCommand.CanExecute(null));
+            Assert.True(detail.AddCommand.CanExecute(null));
         }
 
         [Fact]

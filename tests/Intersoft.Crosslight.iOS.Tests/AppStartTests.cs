@@ -49,7 +49,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             appDelegate.ReceivedLocalNotification(application, new UILocalNotification { AlertBody = "running" });
             appDelegate.WillTerminate(application);
 
-            Assert.Equal(new[] { "Start", "Notification at launch", "Activate", "Pause", "Pause", "Sync", "Resume", "Notification running", "Terminate" }, service.Calls);
+            Assert.Equal(new[] { "Start", "Notification at launch", "Activate", "Pause", "Stop", "Sync", "Resume", "Notification running", "Terminate" }, service.Calls);
             Assert.Equal(ApplicationState.Terminated, service.State);
         }
     }

@@ -28,6 +28,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         protected override void OnStart(StartParameter parameter) { Calls.Add("Start"); SetRootViewModel<StartViewModel>(); }
         protected override void OnActivate() { Calls.Add("Activate"); }
         protected override void OnPause() { Calls.Add("Pause"); }
+        protected override void OnStop() { Calls.Add("Stop"); }
         protected override void OnResume() { Calls.Add("Resume"); }
         protected override void OnTerminate() { Calls.Add("Terminate"); }
         protected override void OnSync(SyncContext context) { Calls.Add("Sync"); }

@@ -78,7 +78,7 @@ namespace Intersoft.Crosslight
         void IApplicationService.OnDeactivate()
         {
             State = ApplicationState.Background;
-            OnPause();
+            OnStop();
 
             if (EventSource != null)
                 EventSource.Deactivated();

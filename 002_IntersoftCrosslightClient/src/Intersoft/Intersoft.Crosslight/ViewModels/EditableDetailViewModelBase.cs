@@ -11,6 +11,16 @@ namespace Intersoft.Crosslight.ViewModels
         where T : class
     {
         /// <summary>
+        /// Initializes a new instance of the EditableDetailViewModelBase{T} class.
+        /// </summary>
+        public EditableDetailViewModelBase()
+        {
+            AddCommand = new DelegateCommand(ExecuteAdd, CanExecuteAdd);
+            EditCommand = new DelegateCommand(ExecuteEdit, CanExecuteEdit);
+            DeleteCommand = new DelegateCommand(ExecuteDelete, CanExecuteDelete);
+        }
+
+        /// <summary>
         /// Gets or sets the AddCommand.
         /// </summary>
         /// <value>The AddCommand.</value>

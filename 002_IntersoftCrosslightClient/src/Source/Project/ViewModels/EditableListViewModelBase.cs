@@ -175,6 +175,8 @@ namespace Intersoft.Crosslight.ViewModels
                 int index = Items.IndexOf(item);
                 if (index > 0)
                     return Items.OfType<T>().ElementAt(index - 1);
+                if (index == 0 && Items.Count() > 1)
+                    return Items.OfType<T>().ElementAt(1);
             }
 
             return null;
