@@ -20,6 +20,7 @@ namespace Intersoft.Crosslight.UI.Tests
     public class Place
     {
         public string Name { get; set; }
+        public string Country { get; set; }
         public LocationCoordinate Position { get; set; }
     }
 
@@ -27,7 +28,7 @@ namespace Intersoft.Crosslight.UI.Tests
     {
         public PlacesViewModel()
         {
-            Places = new ObservableCollection<Place> { new Place { Name = "Cairo", Position = new LocationCoordinate(30, 31) } };
+            Places = new ObservableCollection<Place> { new Place { Name = "Cairo", Country = "Egypt", Position = new LocationCoordinate(30, 31) } };
             AddPlaceCommand = new DelegateCommand(o => Places.Add(new Place { Name = "New", Position = ((CreateMarkerCommandArgs)o).Position }));
         }
 
@@ -68,7 +69,7 @@ namespace Intersoft.Crosslight.UI.Tests
     {
         public PlacesBindingProvider()
         {
-            AddBinding("Map", MapProperties.MarkerBindingDescriptionProperty, new MarkerBindingDescription { DisplayMemberPath = "Name", PositionMemberPath = "Position" }, true);
+            AddBinding("Map", MapProperties.MarkerBindingDescriptionProperty, new MarkerBindingDescription { DisplayMemberPath = "Name", DetailMemberPath = "Country", PositionMemberPath = "Position" }, true);
             AddBinding("Map", MapProperties.MarkerNavigationTargetProperty, new NavigationTarget(typeof(PlaceViewModel)), true);
             AddBinding("Map", MapProperties.MarkersProperty, "Places");
             AddBinding("Map", MapProperties.CreateMarkerCommandProperty, "AddPlaceCommand");
@@ -102,6 +103,7 @@ namespace Intersoft.Crosslight.UI.Tests
             var places = screen.ViewModel.Places;
 
             var cairo = Marker(screen.Map, "Cairo");
+            Assert.Equal("Egypt", cairo.Subtitle);
             Assert.Equal(30, cairo.Coordinate.Latitude);
             Assert.Equal(31, cairo.Coordinate.Longitude);
 

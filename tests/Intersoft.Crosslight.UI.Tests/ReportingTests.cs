@@ -32,14 +32,12 @@ namespace Intersoft.Crosslight.UI.Tests
         public UIWebView ReportView { get { return WebView; } }
     }
 
-    // Report screens load their report from a report server, here one on a free loopback port; the app's sandbox
-    // (Documents beside tmp, the home folder whose Documents is the personal folder) is a temporary folder.
+    // Report screens load their report from a report server, here one on a free loopback port, and keep it in the tmp
+    // folder of the container the host gives the app.
     public class ReportingTests : IDisposable
     {
         private static readonly byte[] Pdf = { 0x25, 0x50, 0x44, 0x46 };
         private readonly HttpListener server = new HttpListener();
-        private readonly string home = Environment.GetEnvironmentVariable("HOME");
-        private readonly string sandbox = Path.Combine(Path.GetTempPath(), "report-sandbox-" + Guid.NewGuid().ToString("N"));
         private readonly string url;
 
         public ReportingTests()
@@ -49,17 +47,11 @@ namespace Intersoft.Crosslight.UI.Tests
             server.Prefixes.Add(url);
             server.Start();
             Task.Run(Serve);
-
-            Directory.CreateDirectory(Path.Combine(sandbox, "Documents"));
-            Directory.CreateDirectory(Path.Combine(sandbox, "tmp"));
-            Environment.SetEnvironmentVariable("HOME", sandbox);
         }
 
         public void Dispose()
         {
             server.Close();
-            Environment.SetEnvironmentVariable("HOME", home);
-            Directory.Delete(sandbox, true);
         }
 
         private async Task Serve()
@@ -122,7 +114,7 @@ namespace Intersoft.Crosslight.UI.Tests
 
             DrainUntil(() => screen.ReportView.Request != null);
 
-            var file = Path.Combine(sandbox, "tmp", "invoice.pdf");
+            var file = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "tmp", "invoice.pdf");
             Assert.Equal(Pdf, screen.ViewModel.ReportBytes);
             Assert.Equal(Pdf, File.ReadAllBytes(file));
             Assert.Equal(NSUrl.FromFilename(file).AbsoluteString, screen.ReportView.Request.Url.AbsoluteString);

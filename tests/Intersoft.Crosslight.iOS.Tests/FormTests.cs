@@ -90,7 +90,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             [Editor(EditorType.Button)] [Button(Parameter = "now")] [Binding(Path = "SubmitCommand", SourceType = BindingSourceType.ViewModel)]
             public static string Submit;
             [Editor(EditorType.Web)] public static string Website;
-            [Editor(EditorType.View)] [SelectionInput(SelectionMode.Single, ListSourceMemberPath = "Countries")] public static string Country;
+            [Editor(EditorType.Selection)] [SelectionInput(SelectionMode.Single, ListSourceMemberPath = "Countries")] public static string Country;
         }
     }
 

@@ -7,26 +7,16 @@ using Xunit;
 
 namespace Intersoft.Crosslight.iOS.Tests
 {
-    // Local storage through IMobileService, in an app sandbox of its own: the app's home is a temporary folder and
-    // its Documents folder is the personal folder, as on the device.
-    public class LocalStorageTests : IDisposable
+    // Local storage through IMobileService, in the container the host gives the app: the app's home, whose Documents
+    // folder is the personal folder, as on the device.
+    public class LocalStorageTests
     {
-        private readonly string home = Environment.GetEnvironmentVariable("HOME");
-        private readonly string sandbox = Path.Combine(Path.GetTempPath(), "crosslight-app-" + Guid.NewGuid().ToString("N"));
         private readonly ILocalStorageService storage;
 
         public LocalStorageTests()
         {
-            Directory.CreateDirectory(Path.Combine(sandbox, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", sandbox);
             TestHost.Launch();
             storage = ServiceProvider.GetService<IMobileService>().LocalStorage;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("HOME", home);
-            Directory.Delete(sandbox, true);
         }
 
         [Fact]
@@ -60,6 +50,7 @@ namespace Intersoft.Crosslight.iOS.Tests
         [Fact]
         public void EachFolderKindHasItsPlaceInTheSandbox()
         {
+            var sandbox = Environment.GetEnvironmentVariable("HOME");
             Assert.Equal(Path.Combine(sandbox, "Documents"), storage.GetFolderPath(LocalFolderKind.PrivateData));
             Assert.Equal(Path.Combine(sandbox, "Library", "Data"), storage.GetFolderPath(LocalFolderKind.PublicData));
             Assert.Equal(Path.Combine(sandbox, "Library", "Downloads"), storage.GetFolderPath(LocalFolderKind.Downloads));

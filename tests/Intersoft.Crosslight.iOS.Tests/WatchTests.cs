@@ -70,6 +70,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             AddBinding("OnSwitch", BindableProperties.ValueProperty, "IsOn", BindingMode.TwoWay);
             AddBinding("LevelSlider", BindableProperties.ValueProperty, "Level", BindingMode.TwoWay);
             AddBinding("LevelSlider", BindableProperties.IsVisibleProperty, "IsSliderShown");
+            AddBinding("LevelSlider", BindableProperties.IsEnabledProperty, "IsOn");
             AddBinding("ItemsTable", BindableProperties.ItemsSourceProperty, "Child.Items");
             AddBinding("ItemsTable", BindableProperties.DisplayMemberPathProperty, "Name", true);
             AddBinding("ItemsTable", BindableProperties.DetailMemberPathProperty, "Note", true);
@@ -197,8 +198,11 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.True(home.LevelSlider.Hidden);
 
             Assert.Equal(true, home.OnSwitch.GetPropertyValue(BindableProperties.ValueProperty));
+            Assert.True(home.OnSwitch.On);
+            Assert.Equal((0.25f, true), (home.LevelSlider.Value, home.LevelSlider.Enabled));
             home.UpdateSource(home.OnSwitch, false);
             Assert.False(viewModel.IsOn);
+            Assert.False(home.LevelSlider.Enabled);
             home.UpdateSource(home.LevelSlider, 0.75f);
             Assert.Equal(0.75f, viewModel.Level);
 

@@ -146,7 +146,8 @@ namespace Intersoft.Crosslight.UI.iOS {
 
 	    private void AttachMarker(object obj) {
 	        var mpa = new MKPointAnnotation {
-	            Title = GetTitle(obj)
+	            Title = GetTitle(obj),
+	            Subtitle = GetDetail(obj)
 	        };
 
 	        mpa.SetCoordinate(GetPosition(obj));

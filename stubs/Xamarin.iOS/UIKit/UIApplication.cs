@@ -1,6 +1,7 @@
 // Stand-in for Apple's UIKit application object and host (UIApplication, UIApplicationDelegate, UILocalNotification,
-// UIUserNotificationSettings). UIApplication.Main does the host's part: it creates the application and the delegate
-// named, launches them and runs the main-thread queue until the process is asked to stop (SIGINT/SIGTERM).
+// UIUserNotificationSettings). UIApplication.Main does the host's part: it gives the app its container (a new home
+// folder), creates the application and the delegate named, launches them and runs the main-thread queue until the
+// process is asked to stop (SIGINT/SIGTERM).
 // URL opening, push registration and launch options answer from the static state a caller sets.
 using System;
 using System.Collections.Generic;
@@ -38,6 +39,15 @@ namespace UIKit
         public static readonly List<NSUrl> OpenedUrls = new List<NSUrl>();
         public static NSData RemoteNotificationsDeviceToken { get; set; }
         public static NSError RemoteNotificationsError { get; set; }
+
+        // iOS gives every app a container of its own before it starts: its home, holding Documents and tmp.
+        static UIApplication()
+        {
+            var home = System.IO.Directory.CreateTempSubdirectory("ios-app-").FullName;
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(home, "Documents"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(home, "tmp"));
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
 
         public UIApplication() { }
         public UIApplication(IntPtr handle) : base(handle) { }

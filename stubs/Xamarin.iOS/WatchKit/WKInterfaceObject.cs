@@ -53,10 +53,20 @@ namespace WatchKit
 
     public class WKInterfaceSwitch : WKInterfaceObject
     {
+        public bool On { get; private set; }
+        public bool Enabled { get; private set; } = true;
+
+        public void SetOn(bool on) { On = on; }
+        public void SetEnabled(bool enabled) { Enabled = enabled; }
     }
 
     public class WKInterfaceSlider : WKInterfaceObject
     {
+        public float Value { get; private set; }
+        public bool Enabled { get; private set; } = true;
+
+        public void SetValue(float value) { Value = value; }
+        public void SetEnabled(bool enabled) { Enabled = enabled; }
     }
 
     public class WKInterfaceTable : WKInterfaceObject

@@ -32,9 +32,9 @@ namespace Intersoft.Crosslight.Forms
         Static = Label,
         Toggle = Checkbox,
         Switcher = Radio,
-        View = Navigation,
+        View = Selection,
         Web = Hyperlink,
-        Combo = Selection,
+        Combo = Navigation,
         Location
     }
 }
