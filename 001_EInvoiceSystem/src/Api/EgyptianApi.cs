@@ -208,13 +208,13 @@ namespace EgyptianIntegService
                     {
                         JsonData = await response.Content.ReadAsStringAsync();
                         AC_TaxSubmissionResponseData ResultReceiptResponse = JsonConvert.DeserializeObject<AC_TaxSubmissionResponseData>(JsonData);
-                        if (ResultReceiptResponse != null && ResultReceiptResponse.acceptedDocuments != null)
+                        if (ResultReceiptResponse != null && ResultReceiptResponse.acceptedDocuments != null && ResultReceiptResponse.acceptedDocuments.Any())
                         {
-                            File.WriteAllText(PreviousUUIDFilePath, ReceiptDocumentDataobj.receipts[0].header.uuid); ;
                             var acceptedDocument1 = ResultReceiptResponse.acceptedDocuments.First();
                             acceptedDocument1.localUUID = ReceiptDocumentDataobj.receipts[0].header.uuid;
                             if (!string.IsNullOrEmpty(acceptedDocument1.uuid))
                             {
+                                File.WriteAllText(PreviousUUIDFilePath, ReceiptDocumentDataobj.receipts[0].header.uuid); ;
                                 EgyptianIntServiceQuery.AddBillIntegration(_logger,"2", ReceiptDocumentDataobj.receipts[0].BillID, int.Parse(ReceiptDocumentDataobj.receipts[0].header.receiptNumber),
                                                                        null, 1,
                                                                        acceptedDocument1.uuid, UserInfoobj.SettingInfoList[1],"");
@@ -323,7 +323,7 @@ namespace EgyptianIntegService
                     if (responseString != "") { InvoicResponse = JsonConvert.DeserializeObject<InvoicResponse>(responseString); }
                     if (InvoicResponse != null)
                     {
-                        if (!string.IsNullOrEmpty(InvoicResponse.submissionId))
+                        if (!string.IsNullOrEmpty(InvoicResponse.submissionId) && InvoicResponse.invoiceAcceptedDocuments != null && InvoicResponse.invoiceAcceptedDocuments.Any())
                         {
                             var Uuid = InvoicResponse.invoiceAcceptedDocuments[0].uuid;
 
