@@ -149,22 +149,22 @@ namespace EgyptianIntegService
                     {
                         while (Data.Read())
                         {
-                            documentsobj.issuer.address.governate = Data["Country"]?.ToString() ?? "";
-                            documentsobj.issuer.address.regionCity = Data["City"]?.ToString() ?? "";
-                            documentsobj.issuer.address.street = Data["Street"]?.ToString() ?? "";
-                            documentsobj.issuer.address.additionalInformation = Data["Notes"]?.ToString() ?? "";
+                            documentsobj.receiver.address.governate = Data["Country"]?.ToString() ?? "";
+                            documentsobj.receiver.address.regionCity = Data["City"]?.ToString() ?? "";
+                            documentsobj.receiver.address.street = Data["Street"]?.ToString() ?? "";
+                            documentsobj.receiver.address.additionalInformation = Data["Notes"]?.ToString() ?? "";
                             int PersonType = int.Parse(Data["ActivityType"]?.ToString());
-                            documentsobj.issuer.id = Data["TaxNum"]?.ToString() ?? "";
-                            if (PersonType == 0 || documentsobj.issuer.id == "")
+                            documentsobj.receiver.id = Data["TaxNum"]?.ToString() ?? "";
+                            if (PersonType == 0 || documentsobj.receiver.id == "")
                             {
                                 //مصری
-                                documentsobj.issuer.type = "P";
+                                documentsobj.receiver.type = "P";
                             }
                             else
                             {//شرکت
-                                documentsobj.issuer.type = "B";
+                                documentsobj.receiver.type = "B";
                             }
-                            documentsobj.issuer.name = Data["Name"]?.ToString() ?? "";
+                            documentsobj.receiver.name = Data["Name"]?.ToString() ?? "";
                         }
                     }
                 }
@@ -286,9 +286,9 @@ namespace EgyptianIntegService
                             invoiceLin.total = Math.Round(double.Parse(data["biTotal"]?.ToString() ?? "0"), 5, MidpointRounding.AwayFromZero);
                             if (issuerrec.FileInfoList.Count > 0)
                             {
-                                if (issuerrec.FileInfoList[0].FileInfoType == "EINVOICE_EGYPTMATTYPE")
+                                if (issuerrec.FileInfoList.Exists(f => f.FileInfoType == "EINVOICE_EGYPTMATTYPE"))
                                 {
-                                    switch (issuerrec.FileInfoList[0].FileInfoValue)
+                                    switch (issuerrec.FileInfoList.Find(f => f.FileInfoType == "EINVOICE_EGYPTMATTYPE").FileInfoValue)
                                     {
                                         case "0":
                                             invoiceLin.itemType = data["mtOrigin"]?.ToString() ?? "";
@@ -328,9 +328,9 @@ namespace EgyptianIntegService
                                             break;
                                     }
                                 }
-                                if (issuerrec.FileInfoList[1].FileInfoType == "EINVOICE_EGYPTITEMCODE")
+                                if (issuerrec.FileInfoList.Exists(f => f.FileInfoType == "EINVOICE_EGYPTITEMCODE"))
                                 {
-                                    switch (issuerrec.FileInfoList[1].FileInfoValue)
+                                    switch (issuerrec.FileInfoList.Find(f => f.FileInfoType == "EINVOICE_EGYPTITEMCODE").FileInfoValue)
                                     {
                                         case "0":
                                             invoiceLin.itemCode = data["mtCode"]?.ToString() ?? "";
@@ -415,9 +415,9 @@ namespace EgyptianIntegService
                             if (issuerrec.FileInfoList.Count > 0)
                             {
                                 _logger.LogInformation("before check issuerrec.FileInfoList 0  FileInfoType ");
-                                if (issuerrec.FileInfoList[0].FileInfoType == "EINVOICE_EGYPTMATTYPE")
+                                if (issuerrec.FileInfoList.Exists(f => f.FileInfoType == "EINVOICE_EGYPTMATTYPE"))
                                 {
-                                    switch (issuerrec.FileInfoList[0].FileInfoValue)
+                                    switch (issuerrec.FileInfoList.Find(f => f.FileInfoType == "EINVOICE_EGYPTMATTYPE").FileInfoValue)
                                     {
                                         case "0":
                                             receiptMatsObj.itemType = data["mtOrigin"]?.ToString() ?? "";
@@ -459,9 +459,9 @@ namespace EgyptianIntegService
                                 }
                                 _logger.LogInformation("after check issuerrec.FileInfoList 0  FileInfoType ");
                                 _logger.LogInformation("before check issuerrec.FileInfoList 1 FileInfoType  ");
-                                if (issuerrec.FileInfoList[1].FileInfoType == "EINVOICE_EGYPTITEMCODE")
+                                if (issuerrec.FileInfoList.Exists(f => f.FileInfoType == "EINVOICE_EGYPTITEMCODE"))
                                 {
-                                    switch (issuerrec.FileInfoList[1].FileInfoValue)
+                                    switch (issuerrec.FileInfoList.Find(f => f.FileInfoType == "EINVOICE_EGYPTITEMCODE").FileInfoValue)
                                     {
                                         case "0":
                                             receiptMatsObj.itemCode = data["mtCode"]?.ToString() ?? "";
