@@ -70,7 +70,7 @@ namespace EgyptianIntegService
                 if(dt > timer && isWithinWindow)
                 {
                     ok = await CallPack(_logger, CurrentPath, ExportFlag, UserInfoobj);
-                    JsonFileHandeling.Write(_logger, ExportFlag, EgyptHistoryFilePath, SynchTimeInfoObj);
+                    JsonFileHandeling.Write(_logger, ok ? ExportFlag : 2, EgyptHistoryFilePath, SynchTimeInfoObj);
                 }
             }
             catch(Exception ex)
@@ -144,12 +144,14 @@ namespace EgyptianIntegService
                 else
                 {
                     _logger.LogInformation("ejept AuthToken is empty ");
+                    ok = false;
                 }
                 connection.Close();
             }
             catch(Exception ex)
             {
                 _logger.LogError("ejept CallPack" + ex.Message);
+                ok = false;
                 connection?.Close();
             }
             return ok;
