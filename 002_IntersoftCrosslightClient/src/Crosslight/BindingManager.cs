@@ -73,7 +73,7 @@ namespace Intersoft.Crosslight {
 		public static void Update(IViewContext viewContext, Object source = null) {
 			Intersoft.Crosslight.Forms.BindingAttribute attr;
 
-			foreach (var bindingContext in GetBindingContext(viewContext)) {
+			foreach (var bindingContext in GetBindingContext(viewContext) ?? Enumerable.Empty<BindingContext>()) {
 				if (source != null) {
 					if (bindingContext.Binding.Tag != null &&
 						bindingContext.Binding.Tag is Intersoft.Crosslight.Forms.BindingAttribute) {
@@ -122,16 +122,18 @@ namespace Intersoft.Crosslight {
 		}
 
 		public static void Unregister(IViewContext viewContext) {
-			if (viewContexts.ContainsKey(viewContext)) {
-				List<BindingContext> bindings = viewContexts[viewContext];
+			lock (((ICollection)viewContexts).SyncRoot) {
+				if (viewContexts.ContainsKey(viewContext)) {
+					List<BindingContext> bindings = viewContexts[viewContext];
 
-				if (bindings != null)
-					while (bindings.Count > 0)
-						bindings[0].Dispose();
+					if (bindings != null)
+						while (bindings.Count > 0)
+							bindings[0].Dispose();
 
-				viewContexts.Remove(viewContext);
+					viewContexts.Remove(viewContext);
 
-				viewContext = null;
+					viewContext = null;
+				}
 			}
 		}
 
