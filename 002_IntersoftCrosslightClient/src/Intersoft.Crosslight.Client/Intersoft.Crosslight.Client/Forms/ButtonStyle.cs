@@ -4,7 +4,7 @@ namespace Intersoft.Crosslight.Forms
     {
         Simple,
         Image,
-        Default = Simple,
-        Button
+        Button,
+        Default = Simple
     }
 }
