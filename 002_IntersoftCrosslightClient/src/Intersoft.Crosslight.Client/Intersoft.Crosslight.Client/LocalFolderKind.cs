@@ -11,6 +11,6 @@ namespace Intersoft.Crosslight
         PrivateData = Data,
         PublicData = Documents,
         Temp = Temporary,
-        External
+        External = Custom + 1
     }
 }
