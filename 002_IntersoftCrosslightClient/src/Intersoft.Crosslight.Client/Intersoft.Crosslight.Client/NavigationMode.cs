@@ -5,6 +5,6 @@ namespace Intersoft.Crosslight
         Push,
         Modal,
         Forward = Push,
-        New
+        New = Modal + 1
     }
 }
