@@ -132,7 +132,13 @@ namespace Intersoft.Crosslight.Mobile
 
 		public void AddAttachment( MailAttachment attachment )
 		{
-			((IList)Attachments).Add( attachment );
+			IList list = Attachments as IList;
+			if ( list == null || list.IsFixedSize || list.IsReadOnly )
+			{
+				list = new List<MailAttachment>( Attachments );
+				Attachments = (IEnumerable<MailAttachment>)list;
+			}
+			list.Add( attachment );
 		}
 	}
 }
