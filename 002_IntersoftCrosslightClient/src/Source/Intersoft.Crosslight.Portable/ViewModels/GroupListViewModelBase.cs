@@ -59,7 +59,7 @@ namespace Intersoft.Crosslight.ViewModels
 		/// <param name="group">The new group.</param>
 		 protected virtual void OnGroupChanged(TGroup group)
 		{
-			Items = ((TGroup)Group).ToList();
+			Items = Group != null ? ((TGroup)Group).ToList() : null;
 		}
 	}
 }
