@@ -166,7 +166,7 @@ namespace Intersoft.Crosslight.iOS
             {
                 int index = ViewModel.SelectedIndex;
 
-                if (ActiveIndex != index)
+                if (ActiveIndex != index && SegmentedControl.SelectedSegment != index)
                 {
                     SegmentedControl.SelectedSegment = index;
                     OnSegmentedControlValueChanged(index);
