@@ -54,6 +54,10 @@ namespace Intersoft.Crosslight.iOS.Watch
                 {
                     var resourceName = value.ToString();
                     var imageLoaderSettings = obj.GetPropertyValue<ImageLoaderSettings>(BindableProperties.ImageLoaderSettingsProperty);
+                    IImageLoaderContext previousContext = obj.GetPropertyValue<IImageLoaderContext>(BindableProperties.ImageLoaderContextProperty);
+
+                    if (previousContext != null && ((IResourceLoaderContext)previousContext).CancellationToken != null)
+                        ServiceProvider.GetService<IImageLoaderService>().CancelLoad(((IResourceLoaderContext)previousContext).CancellationToken);
 
                     if (resourceName.Contains("://"))
                     {
