@@ -26,14 +26,14 @@ namespace Intersoft.Crosslight.iOS
                 {
                     if (attributes.Strikethrough == true)
                     {
-                        var text = new NSMutableAttributedString(obj.AttributedText);
+                        var text = obj.AttributedText != null ? new NSMutableAttributedString(obj.AttributedText) : new NSMutableAttributedString(obj.Text ?? string.Empty);
                         text.AddAttribute(UIStringAttributeKey.StrikethroughStyle, NSObject.FromObject(NSUnderlineStyle.Single), new NSRange(0, text.Length));
                         obj.AttributedText = text;
                     }
 
                     if (!attributes.ForegroundColor.IsEmpty)
                     {
-                        var text = new NSMutableAttributedString(obj.AttributedText);
+                        var text = obj.AttributedText != null ? new NSMutableAttributedString(obj.AttributedText) : new NSMutableAttributedString(obj.Text ?? string.Empty);
                         text.AddAttribute(UIStringAttributeKey.ForegroundColor, UIColor.FromRGBA(attributes.ForegroundColor.R, attributes.ForegroundColor.G, attributes.ForegroundColor.B, attributes.ForegroundColor.A), new NSRange(0, text.Length));
                         obj.AttributedText = text;
                     }
