@@ -67,7 +67,9 @@ namespace Intersoft.Crosslight.iOS
 			foreach (var item in GetItems (obj))
 				obj.InsertSegment (Convert.ToString (string.IsNullOrEmpty (displayPath) ? item : item.GetPropertyPathValue (displayPath)), index++, false);
 
-			obj.SelectedSegment = IndexOfValue (obj, obj.GetPropertyValue (BindableProperties.SelectedValueProperty));
+			var selectedValue = obj.GetPropertyValue (BindableProperties.SelectedValueProperty);
+			var selectedIndex = obj.GetPropertyValue (BindableProperties.SelectedIndexProperty);
+			obj.SelectedSegment = selectedValue == null && selectedIndex != null ? Convert.ToInt32 (selectedIndex) : IndexOfValue (obj, selectedValue);
 		}
 
 		private static IEnumerable<object> GetItems (UISegmentedControl obj)
