@@ -222,6 +222,9 @@ namespace Intersoft.Crosslight.iOS
         {
             switch (e.Action)
             {
+                case NotifyCollectionChangedAction.Add:
+                case NotifyCollectionChangedAction.Move:
+                case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Remove:
                 case NotifyCollectionChangedAction.Reset:
                     InvalidateRowCache();
