@@ -964,6 +964,7 @@ namespace Intersoft.Crosslight.iOS
                 }
                 else
                 {
+                    SubtitleLabel.Hidden = false;
                     SubtitleLabel.SizeToFit();
                     subtitleHeight = SubtitleLabel.Bounds.Height;
                     subtitleOffset = 6;
