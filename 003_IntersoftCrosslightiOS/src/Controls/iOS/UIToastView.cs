@@ -108,6 +108,19 @@ namespace Intersoft.Crosslight.iOS.Views
             }
 
             this.ToastView = this.CreateToast();
+
+            if (this.ToastView == null)
+            {
+                if (this.OverlayView != null)
+                {
+                    this.OverlayView.RemoveFromSuperview();
+                    this.OverlayView.Dispose();
+                    this.OverlayView = null;
+                }
+
+                return;
+            }
+
             this.ToastView.Center = this.GetCenterPoint(this.ToastView);
             this.ToastView.Alpha = 0f;
 
