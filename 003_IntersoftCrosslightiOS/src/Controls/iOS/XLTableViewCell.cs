@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections.Generic;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -18,6 +19,7 @@ namespace Intersoft.Crosslight.iOS
         private UIAnimatedVisualEffectView _visualEffectViewContent;
         private UITableViewController _viewController;
         private UIView _contentView;
+        private readonly List<UIView> _pendingContentViews = new List<UIView>();
 
         #endregion
 
@@ -55,7 +57,7 @@ namespace Intersoft.Crosslight.iOS
         }
 
         public XLTableViewCell()
-            : base(NSObjectFlag.Empty)
+            : base()
         {
         }
 
@@ -113,6 +115,9 @@ namespace Intersoft.Crosslight.iOS
             }
 
             this._contentView = view;
+
+            if (!this._pendingContentViews.Contains(view))
+                this._pendingContentViews.Add(view);
         }
 
         public override void MovedToSuperview()
@@ -123,7 +128,10 @@ namespace Intersoft.Crosslight.iOS
             base.MovedToSuperview();
 
             if (this._contentView != null)
-                AddSubview(this._contentView);
+            {
+                foreach (UIView pendingView in this._pendingContentViews.ToArray())
+                    AddSubview(pendingView);
+            }
         }
 
         #endregion
