@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Foundation;
 using UIKit;
 
@@ -13,6 +14,7 @@ namespace Intersoft.Crosslight.iOS
         private readonly ItemBindingDescription bindingDescription;
         private readonly BasicImageLoaderSettings loaderSettings;
         private readonly ImageSettings imageSettings;
+        private readonly ConditionalWeakTable<UIImageView, string> pendingUrls = new ConditionalWeakTable<UIImageView, string>();
 
         public UIImageLoader(ItemBindingDescription bindingDescription, BasicImageLoaderSettings loaderSettings, ImageSettings imageSettings)
         {
@@ -36,6 +38,8 @@ namespace Intersoft.Crosslight.iOS
 
         public UIImage GetImageFromSource(UIImageView imageView, object source, string placeholder)
         {
+            if (imageView != null)
+                pendingUrls.Remove(imageView);
             if (source is byte[])
                 return UIImage.LoadFromData(NSData.FromArray((byte[])source));
 
@@ -74,10 +78,18 @@ namespace Intersoft.Crosslight.iOS
             if (loader == null || imageView == null)
                 return;
 
+            pendingUrls.Remove(imageView);
+            pendingUrls.Add(imageView, url);
+
             var data = await loader.LoadImageAsync(url, placeholder, null, null, loaderSettings as ImageLoaderSettings);
 
             if (data != null)
-                imageView.InvokeOnMainThread(() => imageView.Image = UIImage.LoadFromData(NSData.FromArray(data)));
+                imageView.InvokeOnMainThread(() =>
+                {
+                    string current;
+                    if (pendingUrls.TryGetValue(imageView, out current) && current == url)
+                        imageView.Image = UIImage.LoadFromData(NSData.FromArray(data));
+                });
         }
     }
 }
