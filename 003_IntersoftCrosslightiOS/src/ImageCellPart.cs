@@ -177,9 +177,6 @@ namespace Intersoft.Crosslight.iOS.Views
 				if (imgAttr.FrameShadowHeight > 0)
 					shadowHeight = imgAttr.FrameShadowHeight;
 
-				imgWidth = px - (padding * 2.0f);
-				imgHeight = py - (padding * 2.0f) - shadowHeight;
-
 				//Init frame when presented with user defined settings
 				if (!String.IsNullOrEmpty (imgAttr.Frame) && !imgAttr.UseCircleMask)
 				{
@@ -188,6 +185,9 @@ namespace Intersoft.Crosslight.iOS.Views
 					isStatic = true;
 				}
 			}
+
+			imgWidth = px - (padding * 2.0f);
+			imgHeight = py - (padding * 2.0f) - shadowHeight;
 
 			if (img != null)
 				img = img.Scale (new CGSize ((float)imgWidth, (float)imgHeight));
@@ -258,6 +258,9 @@ namespace Intersoft.Crosslight.iOS.Views
 			if (btn != null)
 			{
 				var imgAttr = Property.GetAttribute<ImageAttribute> ();
+
+				if (imgAttr == null)
+					return;
 
 				if (newValue != null)
 					btn.SetTitle (this.GetString (imgAttr.EditCaption, imgAttr.EditCaptionKey), UIControlState.Normal);
