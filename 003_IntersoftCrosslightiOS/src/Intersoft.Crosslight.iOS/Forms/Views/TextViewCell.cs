@@ -425,6 +425,8 @@ namespace Intersoft.Crosslight.iOS.Views
             {
                 editor = null;
 
+                base.Dispose(disposing);
+
                 return;
             }
 
