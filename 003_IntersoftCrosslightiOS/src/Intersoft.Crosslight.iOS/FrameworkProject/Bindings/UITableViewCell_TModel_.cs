@@ -32,7 +32,7 @@ namespace Intersoft.Crosslight.iOS
         }
 
         public UITableViewCell()
-            : base( Foundation.NSObjectFlag.Empty )
+            : base()
         {
         }
 
