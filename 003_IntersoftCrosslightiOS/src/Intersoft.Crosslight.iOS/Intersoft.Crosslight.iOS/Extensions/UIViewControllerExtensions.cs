@@ -268,7 +268,7 @@ namespace Intersoft.Crosslight.iOS
                     });
                 }
             }
-            else if (transitionCoordinator == null)
+            else
             {
                 var duration = 0.3;
                 UIView.Animate(duration, delegate
