@@ -1,3 +1,4 @@
+using System;
 using Foundation;
 using UIKit;
 using Intersoft.Crosslight.Mobile;
@@ -13,7 +14,7 @@ namespace Intersoft.Crosslight.iOS
 
         public void SendMessage(string phoneNumber)
         {
-            var url = NSUrl.FromString("sms:" + phoneNumber);
+            var url = NSUrl.FromString("sms:" + Uri.EscapeDataString(phoneNumber ?? string.Empty));
             UIApplication.SharedApplication.OpenUrl(url);
         }
     }
