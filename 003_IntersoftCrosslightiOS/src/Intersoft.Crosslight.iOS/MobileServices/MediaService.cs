@@ -22,6 +22,8 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 				return;
 
 			soundPlayer = AVAudioPlayer.FromUrl(NSUrl.FromFilename(soundFile));
+			if (soundPlayer == null)
+				return;
 			soundPlayer.FinishedPlaying += delegate { soundPlayer = null; };
 
 			soundPlayer.Play();
