@@ -75,7 +75,8 @@ namespace Intersoft.Crosslight.iOS
         /// <param name="coder">The coder.</param>
         [Export("initWithCoder:")]
         public UIMessageInputView (NSCoder coder) : base (coder) {
-            textView = coder.DecodeObject ("textView") as UITextView;
+            Initialize ();
+            textView = coder.DecodeObject ("textView") as UITextView ?? textView;
             leftButton = coder.DecodeObject ("leftButton") as UIBarButtonItem;
             rightButton = coder.DecodeObject ("rightButton") as UIBarButtonItem;
         }
