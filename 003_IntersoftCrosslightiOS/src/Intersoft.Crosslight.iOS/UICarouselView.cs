@@ -337,6 +337,15 @@ namespace Intersoft.Crosslight.iOS
 
                 StopSlideShow();
             }
+            else if (loaded)
+            {
+                orientationObserver = NSNotificationCenter.DefaultCenter.AddObserver(UIApplication.WillChangeStatusBarOrientationNotification, OnDeviceOrientationChanging);
+
+                if (tapGestureRecognizer != null)
+                    collectionView.AddGestureRecognizer(tapGestureRecognizer);
+
+                StartSlideShow();
+            }
         }
 
         public override void LayoutSubviews()
