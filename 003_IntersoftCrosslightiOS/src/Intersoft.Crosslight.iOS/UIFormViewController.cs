@@ -304,8 +304,11 @@ namespace Intersoft.Crosslight.iOS
             if (DoneButtonItem != null)
                 RegisterViewIdentifier("DoneButton", DoneButtonItem);
 
-            AddBinding("DoneButton", BindableProperties.CommandProperty, Form.SaveCommand);
-            AddBinding("CancelButton", BindableProperties.CommandProperty, Form.CancelCommand);
+            if (Form != null)
+            {
+                AddBinding("DoneButton", BindableProperties.CommandProperty, Form.SaveCommand);
+                AddBinding("CancelButton", BindableProperties.CommandProperty, Form.CancelCommand);
+            }
 
             AutoRegisterViewIdentifiers();
 
@@ -488,7 +491,7 @@ namespace Intersoft.Crosslight.iOS
                 {
                     FormViewCell cell = ActiveProperty.View as FormViewCell;
 
-                    if (cell.IsTextFieldBasedEditor())
+                    if (cell != null && cell.IsTextFieldBasedEditor())
                         isTextFieldActive = cell.IsTextFieldActive();
                     else
                         isTextFieldActive = false;
