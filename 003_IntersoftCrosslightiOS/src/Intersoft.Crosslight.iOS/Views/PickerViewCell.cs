@@ -193,6 +193,8 @@ namespace Intersoft.Crosslight.iOS
                     this.itemPicker = null;
                 }
             }
+
+            base.Dispose(disposing);
         }
     }
 }
