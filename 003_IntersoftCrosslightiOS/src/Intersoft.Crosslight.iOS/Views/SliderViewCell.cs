@@ -77,6 +77,8 @@ namespace Intersoft.Crosslight.iOS
                     this.slider = null;
                 }
             }
+
+            base.Dispose(disposing);
         }
     }
 }
