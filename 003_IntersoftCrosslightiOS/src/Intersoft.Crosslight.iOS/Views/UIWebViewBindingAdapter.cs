@@ -21,7 +21,7 @@ namespace Intersoft.Crosslight.iOS
         {
             if (property == BindableProperties.ValueProperty)
             {
-                return obj.Request.Url.ToString();
+                return obj.Request?.Url?.ToString();
             }
 
             return base.GetValue(obj, property);
