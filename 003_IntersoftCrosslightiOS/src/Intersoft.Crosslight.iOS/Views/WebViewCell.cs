@@ -32,6 +32,8 @@ namespace Intersoft.Crosslight.iOS
                     this.webView = null;
                 }
             }
+
+            base.Dispose(disposing);
         }
     }
 }
