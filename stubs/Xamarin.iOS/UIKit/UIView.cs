@@ -94,6 +94,7 @@ namespace UIKit
         public virtual void InsertSubviewBelow(UIView view, UIView siblingSubview) { InsertSubview(view, Math.Max(0, subviews.IndexOf(siblingSubview))); }
 
         public virtual void BringSubviewToFront(UIView view) { if (subviews.Remove(view)) subviews.Add(view); }
+        public virtual bool IsDescendantOfView(UIView view) { for (var v = this; v != null; v = v.Superview) if (v == view) return true; return false; }
 
         public virtual void RemoveFromSuperview()
         {

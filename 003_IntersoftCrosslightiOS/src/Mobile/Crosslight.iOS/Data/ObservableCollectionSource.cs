@@ -513,7 +513,10 @@ namespace Intersoft.Crosslight.iOS
                     {
                         foreach (UIView view in this.dataContexts)
                         {
-                            view.SetPropertyValue(BindableProperties.DataContextProperty, item);
+                            if (view.IsDescendantOfView(cell))
+                            {
+                                view.SetPropertyValue(BindableProperties.DataContextProperty, item);
+                            }
                         }
                     }
                 }
@@ -656,7 +659,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (this.viewController.Editing)
             {
-                if ((this.ExtendedViewController.EditingOptions & EditingOptions.AllowMultipleSelection) == EditingOptions.AllowMultipleSelection)
+                if (this.ExtendedViewController != null && (this.ExtendedViewController.EditingOptions & EditingOptions.AllowMultipleSelection) == EditingOptions.AllowMultipleSelection)
                 {
                     // Update the underlying selected items collection.
                     IList selectedItems = collectionView.GetPropertyValue<IList> (BindableProperties.SelectedItemsProperty);
@@ -1079,7 +1082,7 @@ namespace Intersoft.Crosslight.iOS
                     moveIndexPaths.Add(IndexPathHelper.FromIndexPath(GetItemIndex(newItem)));
                 }
 
-                collectionView.ReloadItems(moveIndexPaths.ToArray());
+                collectionView.ReloadData();
             }
             else
             {
