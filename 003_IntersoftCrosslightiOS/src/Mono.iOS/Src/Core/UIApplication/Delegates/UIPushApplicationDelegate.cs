@@ -66,6 +66,9 @@ namespace Intersoft.Crosslight.iOS
 		{
 			if (PushNotificationDelegate != null)
 				PushNotificationDelegate.OnNotificationReceived(application, userInfo);
+
+			if (completionHandler != null)
+				completionHandler(UIBackgroundFetchResult.NewData);
 		}
 
 		public override void FailedToRegisterForRemoteNotifications(UIApplication application, Foundation.NSError error)
