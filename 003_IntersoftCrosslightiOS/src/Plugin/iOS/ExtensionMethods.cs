@@ -142,7 +142,8 @@ namespace Intersoft.Crosslight.iOS
 
         private static RelationshipType GetRelationType(string label)
         {
-            return label == ABPersonRelatedNamesLabel.Spouse || label == ABPersonRelatedNamesLabel.Friend ? RelationshipType.JobPartnerAssistant :
+            return label == ABPersonRelatedNamesLabel.Spouse ? RelationshipType.SignificantOther :
+                   label == ABPersonRelatedNamesLabel.Friend ? RelationshipType.JobPartnerAssistant :
                    label == ABPersonRelatedNamesLabel.Child ? RelationshipType.Child : RelationshipType.Custom;
         }
 
