@@ -151,6 +151,13 @@ namespace Intersoft.Crosslight.iOS.Watch.Services
                     else
                     {
                         ownerController.PresentController(attr2.ControllerNames, contexts.ToArray());
+
+                        int modalIndex = Math.Max(0, Array.IndexOf(attr2.Controllers, targetViewContext));
+
+                        if (modalIndex < contexts.Count)
+                        {
+                            targetNavigable = contexts[modalIndex].ViewModel as INavigable;
+                        }
                     }
                 }
                 
