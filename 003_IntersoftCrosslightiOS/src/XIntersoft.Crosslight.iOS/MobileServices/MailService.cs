@@ -44,6 +44,12 @@ namespace Intersoft.Crosslight.iOS.MobileServices
 
         public void ComposeMail(MailMessage message, Action<ComposeMailResult> resultCallback)
         {
+            if (!MFMailComposeViewController.CanSendMail)
+            {
+                if (resultCallback != null) resultCallback(new ComposeMailResult(new Exception("Mail services are not available on this device.")));
+                return;
+            }
+
             var composeMailController = new MFMailComposeViewController();
 			composeMailController.MailComposeDelegate = new InternalMailComposeDelegate(resultCallback);
 			composeMailController.SetToRecipients(message.ToRecipients.ToArray());
