@@ -16,7 +16,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
         {
 			if (GetService<IApplicationService>().GetContext().Device.Kind == DeviceKind.Mobile)
 			{
-                var url = NSUrl.FromString("tel:" + phoneNumber);
+                var url = NSUrl.FromString("tel:" + System.Uri.EscapeDataString(phoneNumber));
 				UIApplication.SharedApplication.OpenUrl(url);
 			}
         }
