@@ -76,7 +76,7 @@ namespace Intersoft.Crosslight.iOS
 
             if (item1 != null && item2 != null && !string.IsNullOrEmpty(valuePath))
             {
-                return item1.GetPropertyPathValue(valuePath).Equals(item2.GetPropertyPathValue(valuePath));
+                return object.Equals(item1.GetPropertyPathValue(valuePath), item2.GetPropertyPathValue(valuePath));
             }
 
             return false;
