@@ -195,6 +195,12 @@ namespace Intersoft.Crosslight.iOS
 
         List<UIView> views;
 
+        public override nint GetRowsInComponent(UIPickerView picker, nint component)
+        {
+            views = null;
+            return base.GetRowsInComponent(picker, component);
+        }
+
         public override UIView GetView(UIPickerView picker, nint row, nint component, UIView view)
         {
             int nrow = (int)row;
