@@ -178,7 +178,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 		protected void OnViewDismissed(NavigationResult result)
 		{
 			EventHandler<DismissViewEventArgs> dismissedHandler = _dismissed;
-			if (dismissedHandler != null)
+			if (dismissedHandler != null && result != null)
 			{
 				result.Sender = ViewModel;
 				_dismissed(this, new DismissViewEventArgs(result));
@@ -199,7 +199,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 					IsPresentedModally = true;
 			}
 
-			EnsureViewModel();
+			EnsureViewModel(navigationParameter != null);
 			InitializeViewModel();
 			ImportFromBindingProvider();
 			InitializeBindings();
@@ -293,7 +293,7 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 		public void UpdateSource(WKInterfaceObject obj, object value)
 		{
-			IUpdateableBindingAdapter adapter = BindingManager.GetBindingAdapter(typeof(WKInterfaceButton)) as IUpdateableBindingAdapter;
+			IUpdateableBindingAdapter adapter = BindingManager.GetBindingAdapter(obj.GetType()) as IUpdateableBindingAdapter;
 
 			if (adapter != null)
 				adapter.UpdateSource(obj, value);
