@@ -848,7 +848,7 @@ namespace Intersoft.Crosslight.iOS
 			{
 				if (settings.DrawerAnimation == DrawerAnimationKind.SlideParallax && IsOpen)
 				{
-					var frame = new CGRect(settings.DrawerWidth, 0, 0, 0);
+					var frame = new CGRect(IsLeftOpen ? settings.DrawerWidth : -settings.DrawerWidth, 0, 0, 0);
 					SetLocation(frame);
 				}
 			});
