@@ -381,6 +381,15 @@ namespace Intersoft.Crosslight.iOS
 		/// to be called on all child objects that have been created when finished using those objects.</remarks>
 		protected override void Dispose (bool disposing)
 		{
+			if (disposing && orientationDidBeginNotification != null) {
+				NSNotificationCenter.DefaultCenter.RemoveObserver (orientationDidBeginNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (orientationDidChangeNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (keyboardWillHideNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (keyboardWillShowNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (didChangeFrameNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (keyboardDidShowNotification);
+				NSNotificationCenter.DefaultCenter.RemoveObserver (keyboardDidHideNotification);
+			}
 			base.Dispose (disposing);
 			isDisposing = true;
 		}
@@ -468,7 +477,7 @@ namespace Intersoft.Crosslight.iOS
 			UIWindow keyboardWindow = UIApplication.SharedApplication.KeyWindow;
 			UIView keyboard = keyboardWindow.RootViewController.View;
 			IKeyboardResponder inactiveResponder = InactiveView as IKeyboardResponder;
-			nfloat newPreferedHeight = (nfloat)inactiveResponder.GetPreferredHeight (orientation);
+			nfloat newPreferedHeight = inactiveResponder != null ? (nfloat)inactiveResponder.GetPreferredHeight (orientation) : InactiveView.Bounds.Height;
 			if (!updateActiveView)
 				newPreferedHeight = ActiveView.Bounds.Height;
 			if (InactiveView.Bounds.Height != newPreferedHeight) {
