@@ -1221,13 +1221,16 @@ namespace Intersoft.Crosslight.iOS.Views
 			textField.Font = DefaultDetailFont;
 			textField.TextColor = DetailTextLabel.TextColor;
 			
-			textField.ClearButtonMode = (UITextFieldViewMode)
-				Enum.Parse(typeof(UITextFieldViewMode), StringInputAttribute.ClearButtonVisibility.ToString());
+			if (StringInputAttribute != null)
+			{
+				textField.ClearButtonMode = (UITextFieldViewMode)
+					Enum.Parse(typeof(UITextFieldViewMode), StringInputAttribute.ClearButtonVisibility.ToString());
 
-			textField.UserInteractionEnabled = !StringInputAttribute.ReadOnly;
+				textField.UserInteractionEnabled = !StringInputAttribute.ReadOnly;
 			
-			textField.TextAlignment = (UITextAlignment)
-				Enum.Parse(typeof(UITextAlignment), StringInputAttribute.Alignment.ToString());
+				textField.TextAlignment = (UITextAlignment)
+					Enum.Parse(typeof(UITextAlignment), StringInputAttribute.Alignment.ToString());
+			}
 			
 			ConfigureInputTraits(textField);
 			ConfigureTextFieldEvents(textField);
@@ -1401,7 +1404,7 @@ namespace Intersoft.Crosslight.iOS.Views
 					((IFormViewController)ViewController).AutoShowDoneButton(true);
 			};
 			
-			if (StringInputAttribute.MaxLength > 0)
+			if (StringInputAttribute != null && StringInputAttribute.MaxLength > 0)
 			{
 				textField.ShouldChangeCharacters = delegate(UITextField sender, NSRange range, string replacementString)
 				{
