@@ -42,7 +42,7 @@ namespace Intersoft.Crosslight.iOS
                 base.Frame = value;
 
                 if (effectView != null)
-                    effectView.Frame = value;
+                    effectView.Frame = new CGRect(CGPoint.Empty, value.Size);
             }
         }
         
