@@ -18,7 +18,7 @@ namespace Intersoft.Crosslight.Services.PushNotification.iOS
             string deviceTokenStr = NSUserDefaults.StandardUserDefaults.StringForKey("deviceToken");
             string newDeviceTokenStr;
 
-            newDeviceTokenStr = deviceToken.Description;
+            newDeviceTokenStr = BitConverter.ToString(deviceToken.ToArray()).Replace("-", "").ToLowerInvariant();
         
             if (!string.IsNullOrWhiteSpace(newDeviceTokenStr))
                 newDeviceTokenStr = newDeviceTokenStr.Trim('<').Trim('>').Replace(" ", "");
