@@ -73,7 +73,21 @@ namespace Intersoft.Crosslight.Services.PushNotification.iOS
             {
                 NSObject alert = apsDictionary.ObjectForKey(new NSString("alert"));
 
-                if (alert != null)
+                NSDictionary alertDictionary = alert as NSDictionary;
+
+                if (alertDictionary != null)
+                {
+                    NSObject titleObj = alertDictionary.ObjectForKey(new NSString("title"));
+
+                    if (titleObj != null)
+                        title = titleObj.ToString();
+
+                    NSObject bodyObj = alertDictionary.ObjectForKey(new NSString("body"));
+
+                    if (bodyObj != null)
+                        message = bodyObj.ToString();
+                }
+                else if (alert != null)
                     message = alert.ToString();
 
                 NSObject soundObj = apsDictionary.ObjectForKey(new NSString("sound"));
