@@ -232,6 +232,12 @@ namespace Intersoft.Crosslight.UI.iOS {
                         if (error != null)
                             return;
 
+                        foreach (MKRoute oldRoute in OverlayList)
+                            MapView.RemoveOverlay(oldRoute.Polyline);
+
+                        OverlayList.Clear();
+                        Polylines.Clear();
+
                         foreach (MKRoute route in response.Routes) {
                             var summaryRoute = new Route {
                                 Summary = route.Name
@@ -296,14 +302,18 @@ namespace Intersoft.Crosslight.UI.iOS {
                 var obj = Annotations[mapAnnotation];
                 var markerIcon = GetMarkerIcon(obj);
 
-	            avw = mapView.DequeueReusableAnnotation(Reuseidentifier);
+	            var reuseId = markerIcon == null ? Reuseidentifier : Reuseidentifier + "Image";
+
+	            avw = mapView.DequeueReusableAnnotation(reuseId);
 
 	            if (avw == null) {
 	                if (markerIcon == null)
-	                    avw = new MKPinAnnotationView(annotation, Reuseidentifier);
+	                    avw = new MKPinAnnotationView(annotation, reuseId);
 	                else
-	                    avw = new MKAnnotationView(annotation, Reuseidentifier);
+	                    avw = new MKAnnotationView(annotation, reuseId);
 	            }
+	            else
+	                avw.Annotation = annotation;
 
 	            var pinAnnotation = avw as MKPinAnnotationView;
 
@@ -330,6 +340,8 @@ namespace Intersoft.Crosslight.UI.iOS {
                     if (markerIcon != null)
                         avw.Image = markerIcon;
                 }
+
+                avw.LeftCalloutAccessoryView = null;
 
                 var img = GetImage(obj);
 

@@ -173,6 +173,8 @@ namespace MapKit
             if (renderer != null) renderers[overlay] = renderer;
         }
 
+        public virtual void RemoveOverlay(IMKOverlay overlay) { RemoveOverlays(new[] { overlay }); }
+
         public virtual void RemoveOverlays(IMKOverlay[] overlays)
         {
             foreach (var overlay in overlays)
