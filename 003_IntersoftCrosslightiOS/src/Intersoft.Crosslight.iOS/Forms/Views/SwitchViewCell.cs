@@ -58,6 +58,8 @@ namespace Intersoft.Crosslight.iOS.Views
 
                 editor = null;
             }
+
+            base.Dispose(disposing);
         }
         #endregion
     }
