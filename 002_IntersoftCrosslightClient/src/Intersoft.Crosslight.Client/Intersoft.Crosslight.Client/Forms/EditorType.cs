@@ -35,6 +35,6 @@ namespace Intersoft.Crosslight.Forms
         View = Selection,
         Web = Hyperlink,
         Combo = Navigation,
-        Location
+        Location = ListView + 1
     }
 }
