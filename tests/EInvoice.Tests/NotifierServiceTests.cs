@@ -94,6 +94,8 @@ namespace EInvoice.Tests
             Assert.Empty(standIns.Eta.Documents);
             Assert.Empty(standIns.Eta.Receipts);
             Assert.Empty(standIns.Database.Query("SELECT * FROM mnrBillIntegration"));
+            var history = JsonConvert.DeserializeObject<SynchTimeInfo>(File.ReadAllText(standIns.Folder + "EgyptHistory.json"));
+            Assert.Equal(default, history.SuccessExportLastRunTime);
         }
 
         [Fact]

@@ -186,13 +186,14 @@ namespace Intersoft.Crosslight.UI.Tests
             var screen = ShowPlaces();
             var map = screen.Map;
 
-            map.SetPropertyValue(MapProperties.DirectionsMetadataProperty, new DirectionsMetadata
+            Func<DirectionsMetadata> directions = () => new DirectionsMetadata
             {
                 Origin = new Placemark(new Location { Coordinate = new LocationCoordinate(30, 31) }, null, "Home"),
                 Destination = new Placemark(new Location { Coordinate = new LocationCoordinate(30.05, 31.2) }, null, "Office"),
                 IncludeAlternativeRoutes = true,
                 TravelMode = TravelMode.Driving
-            });
+            };
+            map.SetPropertyValue(MapProperties.DirectionsMetadataProperty, directions());
             MainThread.Drain();
 
             var routes = map.GetPropertyValue<IEnumerable<Route>>(MapProperties.RoutesProperty).ToList();
@@ -206,6 +207,10 @@ namespace Intersoft.Crosslight.UI.Tests
 
             Assert.Equal(new[] { UIColor.Gray, UIColor.Blue }, map.Overlays.Select(o => ((MKPolylineRenderer)map.RendererForOverlay(o)).StrokeColor));
             Assert.Equal(new nfloat[] { 3, 5 }, map.Overlays.Select(o => ((MKPolylineRenderer)map.RendererForOverlay(o)).LineWidth));
+
+            map.SetPropertyValue(MapProperties.DirectionsMetadataProperty, directions());
+            MainThread.Drain();
+            Assert.Equal(2, map.Overlays.Length);
         }
 
         private static MKRoute Route(string name, double distance, params CLLocationCoordinate2D[] points)

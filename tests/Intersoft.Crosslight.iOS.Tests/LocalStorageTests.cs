@@ -57,6 +57,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(Path.Combine(sandbox, "Library", "Cache"), storage.GetFolderPath(LocalFolderKind.Cache));
             Assert.Equal(Path.Combine(sandbox, "tmp"), storage.GetFolderPath(LocalFolderKind.Temp));
             Assert.Equal("", storage.GetFolderPath(LocalFolderKind.External));
+            Assert.Throws<NotSupportedException>(() => storage.GetFolderPath(LocalFolderKind.Custom));
         }
     }
 }

@@ -172,6 +172,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             mobile.Media.OpenVideoApp();
             mobile.Media.OpenYouTube("abc");
             mobile.Media.OpenYouTube("http://www.youtube.com/watch?v=xyz");
+            mobile.Media.PlaySound(sound + ".missing");
             mobile.Media.PlaySound(sound);
             mobile.Media.PlaySound(sound);
             MainThread.Drain();
@@ -229,6 +230,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             contact.Organizations.Add(new Organization { Name = "Intersoft", ContactTitle = "Engineer" });
             contact.Websites.Add(new Website { Address = "http://www.example.com" });
             contact.Relationships.Add(new Relationship { Name = "Cody", Type = RelationshipType.Child });
+            contact.Relationships.Add(new Relationship { Name = "Dana", Type = RelationshipType.SignificantOther });
             contact.Notes.Add(new Note { Contents = "Met at the fair" });
             contact.InstantMessagingAccounts.Add(new InstantMessagingAccount { ServiceLabel = "Jabber", Account = "ann@jabber.org" });
 
@@ -244,7 +246,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(AddressType.Home, address.Type);
             Assert.Equal(new[] { "Intersoft", "Engineer" }, new[] { loaded.Organizations.Single().Name, loaded.Organizations.Single().ContactTitle });
             Assert.Equal("http://www.example.com", loaded.Websites.Single().Address);
-            Assert.Equal(RelationshipType.Child, loaded.Relationships.Single().Type);
+            Assert.Equal(new[] { RelationshipType.Child, RelationshipType.SignificantOther }, loaded.Relationships.Select(r => r.Type));
             Assert.StartsWith("Met at the fair", loaded.Notes.Single().Contents);
             var messaging = loaded.InstantMessagingAccounts.Single();
             Assert.Equal(InstantMessagingService.Jabber, messaging.Service);
