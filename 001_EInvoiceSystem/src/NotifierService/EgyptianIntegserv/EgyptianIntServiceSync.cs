@@ -84,32 +84,32 @@ namespace EgyptianIntegService
         public static async Task<bool> CallPack(ILogger _logger, string CurrentPath, int Flag, UserInfoDTO UserInfoobj)
         {
             var ok = true;
-            var ss = "";
+            var connectionString = "";
             SqlConnection connection = null;
             try
             {
                 var plaintext = DecryptCipherTextToPlainText(UserInfoobj.SettingInfoList[1].FormInfo.Password);
-                var checkIntegSiCty = "false";
+                var integratedSecurity = "false";
                 if(UserInfoobj.SettingInfoList[1].FormInfo.ConnectionType)
                 {
-                    checkIntegSiCty = "true";
-                    ss = "Data Source=" + UserInfoobj.SettingInfoList[1].FormInfo.Servername +
+                    integratedSecurity = "true";
+                    connectionString = "Data Source=" + UserInfoobj.SettingInfoList[1].FormInfo.Servername +
                      ";Initial Catalog=" + UserInfoobj.SettingInfoList[1].FormInfo.DbSql +
-                     ";Integrated Security=" + checkIntegSiCty +
+                     ";Integrated Security=" + integratedSecurity +
                      ";Persist Security Info=false;User ID=" + UserInfoobj.SettingInfoList[1].FormInfo.Username +
                      ";Password= '" + plaintext +
                      "' ;Max Pool Size = 80;Packet Size=4096; Connect Timeout=0; MultipleActiveResultSets=True;";
                 }
                 else
                 {
-                    ss = "Data Source=" + UserInfoobj.SettingInfoList[1].FormInfo.Servername +
+                    connectionString = "Data Source=" + UserInfoobj.SettingInfoList[1].FormInfo.Servername +
                       ";Initial Catalog=" + UserInfoobj.SettingInfoList[1].FormInfo.DbSql +
-                      ";Integrated Security=" + checkIntegSiCty +
+                      ";Integrated Security=" + integratedSecurity +
                       ";Persist Security Info=false;User ID=" + UserInfoobj.SettingInfoList[1].FormInfo.Username +
                       ";Password= '" + plaintext +
                       "' ;Max Pool Size = 80;Packet Size=4096; Connect Timeout=0; MultipleActiveResultSets=True;";
                 }
-                connection = new SqlConnection(ss);
+                connection = new SqlConnection(connectionString);
                 connection.Open();
                 EgyptianIntServiceQuery.connection = connection;
                 EgyptianIntServiceQuery.CurrentPath = CurrentPath;
