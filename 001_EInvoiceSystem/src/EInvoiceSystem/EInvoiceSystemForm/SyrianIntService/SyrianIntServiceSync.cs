@@ -19,7 +19,7 @@ namespace SyrianIntService
 
         public static async Task<bool> SyrianServiceIntSync(string SyrianHistoryFilePath, ILogger _logger, JsonSettingInfo JsonSettingInfo)
         {
-            bool ExistErr = false;
+            bool ok = false;
 
            
             try
@@ -83,8 +83,8 @@ namespace SyrianIntService
 
                     {
 
-                        ExistErr = await CallPack( _logger, ExportFlag, JsonSettingInfo);
-                        if (ExistErr)
+                        ok = await CallPack( _logger, ExportFlag, JsonSettingInfo);
+                        if (ok)
                         {
                             JsonFileHandeling.Write(_logger, ExportFlag, SyrianHistoryFilePath, SynchTimeInfoObj);
 
@@ -111,7 +111,7 @@ namespace SyrianIntService
 
 
 
-            return ExistErr;
+            return ok;
         }
 
 
@@ -119,7 +119,6 @@ namespace SyrianIntService
         public static async Task<bool> CallPack(ILogger _logger, int SyncFlag, JsonSettingInfo JsonSettingInfo)
         {
 
-            var ExistErr = false;
             var ConnectionString = "";
             SqlConnection connection = null;
 
@@ -149,7 +148,7 @@ namespace SyrianIntService
                 SyrianIntServiceApi SyrianIntServiceApi = new SyrianIntServiceApi();
                 SyrianIntServiceApi.JsonSettingInfo = JsonSettingInfo;
                 SyrianIntServiceApi._logger = _logger;
-                var restest = await SyrianIntServiceApi.SendAllBillNotSync(_logger);
+                await SyrianIntServiceApi.SendAllBillNotSync(_logger);
                 _logger.LogInformation("callback finish ");
                 connection.Close();
 
