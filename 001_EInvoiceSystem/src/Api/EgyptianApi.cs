@@ -214,7 +214,7 @@ namespace EgyptianIntegService
                             acceptedDocument1.localUUID = ReceiptDocumentDataobj.receipts[0].header.uuid;
                             if (!string.IsNullOrEmpty(acceptedDocument1.uuid))
                             {
-                                File.WriteAllText(PreviousUUIDFilePath, ReceiptDocumentDataobj.receipts[0].header.uuid); ;
+                                File.WriteAllText(PreviousUUIDFilePath, ReceiptDocumentDataobj.receipts[0].header.uuid);
                                 EgyptianIntServiceQuery.AddBillIntegration(_logger,"2", ReceiptDocumentDataobj.receipts[0].BillID, int.Parse(ReceiptDocumentDataobj.receipts[0].header.receiptNumber),
                                                                        null, 1,
                                                                        acceptedDocument1.uuid, UserInfoobj.SettingInfoList[1],"");
@@ -394,7 +394,7 @@ namespace EgyptianIntegService
                     catch (Exception ex)
                     {
                         _logger.LogError("Ejyptian error  SendReceiptDoc  billid= " + ReceiptDocumentData_List[i].receipts[0].BillID.ToString()
-                            + "  error :" + ex.Message); ;
+                            + "  error :" + ex.Message);
                     }
 
                 }

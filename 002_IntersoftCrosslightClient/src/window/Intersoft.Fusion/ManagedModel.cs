@@ -27,7 +27,7 @@ namespace Intersoft.Crosslight
 
         internal static object GetValue(int code, string property)
         {
-            object value = default(object);;
+            object value = default(object);
             WeakReference obj = default(WeakReference);
             string propKey = code + "_" + property;
 
