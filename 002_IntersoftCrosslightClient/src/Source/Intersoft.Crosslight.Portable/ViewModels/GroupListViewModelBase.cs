@@ -59,7 +59,7 @@ namespace Intersoft.Crosslight.ViewModels
 		/// <param name="group">The new group.</param>
 		 protected virtual void OnGroupChanged(TGroup group)
 		{
-			Items = Group != null ? ((TGroup)Group).ToList() : null;
+			Items = Group != null ? Group.ToList() : null;
 		}
 	}
 }
