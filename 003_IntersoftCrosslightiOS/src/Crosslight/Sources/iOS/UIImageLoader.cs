@@ -78,8 +78,7 @@ namespace Intersoft.Crosslight.iOS
             if (loader == null || imageView == null)
                 return;
 
-            pendingUrls.Remove(imageView);
-            pendingUrls.Add(imageView, url);
+            pendingUrls.AddOrUpdate(imageView, url);
 
             var data = await loader.LoadImageAsync(url, placeholder, null, null, loaderSettings as ImageLoaderSettings);
 
