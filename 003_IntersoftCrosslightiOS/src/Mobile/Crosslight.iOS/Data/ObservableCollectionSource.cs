@@ -1075,13 +1075,6 @@ namespace Intersoft.Crosslight.iOS
             }
             else if (e.Action == NotifyCollectionChangedAction.Move)
             {
-                var moveIndexPaths = new List<NSIndexPath>();
-
-                foreach (object newItem in e.NewItems)
-                {
-                    moveIndexPaths.Add(IndexPathHelper.FromIndexPath(GetItemIndex(newItem)));
-                }
-
                 collectionView.ReloadData();
             }
             else
