@@ -72,7 +72,6 @@ namespace Foundation
 
         public nuint Length { get { return (nuint)bytes.Length; } }
         public IntPtr Bytes { get { return System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0); } }
-        public override string Description { get { return "<" + string.Concat(bytes.Select((b, i) => (i > 0 && i % 4 == 0 ? " " : "") + b.ToString("x2"))) + ">"; } }
 
         public static NSData FromArray(byte[] buffer) { return new NSData(buffer); }
         public static NSData FromFile(string path) { return System.IO.File.Exists(path) ? new NSData(System.IO.File.ReadAllBytes(path)) : null; }

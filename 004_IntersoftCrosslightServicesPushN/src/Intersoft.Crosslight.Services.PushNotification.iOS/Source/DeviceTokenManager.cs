@@ -19,9 +19,6 @@ namespace Intersoft.Crosslight.Services.PushNotification.iOS
             string newDeviceTokenStr;
 
             newDeviceTokenStr = BitConverter.ToString(deviceToken.ToArray()).Replace("-", "").ToLowerInvariant();
-        
-            if (!string.IsNullOrWhiteSpace(newDeviceTokenStr))
-                newDeviceTokenStr = newDeviceTokenStr.Trim('<').Trim('>').Replace(" ", "");
 
             if (newDeviceTokenStr.Equals(deviceTokenStr))
                 return deviceTokenStr;
