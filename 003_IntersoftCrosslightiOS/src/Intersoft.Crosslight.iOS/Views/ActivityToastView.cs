@@ -7,7 +7,7 @@ namespace Intersoft.Crosslight.iOS.Views
 {
     public class UIActivityToastView : UIToastView
     {
-        internal static UIActivityToastView current = null as UIActivityToastView;
+        internal static UIActivityToastView current = null;
         private ActivityStyle style;
 
         public UIActivityToastView()

@@ -63,7 +63,7 @@ namespace Intersoft.Crosslight.iOS
             if (tableController != null)
                 tableController.TableSourceMode = TableSourceMode.FilterItems;
 
-            viewController.View.AutoresizingMask = (UIViewAutoresizing)(UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth);
+            viewController.View.AutoresizingMask = UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth;
             
             return viewController;
         }

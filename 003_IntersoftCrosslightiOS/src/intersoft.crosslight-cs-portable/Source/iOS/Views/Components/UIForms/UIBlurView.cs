@@ -21,11 +21,11 @@ namespace Intersoft.Crosslight.iOS
         internal UIEffectContainerView(UIVisualEffect visualEffect) {
             this.effectView = new UIVisualEffectView(visualEffect);
 
-			effectView.AutoresizingMask = (UIViewAutoresizing)(UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth);
+			effectView.AutoresizingMask = UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth;
             effectView.BackgroundColor = UIColor.Clear;
 
             BackgroundColor = UIColor.Clear;
-            AutoresizingMask = (UIViewAutoresizing)(UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth);
+            AutoresizingMask = UIViewAutoresizing.FlexibleHeight | UIViewAutoresizing.FlexibleWidth;
 
             AddSubview(effectView);
         }
