@@ -77,6 +77,9 @@ namespace Intersoft.Crosslight.Tests
             Assert.False(b.IsLastItem);
             Assert.Equal(1, c.Section);
             Assert.True(c.IsLastItem);
+            var twins = new[] { new Letters { new string('d', 1) }, new Letters { new string('d', 1) } };
+            twins.UpdateIndexPath();
+            Assert.Equal(0, twins.GetIndexPath(twins[0][0]).Section);
             Assert.Equal("City", typeof(Order).GetNestedProperty("Customer.Address.City").Name);
         }
 

@@ -46,7 +46,7 @@ namespace Intersoft.Crosslight.iOS
 
                 popover.DidDismiss -= HandleDidDismiss;
 
-                ManagedPropertyBag.ClearValue(popover.GetHashCode(), "Initiator");
+                ManagedPropertyBag.ClearValue(ManagedPropertyBag.GetCode(popover), "Initiator");
 
                 popover.Dispose();
             }

@@ -1,21 +1,31 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace Intersoft.Crosslight
 {
     internal partial class ManagedPropertyBag
     {
         private static readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+        private static readonly ConditionalWeakTable<object, object> _codes = new ConditionalWeakTable<object, object>();
+        private static int _lastCode;
+
+        // Each object gets a code of its own, as distinct objects can have equal hash codes; a value is told by its hash code.
+        internal static int GetCode(object obj)
+        {
+            return obj is ValueType ? obj.GetHashCode() : (int)_codes.GetValue(obj, o => Interlocked.Increment(ref _lastCode));
+        }
 
         internal static object GetValue(object obj, string property)
         {
-            return GetValue(obj.GetHashCode(), property);
+            return GetValue(GetCode(obj), property);
         }
 
         internal static void ClearValue(object obj)
         {
-            List<string> removeKeys = _properties.Where(o => o.Key.StartsWith(obj.GetHashCode() + "_")).Select(o => o.Key).ToList();
+            List<string> removeKeys = _properties.Where(o => o.Key.StartsWith(GetCode(obj) + "_")).Select(o => o.Key).ToList();
             foreach (var key in removeKeys)
                 _properties.Remove(key);
         }
@@ -41,12 +51,12 @@ namespace Intersoft.Crosslight
 
         internal static void SetValue(object obj, string property, object value)
         {
-            SetValue(obj.GetHashCode(), property, value);
+            SetValue(GetCode(obj), property, value);
         }
 
         internal static void SetValueStrong(object obj, string property, object value)
         {
-            SetValue(obj.GetHashCode(), property, value, true);
+            SetValue(GetCode(obj), property, value, true);
         }
 
         internal static void SetValue(int code, string property, object value)

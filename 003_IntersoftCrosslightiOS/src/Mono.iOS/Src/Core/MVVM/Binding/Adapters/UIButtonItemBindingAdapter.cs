@@ -51,7 +51,7 @@ namespace Intersoft.Crosslight.iOS
             var viewElement = view as UIButton;
             viewElement.TouchUpInside -= HandleTouchUpInside;
 
-            ManagedPropertyBag.ClearValue(viewElement.GetHashCode(), "BindingList");
+            ManagedPropertyBag.ClearValue(ManagedPropertyBag.GetCode(viewElement), "BindingList");
         }
     }
 }
