@@ -640,8 +640,6 @@ namespace Intersoft.Crosslight.iOS {
     }
 
     protected override void Dispose(bool disposing) {
-      base.Dispose(disposing);
-
       if (disposing) {
         if (this.FilteredCollectionSource != null) {
           this.FilteredCollectionSource.Dispose();
@@ -678,6 +676,8 @@ namespace Intersoft.Crosslight.iOS {
 
         this.hasCompleted = true;
       }
+
+      base.Dispose(disposing);
     }
 
     public override void DidReceiveMemoryWarning() {

@@ -1230,8 +1230,6 @@ namespace Intersoft.Crosslight.iOS
 
 		protected override void Dispose (bool disposing)
 		{
-			base.Dispose (disposing);
-
 			if (disposed)
 				return;
 
@@ -1277,6 +1275,8 @@ namespace Intersoft.Crosslight.iOS
 
 				disposed = true;
 			}
+
+			base.Dispose (disposing);
 		}
 
 		public override void DidReceiveMemoryWarning()

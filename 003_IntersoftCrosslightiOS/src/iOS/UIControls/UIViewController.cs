@@ -686,12 +686,12 @@ namespace Intersoft.Crosslight.iOS
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
             if (disposing)
             {
                 this.DisposeInternal();
                 this.disposed = true;
             }
+            base.Dispose(disposing);
         }
 
         bool IsRootViewModel()

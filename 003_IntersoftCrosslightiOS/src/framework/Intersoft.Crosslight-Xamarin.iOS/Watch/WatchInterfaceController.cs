@@ -272,8 +272,6 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 		protected override void Dispose(bool disposing)
 		{
-			base.Dispose(disposing);
-
 			if (disposing)
 			{
 				DisposeInternal();
@@ -283,6 +281,8 @@ namespace Intersoft.Crosslight.iOS.Watch
 
 				_viewModel = null;
 			}
+
+			base.Dispose(disposing);
 		}
 
 		public void InvokeCommand(WKInterfaceButton button)
