@@ -231,6 +231,7 @@ namespace Intersoft.Crosslight.iOS.Tests
             contact.Websites.Add(new Website { Address = "http://www.example.com" });
             contact.Relationships.Add(new Relationship { Name = "Cody", Type = RelationshipType.Child });
             contact.Relationships.Add(new Relationship { Name = "Dana", Type = RelationshipType.SignificantOther });
+            contact.Relationships.Add(new Relationship { Name = "Eve", Type = RelationshipType.JobPartnerAssistant });
             contact.Notes.Add(new Note { Contents = "Met at the fair" });
             contact.InstantMessagingAccounts.Add(new InstantMessagingAccount { ServiceLabel = "Jabber", Account = "ann@jabber.org" });
 
@@ -246,7 +247,8 @@ namespace Intersoft.Crosslight.iOS.Tests
             Assert.Equal(AddressType.Home, address.Type);
             Assert.Equal(new[] { "Intersoft", "Engineer" }, new[] { loaded.Organizations.Single().Name, loaded.Organizations.Single().ContactTitle });
             Assert.Equal("http://www.example.com", loaded.Websites.Single().Address);
-            Assert.Equal(new[] { RelationshipType.Child, RelationshipType.SignificantOther }, loaded.Relationships.Select(r => r.Type));
+            Assert.Equal(new[] { RelationshipType.Child, RelationshipType.SignificantOther, RelationshipType.JobPartnerAssistant }, loaded.Relationships.Select(r => r.Type));
+            Assert.Equal(ABPersonRelatedNamesLabel.Assistant, new ABAddressBook().GetPerson(int.Parse(contact.Id)).GetRelatedNames().Last().Label);
             Assert.StartsWith("Met at the fair", loaded.Notes.Single().Contents);
             var messaging = loaded.InstantMessagingAccounts.Single();
             Assert.Equal(InstantMessagingService.Jabber, messaging.Service);

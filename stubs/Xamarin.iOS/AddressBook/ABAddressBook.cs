@@ -181,6 +181,7 @@ namespace AddressBook
         public static readonly NSString Spouse = new NSString("spouse");
         public static readonly NSString Friend = new NSString("friend");
         public static readonly NSString Child = new NSString("child");
+        public static readonly NSString Assistant = new NSString("assistant");
     }
 
     public static class ABPersonInstantMessageService

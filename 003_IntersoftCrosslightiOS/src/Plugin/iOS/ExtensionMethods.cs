@@ -143,7 +143,7 @@ namespace Intersoft.Crosslight.iOS
         private static RelationshipType GetRelationType(string label)
         {
             return label == ABPersonRelatedNamesLabel.Spouse ? RelationshipType.SignificantOther :
-                   label == ABPersonRelatedNamesLabel.Friend ? RelationshipType.JobPartnerAssistant :
+                   label == ABPersonRelatedNamesLabel.Friend || label == ABPersonRelatedNamesLabel.Assistant ? RelationshipType.JobPartnerAssistant :
                    label == ABPersonRelatedNamesLabel.Child ? RelationshipType.Child : RelationshipType.Custom;
         }
 

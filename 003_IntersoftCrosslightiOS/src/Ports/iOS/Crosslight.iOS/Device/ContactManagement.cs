@@ -283,7 +283,7 @@ namespace Intersoft.Crosslight.iOS.MobileServices
         {
             return type == RelationshipType.Child ? ABPersonRelatedNamesLabel.Child :
                    type == RelationshipType.SignificantOther ? ABPersonRelatedNamesLabel.Spouse :
-                   type == RelationshipType.JobPartnerAssistant ? ABPersonRelatedNamesLabel.Friend : NSStringNotNil(type.ToString());
+                   type == RelationshipType.JobPartnerAssistant ? ABPersonRelatedNamesLabel.Assistant : NSStringNotNil(type.ToString());
         }
 
         private NSString NSStringNotNil(string aString)
