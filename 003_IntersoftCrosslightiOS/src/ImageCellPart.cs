@@ -98,18 +98,20 @@ namespace Intersoft.Crosslight.iOS.Views
 
 					Task<byte[]> imageLoader = Task.Run<byte[]> (loadImage);					
 
-					try
+					// The image comes when it is loaded; the placeholder is shown until then.
+					imageLoader.ContinueWith (t =>
 					{
-						imageLoader.Wait ();
-						byte[] data = imageLoader.Result;
+						if (t.IsFaulted)
+							Logger.Error (this, "Image cannot be loaded.", t.Exception);
+						else if (t.Result != null)
+							UIApplication.SharedApplication.InvokeOnMainThread (() =>
+							{
+								var imgView = GetView ().ViewWithTag (1) as UIImageView;
 
-						if (data != null)
-							img = UIImage.LoadFromData (NSData.FromArray (data));
-					}
-					catch (Exception ex)
-					{
-						Logger.Error (this, "Image cannot be loaded.", ex);
-					}
+								if (imgView != null)
+									imgView.Image = UIImage.LoadFromData (NSData.FromArray (t.Result));
+							});
+					});
 				}
 				else if (!String.IsNullOrEmpty (source))
 					img = UIImage.FromBundle (source);

@@ -7,6 +7,8 @@ using CoreGraphics;
 using Foundation;
 using UIKit;
 using Intersoft.Crosslight;
+using Intersoft.Crosslight.Forms;
+using Intersoft.Crosslight.iOS.Views;
 using Intersoft.Crosslight.ViewModels;
 using Xunit;
 
@@ -42,6 +44,24 @@ namespace Intersoft.Crosslight.iOS.Tests
             AddBinding("PictureView", BindableProperties.ImagePlaceholderProperty, "placeholder.png", true);
             AddBinding("PictureView", BindableProperties.ImageSourceProperty, "Picture");
         }
+    }
+
+    // A form whose image is a web address.
+    [FormMetadataType(typeof(BadgeMetadata))]
+    public class Badge { public string Picture { get; set; } }
+
+    public class BadgeMetadata
+    {
+        [Section(Style = SectionLayoutStyle.ImageWithFields)] public static PictureSection Card;
+
+        public class PictureSection { [Editor(EditorType.Image)] [Image(Placeholder = "placeholder.png")] public static string Picture; }
+    }
+
+    public class BadgeViewModel : EditorViewModelBase<Badge> { }
+
+    public class BadgeViewController : UIFormViewController<BadgeViewModel>
+    {
+        public BadgeViewController(BadgeViewModel viewModel) : base(viewModel) { }
     }
 
     // Images from bytes, the app bundle and a web server on 127.0.0.1 (its "slow" image waits to be released).
@@ -138,6 +158,20 @@ namespace Intersoft.Crosslight.iOS.Tests
             second.ViewModel.Picture = url;
             WaitFor(() => second.PictureView.Image != null && second.PictureView.Image.Size == new CGSize(5, 4));
             Assert.Equal(1, requests);
+        }
+
+        [Fact]
+        public void FormImageCellShowsThePlaceholderUntilItsAddressIsLoaded()
+        {
+            TestHost.Launch();
+            var badge = new BadgeViewController(new BadgeViewModel { Item = new Badge { Picture = root + "slow.png" } });
+            ((UINavigationController)UIApplication.SharedApplication.KeyWindow.RootViewController).PushViewController(badge, false);
+            MainThread.Drain();
+            var picture = (UIImageView)((ImageCellPart)badge.Form.Sections[0].Properties[0].Properties[0].View).GetView().ViewWithTag(1);
+            Assert.NotNull(picture.Image);
+
+            releaseSlow.Set();
+            WaitFor(() => picture.Image.Size == new CGSize(5, 4));
         }
 
         [Fact]
